@@ -1,0 +1,79 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Game ODR handler.
+/// Use As Singleton.
+/// Handles the Android and IOS ODR implementation for the game
+/// </summary>
+public class GameODRHandler : MonoBehaviour
+{
+	public static GameODRHandler instance;
+	private ODRHandler odrRHandler;
+
+	private void MakeSingleton(){
+		if (instance == null) {
+			instance = this;
+			Initialize ();
+			DontDestroyOnLoad (instance.gameObject);
+		} else {
+			Destroy (this);
+		}
+	}
+
+	void Awake(){
+		MakeSingleton ();
+	}
+
+	/// <summary>
+	/// Initialize the ODR handler according to the platform.
+	/// </summary>
+	public void Initialize(){
+		odrRHandler = new AndroidODRHandler (this);
+	}
+		
+	/// <summary>
+	/// Loads the prefab asset for the specified OD resource name.
+	/// </summary>
+	/// <returns>The prefab asset.</returns>
+	/// <param name="gameType">Game type.</param>
+	/// <param name="resourceName">Resource name.</param>
+	public GameObject LoadPrefabAsset(MiniGameType gameType, string resourceName){
+		GameObject prefab = null;
+
+		prefab = odrRHandler.LoadPrefabAsset (gameType, resourceName);
+		return prefab;
+	}
+
+	/// <summary>
+	/// Unloads the O dr dundle.
+	/// </summary>
+	/// <param name="gameType">Game type.</param>
+	public void UnloadODRDundle(MiniGameType gameType){
+		odrRHandler.UnloadODRDundle (gameType);
+	}
+
+	/// <summary>
+	/// Loads the O dr dundle.
+	/// </summary>
+	/// <returns>The O dr dundle.</returns>
+	/// <param name="gameType">Game type.</param>
+	public IEnumerator LoadODRDundle(MiniGameType gameType){
+		
+		ScreenManager.instance.ShowLoadingPopup ();
+		yield return StartCoroutine (odrRHandler.LoadODRDundle(gameType));
+
+		yield return null;
+		ScreenManager.instance.HideLoadingPopup ();
+
+	}
+		
+	/// <summary>
+	/// Determines whether this instance has hs asset bundles.
+	/// </summary>
+	/// <returns>The hs signed bundles.</returns>
+	public bool HasHSAssetBundles(){
+		return odrRHandler.HasHSAssetBundles ();
+	}
+
+}

@@ -1,0 +1,4 @@
+public class UIButton_Age : UIButton
+{
+    public int age;
+}

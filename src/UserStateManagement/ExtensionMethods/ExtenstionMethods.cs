@@ -1,0 +1,22 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+namespace UserStateManagement.ExtensionMethods{
+	public static class ExtenstionMethods
+	{
+		public static void Update<S>(this S inst) {
+			int val = Convert.ToInt32(inst);
+			val++;
+		}
+		
+		public static void Update<S>(this S inst,string str) {
+			string strS = inst as string;
+			if (strS != null)
+				strS = str;
+			List<string> list = inst as List<string>;
+			if (list != null && !list.Contains(str))
+				list.Add (str);
+		}
+	}
+}
