@@ -1,0 +1,64 @@
+// Stand-in for Unity's 2D physics: Rigidbody2D with plain integration (gravity, velocity, impulses,
+// drag), box and circle colliders with a floor for words to fall, settle and move, and Collision2D.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum ForceMode2D { Force, Impulse }
+	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity;
+		public float angularVelocity, gravityScale = 1f, drag, angularDrag = 0.05f, mass = 1f;
+		public bool isKinematic, simulated = true, freezeRotation;
+		public RigidbodyType2D bodyType { get { return isKinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } set { isKinematic = value != RigidbodyType2D.Dynamic; } }
+		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+		{
+			velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
+		}
+		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { angularVelocity += torque / mass; }
+		public Vector2 position { get { return transform.position; } set { transform.position = value; } }
+		public void MovePosition(Vector2 p) { transform.position = new Vector3(p.x, p.y, transform.position.z); }
+		public bool IsSleeping() { return velocity.sqrMagnitude < 1e-4f; }
+	}
+
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger;
+		public Vector2 offset;
+		public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
+	}
+	public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+	public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
+
+	public class Collision2D
+	{
+		public GameObject gameObject { get; internal set; }
+		public Collider2D collider { get; internal set; }
+		public Transform transform { get { return gameObject.transform; } }
+		public Rigidbody2D rigidbody { get { return gameObject.GetComponent<Rigidbody2D>(); } }
+	}
+
+	public static class Physics2D
+	{
+		public static Vector2 gravity = new Vector2(0, -9.81f);
+		/// <summary>The height below which dynamic bodies rest (the ground of the play area), in world units.</summary>
+		public static float floor = float.NegativeInfinity;
+
+		internal static void Step(float dt)
+		{
+			foreach (Rigidbody2D rb in Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
+			{
+				if (!rb.simulated || rb.isKinematic) continue;
+				rb.velocity += gravity * rb.gravityScale * dt;
+				rb.velocity *= 1f / (1f + rb.drag * dt);
+				Vector3 p = rb.transform.position + (Vector3)(rb.velocity * dt);
+				if (p.y < floor) { p.y = floor; rb.velocity = new Vector2(rb.velocity.x * 0.8f, 0); }
+				rb.transform.position = p;
+				if (!rb.freezeRotation && rb.angularVelocity != 0) rb.transform.Rotate(0, 0, rb.angularVelocity * dt);
+			}
+		}
+	}
+}
