@@ -13,14 +13,14 @@ namespace Parse
     {
         static string storeDirectory;
 
-        /// <summary>The store folder. Set it to choose; when unset: env PARSE_STORE_DIR, else ./ParseStore.</summary>
+        /// <summary>The store folder. Set it to choose (the Player's --parse); when unset: env PARSE_STORE_DIR, else ParseStore/ under persistentDataPath.</summary>
         public static string StoreDirectory
         {
             get
             {
                 if (!string.IsNullOrEmpty(storeDirectory)) return storeDirectory;
                 string env = Environment.GetEnvironmentVariable("PARSE_STORE_DIR");
-                return !string.IsNullOrEmpty(env) ? env : Path.Combine(Directory.GetCurrentDirectory(), "ParseStore");
+                return !string.IsNullOrEmpty(env) ? env : Path.Combine(UnityEngine.Application.persistentDataPath, "ParseStore");
             }
             set { storeDirectory = value; }
         }

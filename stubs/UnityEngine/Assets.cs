@@ -87,7 +87,7 @@ namespace UnityEngine
 		public Vector3 max { get { return center + extents; } }
 	}
 
-	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20, AUDIOQUEUE = 21 }
 
 	public class AudioClip : Object
 	{

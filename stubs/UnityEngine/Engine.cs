@@ -273,6 +273,7 @@ namespace UnityEngine
 		public static Type FindType(string name)
 		{
 			if (typesByName.TryGetValue(name, out Type found)) return found;
+			try { Assembly.Load("Assembly-CSharp"); } catch (System.IO.IOException) { }
 			var asms = AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1);
 			found = asms.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
 				.FirstOrDefault(t => (t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t));

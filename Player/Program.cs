@@ -1,0 +1,118 @@
+// The Player: does the Unity player's part for the game's scripts. It loads the build's first scene,
+// runs frames and reads commands from a script file or standard input (see README).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class PlayerHost
+{
+	/// <summary>Starts the player: settings first, then the build's first scene.</summary>
+	public PlayerHost(string dataDir, RuntimePlatform platform = RuntimePlatform.Android)
+	{
+		Engine.Reset();
+		Application.platform = platform;
+		Application.persistentDataPath = dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		Parse.ParseClient.StoreDirectory = null;
+		UnityEngine.SceneManagement.SceneManager.LoadFirstScene();
+	}
+
+	/// <summary>Runs one command and returns what it prints.</summary>
+	public string Execute(string line)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+		string arg = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (parts[0])
+		{
+			case "": case "#": return "";
+			case "screen": return Screen();
+			case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return "";
+			case "tap": return Tap(arg);
+			default: return "unknown command: " + parts[0];
+		}
+	}
+
+	/// <summary>The active object of that name or path: the newest (the one on top) when there are several.</summary>
+	static GameObject Named(string name)
+	{
+		return FindAll(name).LastOrDefault();
+	}
+	static IEnumerable<GameObject> FindAll(string name)
+	{
+		return Engine.Roots.SelectMany(Tree).Where(g => g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+			.OrderBy(g => g.GetInstanceID());
+	}
+	static IEnumerable<GameObject> Tree(GameObject g)
+	{
+		yield return g;
+		foreach (Transform c in g.transform) foreach (GameObject d in Tree(c.gameObject)) yield return d;
+	}
+	static string PathOf(GameObject g) { return g.transform.parent == null ? "/" + g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name; }
+
+	string Tap(string name)
+	{
+		GameObject go = Named(name);
+		if (go == null) return "no active object named " + name;
+		var data = new PointerEventData { pointerPress = go, position = go.transform.position };
+		var handlers = go.GetComponents<MonoBehaviour>().ToList();
+		handlers.OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
+		handlers.OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
+		var clicks = go.GetComponents<Behaviour>().OfType<IPointerClickHandler>().ToList();
+		clicks.ForEach(h => h.OnPointerClick(data));
+		Engine.Frame();
+		return clicks.Count == 0 && !handlers.OfType<IPointerDownHandler>().Any() ? "nothing to tap on " + name : "tapped " + PathOf(go);
+	}
+
+	/// <summary>The screen as text: the active objects, with their texts and controls.</summary>
+	public static string Screen()
+	{
+		var sb = new StringBuilder();
+		foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy)) Print(root, 0, sb);
+		return sb.ToString().TrimEnd();
+	}
+	static void Print(GameObject g, int depth, StringBuilder sb)
+	{
+		var notes = new List<string>();
+		foreach (Component c in g.GetComponents<Component>())
+		{
+			if (c is Text t && t.enabled && t.text != "") notes.Add("\"" + t.text.Replace("\n", " ") + "\"");
+			else if (c is Button b && b.enabled) notes.Add(b.interactable ? "[button]" : "[button, off]");
+			else if (c is Toggle tg) notes.Add(tg.isOn ? "[toggle on]" : "[toggle off]");
+			else if (c is InputField f) notes.Add("[input \"" + f.text + "\"]");
+			else if (c is Slider s) notes.Add("[slider " + s.value + "]");
+			else if (c is Image i && i.sprite != null && i.enabled && i.sprite.name != "") notes.Add("<" + i.sprite.name + ">");
+		}
+		sb.Append(new string(' ', depth * 2)).Append(g.name);
+		if (notes.Count > 0) sb.Append("  ").Append(string.Join(" ", notes));
+		sb.AppendLine();
+		foreach (Transform c in g.transform) if (c.gameObject.activeSelf) Print(c.gameObject, depth + 1, sb);
+	}
+
+	public static int Main(string[] args)
+	{
+		string data = null, script = null;
+		var platform = RuntimePlatform.Android;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--platform") platform = args[++i].ToLowerInvariant() == "ios" ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android;
+			else script = args[i];
+		}
+		var host = new PlayerHost(data, platform);
+		Console.WriteLine("[Player] data " + Application.persistentDataPath);
+		TextReader input = script != null ? new StreamReader(script) : Console.In;
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			if (line.Trim() == "quit") break;
+			Console.WriteLine("> " + line.Trim());
+			string output = host.Execute(line);
+			if (output != "") Console.WriteLine(output);
+		}
+		return 0;
+	}
+}
