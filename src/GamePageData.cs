@@ -112,7 +112,7 @@ public class GamePageData
 		}
 		else
 		{
-			hsWordsToTest = AppUtils.GetTopElements<HideAndSeekWord> (hsWordsToTest, 4, mBook); 
+			hsWordsToTest = AppUtils.GetTopElements (hsWordsToTest, 4, mBook); 
 		}
 
 		this.hsWordsToTest = hsWordsToTest;

@@ -360,7 +360,7 @@ public class HideAndSeekManager : GamesManager
 	private IEnumerator PlayWormIntroAnimation_Async()
 	{
 		worm_burrowed.transform.position = new Vector3(transform.position.x, transform.position.y - 120, 0);
-		worm_burrowed.SetTrigger_ComeOutOfBeforeCamera(hideWorm: true);
+		worm_burrowed.SetTrigger_ComeOutOfBeforeCamera(isShowingIntro: true);
 
 		yield return new WaitForSeconds(AnimatorUtils.GetAnimationClipLength(worm_burrowed.animator, "ComeOutBeforeCamera"));
 		yield return new WaitForSeconds(AnimatorUtils.GetAnimationClipLength(worm_burrowed.animator, "LookAround"));
@@ -514,15 +514,15 @@ public class HideAndSeekManager : GamesManager
 		Vector3 toPos = GetCurrentPageFromProgressBar().transform.position;
 
 		bookPage.Initialize(bookcode, currentPageIndex, toPos,
-			action_BeforeShow: () =>
+			_beginAction: () =>
 		{
 			AudioManager.instance.PlaySFX_Hns_StoryPage_Appear();
 		},
-			action_BeforeMove: () =>
+			_middleAction: () =>
 		{
 			AudioManager.instance.PlaySFX_Hns_StoryPage_MoveToProgressBar();
 		},
-			action: () =>
+			_endAction: () =>
 		{
 			StartCoroutine(PlayAnimationAsync_ProgressBarIncreases());
 			OnBillboardPageClose();
@@ -762,8 +762,8 @@ public class HideAndSeekManager : GamesManager
 
 		AudioManager.instance.Play_SpeedUpToCatchWord();
 
-		worm_burrowed.SetBool_CanEatWord(canEatWord: true);
-		worm_burrowed.SetBool_IsCorrectWord(isCorrectWord: isCorrectWord);
+		worm_burrowed.SetBool_CanEatWord(state: true);
+		worm_burrowed.SetBool_IsCorrectWord(state: isCorrectWord);
 		worm_burrowed.SetTrigger_ComeOutOfBurrowAndEatWord();
 
 		while (!hasAteWord)
@@ -785,7 +785,7 @@ public class HideAndSeekManager : GamesManager
 	{
 		if (_uiWord != null)
 		{
-			GameObject wordNameGo = ResourceLoader.instance.CreateGameObject_WordName(wordName: _uiWord.wordNameText.text, textColor: Color.white, isLetter: true);
+			GameObject wordNameGo = ResourceLoader.instance.CreateGameObject_WordName(text: _uiWord.wordNameText.text, textColor: Color.white, showBG: true);
 
 			Transform wordNameTrans = wordNameGo.transform;
 			wordNameTrans.SetParent(transform, false);
@@ -979,7 +979,7 @@ public class HideAndSeekManager : GamesManager
 
 	private IEnumerator ShowNextChallengeSentenceAfterDelay_Async()
 	{
-		yield return StartCoroutine(timer.HideTimer_Async());
+		yield return StartCoroutine(timer.HideTimer_Async(false));
 
 		yield return new WaitForSeconds(2f);
 
@@ -1525,7 +1525,7 @@ public class HideAndSeekManager : GamesManager
 	private IEnumerator PlayAnimation_ShowWormInFrontOfCamera_Async()
 	{
 		ShowBurrowedWorm();
-		worm_burrowed.SetTrigger_ComeOutOfBeforeCamera(hideWorm: false);
+		worm_burrowed.SetTrigger_ComeOutOfBeforeCamera(isShowingIntro: false);
 
 		yield return new WaitForSeconds(AnimatorUtils.GetAnimationClipLength(worm_burrowed.animator, "ComeOutBeforeCamera"));
 
@@ -1582,11 +1582,11 @@ public class HideAndSeekManager : GamesManager
 	{
 		if (IsAllWordsOnGround())
 		{
-			PromptManager.instance.CheckToShowPrompt(playWhetherPromptHasBeenShownPreviously: true);
+			PromptManager.instance.CheckToShowPrompt(useTimer: true);
 		}
 		else if (IsAllWordsHidden())
 		{
-			PromptManager.instance.CheckToShowPrompt(playWhetherPromptHasBeenShownPreviously: true);
+			PromptManager.instance.CheckToShowPrompt(useTimer: true);
 		}
 	}
 

@@ -220,6 +220,11 @@ public class MiniGameManager : GamesManager
 
 	#region Chase code
 
+	public override GamePageData GetCurrentPageData(int currentPageIndex)
+	{
+		var learningModel = GameInitManager.instance.stateManager.appStateController.GetLearningModel();
+		return new GamePageData(mBook, currentPageIndex, wordlist, learningModel, preSenblanks);
+	}
 
 
 	public void ExecuteChasing()
@@ -241,7 +246,7 @@ public class MiniGameManager : GamesManager
 			wordListIndex = -1;
 			uiWordIndex = -1;
 
-			Initialize_SentenceBox(MiniGameType.Chase, currentPageData.GetSentence(), currentPageData.GetWords());
+			Initialize_SentenceBox(MiniGameType.Chase, currentPageData.GetSentence(), currentPageData.GetWords(), true);
 
 			GameSupportManagers.instance.pauseMenu.ShowButton_Pause();
 			recorder.ShowRecordButton(1);
@@ -840,7 +845,7 @@ public class MiniGameManager : GamesManager
 
 		///////////
 
-		Initialize_SentenceBox(MiniGameType.Chase, currentPageData.GetSentence(), currentPageData.GetWords());
+		Initialize_SentenceBox(MiniGameType.Chase, currentPageData.GetSentence(), currentPageData.GetWords(), true);
 
 		ChaseNextWord("OnChaseComplete 2", false);
 	}

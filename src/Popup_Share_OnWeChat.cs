@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System.IO;
 using static UnityEngine.Debug;
 using SmartLocalization;
+using Parse;
 public class Popup_Share_OnWeChat : MonoBehaviour {
 	//********************************************************************************//
 	//*** Constant Strings *********************************************************//

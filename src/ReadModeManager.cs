@@ -111,7 +111,7 @@ public class ReadModeManager : MonoBehaviour {
 			AudioManager.instance.PauseBGMusic ();
 			recorder.ShowRecordButton ();
 			recorder.StartRecording ( recFolderPath + "/" + UI_Book.CurrentPage.GetText().Replace(" ","_").Replace(".",string.Empty), true);
-			timer.StartTimer ();
+			timer.StartTimer (0f, Vector2.zero, false, false);
 		} else {
             FSEventManager.Instance.SendEvent("another bug found - duplicate startrecording called when codepath is" + currentCodePath + "from codepath" + codepath);
         }

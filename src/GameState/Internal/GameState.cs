@@ -380,7 +380,7 @@ namespace GameState.Internal
 		 * Applies the update method of the state variable with the name "appstate" to the arguments "args"
 		 * and saves the resulting value.
 		 * */
-		public void UpdateState(GameStateName appstate, object[] args = null)
+		public void UpdateState(GameStateName appstate, params object[] args)
 		{
 			string stateName = appstate.ToString ();
 			if (StateVars.ContainsKey (stateName)) {
@@ -392,7 +392,7 @@ namespace GameState.Internal
 			}
 		}
 
-		public void SetState(GameStateName appstate,object[] value){
+		public void SetState(GameStateName appstate,params object[] value){
 			string stateName = appstate.ToString ();
 			if (StateVars.ContainsKey (stateName)) {
 				StateHelper.InvokeSet (StateVars [stateName], value);

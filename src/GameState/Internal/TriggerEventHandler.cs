@@ -85,7 +85,7 @@ namespace GameState.Internal
 
 				if (!isbookRead)
 				{
-					Badge badge = badgesHandler.GetBooksUnlockedBadge();
+					Badge badge = badgesHandler.GetBooksUnlockedBadge(true);
 
 					if (badge != null)
 					{
@@ -220,7 +220,7 @@ namespace GameState.Internal
 
 			badgesHandler.ClearNewlyUnlockedBadgesFor(BadgeType.StarsCollected);
 
-			Badge starBadge = badgesHandler.GetStarsCaughtBadge(currentBook);
+			Badge starBadge = badgesHandler.GetStarsCaughtBadge(currentBook, true);
 
 			if (starBadge != null)
 			{
@@ -499,7 +499,7 @@ namespace GameState.Internal
 
 			badgesHandler.ClearNewlyUnlockedBadgesFor(BadgeType.WordsSpoken);
 
-			Badge spokenWordCountBadge = badgesHandler.GetWordSpokenCountBadge(currentBook);
+			Badge spokenWordCountBadge = badgesHandler.GetWordSpokenCountBadge(currentBook, true);
 
 			if (spokenWordCountBadge != null)
 			{
@@ -521,7 +521,7 @@ namespace GameState.Internal
 
 			badgesHandler.ClearNewlyUnlockedBadgesFor(BadgeType.SentencesSpoken);
 
-			Badge spokenSentenceCountBadge = badgesHandler.GetSentenceSpokenCountBadge(currentBook);
+			Badge spokenSentenceCountBadge = badgesHandler.GetSentenceSpokenCountBadge(currentBook, true);
 
 			if (spokenSentenceCountBadge != null)
 			{
