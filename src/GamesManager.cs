@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
-using Prime31.TransitionKit;
 using System.Collections.Generic;
-using StoryFunctions;
 using Extensions;
 
 public abstract class GamesManager : MonoBehaviour

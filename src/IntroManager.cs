@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System;
 using SmartLocalization;
 using GameState.Internal;
-using MiniGames.CommonCode.SharedScripts.Utils;
 
 public class IntroManager : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using System.Collections;
-using DigitalRubyShared;
 using UnityEngine;
-using Zenject;
 
 public class Popup_BillBoardImage_Chase : Popup_BillBoardImage
 {

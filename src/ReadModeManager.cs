@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using System.Collections.Generic;
 using SpeechRecognition;
 public class ReadModeManager : MonoBehaviour {

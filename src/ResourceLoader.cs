@@ -3,14 +3,9 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Parse;
-using I2.Loc;
-using DarkTonic.MasterAudio;
 using System;
 using SmartLocalization;
 using UnityEngine.Purchasing;
-using Stores;
-using HutongGames.PlayMaker;
-using StoreKit;
 
 #if UNITY_ANDROID
 using Google;

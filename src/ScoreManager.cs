@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Parse;
-using MiniJSON;
 using UnityEngine.Networking;
 using SmartLocalization;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TreasureHunt.Story;
 public class Settings : MonoBehaviour
 {
     public static Settings instance;

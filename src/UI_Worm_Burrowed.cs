@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MaterialUI;
 using UnityEngine;
 
 public class UI_Worm_Burrowed : UI_Worm
