@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal AndroidJavaObject(object target) { this.target = target; type = target.GetType(); }
 
 		static object[] Unwrap(object[] args) { return args.Select(a => a is AndroidJavaObject j ? j.target : a).ToArray(); }
-		static object Wrap(object v) { return v == null || v is string || v.GetType().IsPrimitive || v is Array ? v : new AndroidJavaObject(v); }
+		static T As<T>(object v) { return v == null || v is T ? (T)v : (T)(object)new AndroidJavaObject(v); }
 
 		object Invoke(string method, object[] args, bool isStatic)
 		{
@@ -35,13 +35,13 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}
 		public void Call(string methodName, params object[] args) { Invoke(methodName, args, false); }
-		public T Call<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(methodName, args, false)); }
+		public T Call<T>(string methodName, params object[] args) { return As<T>(Invoke(methodName, args, false)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args, true); }
-		public T CallStatic<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(methodName, args, true)); }
+		public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Invoke(methodName, args, true)); }
 		public T GetStatic<T>(string fieldName)
 		{
 			MemberInfo mi = type.GetMember(fieldName, BindingFlags.Public | BindingFlags.Static).First();
-			return (T)Wrap(mi is FieldInfo f ? f.GetValue(null) : ((PropertyInfo)mi).GetValue(null));
+			return As<T>(mi is FieldInfo f ? f.GetValue(null) : ((PropertyInfo)mi).GetValue(null));
 		}
 		public IntPtr GetRawObject() { return AndroidJNIHelper.Pin(target); }
 		public void Dispose() { }
