@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Extensions;
 using System.Linq;
 
 public class GamePageData 

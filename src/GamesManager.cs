@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
-using Extensions;
 
 public abstract class GamesManager : MonoBehaviour
 {

@@ -107,4 +107,6 @@ public enum Screens
     Login_Signup,
     LanguageSelect,
     App,
+    BookShelf,
+    GamePlay,
 }
