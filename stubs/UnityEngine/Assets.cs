@@ -189,11 +189,20 @@ namespace UnityEngine
 	{
 		string folder;
 		static readonly System.Collections.Generic.List<AssetBundle> loaded = new System.Collections.Generic.List<AssetBundle>();
-		/// <summary>A bundle is a folder of files; null when the folder is missing or already loaded.</summary>
+		/// <summary>A bundle is a folder of files, or those files packed in one zip file (as the game keeps
+		/// bundles: one file each); null when it is missing or already loaded.</summary>
 		public static AssetBundle LoadFromFile(string path)
 		{
-			if (!Directory.Exists(path) || loaded.Any(b => b.folder == Path.GetFullPath(path))) return null;
-			var bundle = new AssetBundle { folder = Path.GetFullPath(path), name = Path.GetFileName(path) };
+			path = Path.GetFullPath(path);
+			if (!Directory.Exists(path) && !File.Exists(path) || loaded.Any(b => b.name == path)) return null;
+			string folder = path;
+			if (File.Exists(path))
+			{
+				folder = Path.Combine(Path.GetTempPath(), "bundle-" + Guid.NewGuid().ToString("N"));
+				try { System.IO.Compression.ZipFile.ExtractToDirectory(path, folder); }
+				catch (InvalidDataException) { Debug.LogError("Failed to read data for the AssetBundle '" + path + "'"); return null; }
+			}
+			var bundle = new AssetBundle { folder = folder, name = path };
 			loaded.Add(bundle);
 			return bundle;
 		}
