@@ -351,7 +351,7 @@ public class HideAndSeekManager : GamesManager
 		foreach (var hidingWord in hidingWords)
 		{
 			yield return new WaitForSeconds(0.1f);
-			hidingWord.MoveBackToHidingPlace(hide: true, hide_CompleteAction: () =>
+			hidingWord.MoveBackToHidingPlace(isScurrying: true, onMove_Complete: () =>
 			{
 			});
 		}
@@ -1326,7 +1326,7 @@ public class HideAndSeekManager : GamesManager
 			{
 				if (uiWord != _uiWord)
 				{
-					uiWord.MoveBackToHidingPlace(hide: true, hide_CompleteAction: () =>
+					uiWord.MoveBackToHidingPlace(isScurrying: true, onMove_Complete: () =>
 					{
 					});
 				}
@@ -1372,7 +1372,7 @@ public class HideAndSeekManager : GamesManager
 		else
 		{
 			// move it back to the previous parent
-			_uiWord.MoveBackToHidingPlace(hide: true, hide_CompleteAction: () =>
+			_uiWord.MoveBackToHidingPlace(isScurrying: true, onMove_Complete: () =>
 			{
 				CheckToShowPrompt();
 			});
@@ -1440,14 +1440,14 @@ public class HideAndSeekManager : GamesManager
 		if (HasCorrectForm(_uiWord, uiTextView))
 		{
 			SetCorrectForm(_uiWord, uiTextView);
-			_uiWord.MoveBackToHidingPlace(hide: true, hide_CompleteAction: () =>
+			_uiWord.MoveBackToHidingPlace(isScurrying: true, onMove_Complete: () =>
 			{
 				CheckToShowPrompt();
 			});
 		}
 		else
 		{
-            _uiWord.MoveBackToHidingPlace(hide: true, hide_CompleteAction: () =>
+            _uiWord.MoveBackToHidingPlace(isScurrying: true, onMove_Complete: () =>
             {
                 DisableHiddenWord(_uiWord);
             });

@@ -26,7 +26,7 @@ public class UI_TextView_DropListener : UI_TextView_BlankWord, IDropHandler, IPo
 		UI_Word uiWord = GetDraggedWord(eventData);
 		if (uiWord != null && listener_OnWordDrop != null)
 		{
-			listener_OnWordDrop(this, new WordDropEventArgs { uiWord = uiWord });
+			listener_OnWordDrop(this, new WordDropEventArgs(uiWord));
 		}
 	}
 
@@ -35,7 +35,7 @@ public class UI_TextView_DropListener : UI_TextView_BlankWord, IDropHandler, IPo
 		UI_Word uiWord = eventData.dragging ? GetDraggedWord(eventData) : null;
 		if (uiWord != null && listener_OnWordPointerEnter != null)
 		{
-			listener_OnWordPointerEnter(this, new WordDropEventArgs { uiWord = uiWord });
+			listener_OnWordPointerEnter(this, new WordDropEventArgs(uiWord));
 		}
 	}
 

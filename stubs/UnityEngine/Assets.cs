@@ -87,6 +87,7 @@ namespace UnityEngine
 		public Vector3 max { get { return center + extents; } }
 	}
 
+	public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20, AUDIOQUEUE = 21 }
 
 	public class AudioClip : Object
@@ -95,6 +96,7 @@ namespace UnityEngine
 		public int samples { get { return (int)(length * frequency); } }
 		public int frequency { get { return 16000; } }
 		public int channels { get { return 1; } }
+		public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
 			return new AudioClip { name = name, length = (float)lengthSamples / frequency };

@@ -96,6 +96,7 @@ namespace UnityEngine
 				Func<double, float> deg = a => (float)((a * 180 / Math.PI + 360) % 360);
 				return new Vector3(deg(ex), deg(ey), deg(ez));
 			}
+			set { this = Euler(value); }
 		}
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)

@@ -20,6 +20,8 @@ namespace UnityEngine
 		}
 		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { angularVelocity += torque / mass; }
 		public Vector2 position { get { return transform.position; } set { transform.position = value; } }
+		public float rotation { get { return transform.eulerAngles.z; } set { transform.eulerAngles = new Vector3(0, 0, value); } }
+		public void MoveRotation(float angle) { rotation = angle; }
 		public void MovePosition(Vector2 p) { transform.position = new Vector3(p.x, p.y, transform.position.z); }
 		public bool IsSleeping() { return velocity.sqrMagnitude < 1e-4f; }
 	}

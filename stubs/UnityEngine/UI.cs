@@ -137,6 +137,7 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
+		public Texture mainTexture { get { return texture; } }
 		public Rect uvRect = new Rect(0, 0, 1, 1);
 	}
 
@@ -285,7 +286,7 @@ namespace UnityEngine.UI
 	}
 	public class ContentSizeFitter : Behaviour
 	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public enum FitMode { Unconstrained, MinSize, PreferredSize, None = Unconstrained }
 		public FitMode horizontalFit, verticalFit;
 	}
 	public class AspectRatioFitter : Behaviour
