@@ -28,4 +28,6 @@ public enum PageContentType
 public enum UIBookPageType
 {
     NORMAL,
+    TITLE,
+    END,
 }
