@@ -32,6 +32,7 @@ namespace UnityEngine
 		internal string state;
 		internal float start, len;
 		public bool IsName(string name) { return state == name; }
+		public int fullPathHash { get { return Animator.StringToHash(state ?? ""); } }
 		public float normalizedTime { get { return len <= 0 ? 1 : (Time.time - start) / len; } }
 		public float length { get { return len; } }
 	}
@@ -62,6 +63,9 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) ? (float)v : 0f; }
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Record.Add("play " + stateName); Enter(stateName); }
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Play(hashes.TryGetValue(stateNameHash, out string n) ? n : "", layer, normalizedTime); }
+		static readonly Dictionary<int, string> hashes = new Dictionary<int, string>();
+		public static int StringToHash(string name) { int h = name.GetHashCode(); hashes[h] = name; return h; }
 		public void Rebind() { }
 		public void Update(float deltaTime) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return current; }
