@@ -293,12 +293,13 @@ namespace UnityEngine
 		/// <summary>Inspector wiring: what a scene or prefab would have set in the serialized fields.</summary>
 		internal static void Wire(Component c, int depth)
 		{
-			if (!IsGameScript(c.GetType())) return;
+			bool game = IsGameScript(c.GetType());
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
-				Type ft = f.FieldType;
+				Type ft = f.FieldType == typeof(UI.Graphic) ? typeof(UI.Text) : f.FieldType;
 				object v = f.GetValue(c);
 				if (v != null && !(v is Object o && Object.IsNull(o))) continue;
+				if (!game && !typeof(Component).IsAssignableFrom(ft)) continue;
 				if (ft == typeof(string)) f.SetValue(c, "");
 				else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));

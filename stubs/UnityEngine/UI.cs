@@ -75,7 +75,7 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public RenderMode renderMode;
-		public Camera worldCamera;
+		[NonSerialized] public Camera worldCamera;
 		public int sortingOrder;
 		public bool overrideSorting;
 		public float scaleFactor = 1f;
@@ -144,7 +144,7 @@ namespace UnityEngine.UI
 	public class Selectable : Behaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
+		[NonSerialized] public Graphic targetGraphic;
 		public Navigation navigation;
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		public virtual void Select() { }
@@ -172,7 +172,7 @@ namespace UnityEngine.UI
 			set { if (toggleGroup != null) toggleGroup.toggles.Remove(this); toggleGroup = value; if (value != null) value.Register(this); }
 		}
 		ToggleGroup toggleGroup;
-		public Graphic graphic;
+		[NonSerialized] public Graphic graphic;
 		bool on;
 		public bool isOn { get { return on; } set { Set(value, true); } }
 		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
