@@ -85,12 +85,12 @@ public static class FileUtils
 			Directory.Delete(path, recursive);
 	}
 
-	/// <summary>Copies the streaming-assets folder at relativePath, if it ships, to destPath unless destPath exists.</summary>
+	/// <summary>Copies the streaming-assets folder or file (a bundle) at relativePath, if it ships, to destPath unless destPath exists.</summary>
 	public static void CopyDirFromStreamingAssetsIfNotExist(string relativePath, string destPath)
 	{
 		string sourcePath = Path.Combine(Application.streamingAssetsPath, relativePath);
-		if (Directory.Exists(sourcePath) && !Directory.Exists(destPath))
-			CopyDirectory(sourcePath, destPath, false);
+		if ((Directory.Exists(sourcePath) || File.Exists(sourcePath)) && !Directory.Exists(destPath) && !File.Exists(destPath))
+			CopyFile(sourcePath, destPath, false);
 	}
 
 	#endregion

@@ -25,6 +25,7 @@ public class GameInitManager : MonoBehaviour
 	private bool registeredForPush = false;
 
 	private static readonly string[] defaultStateFiles = { "gamestate.json", "appstateengine.json", "learningModel.json", "hsLearningModel.json" };
+	private static readonly string[] defaultDataFiles = { "CMU_phonetic_dictionary.txt", "similarity.csv", "appassets" };
 
 	void Awake()
 	{
@@ -71,6 +72,10 @@ public class GameInitManager : MonoBehaviour
 	/// <summary>Runs after every boot object's Awake: the handlers the boot work calls are there.</summary>
 	void Start()
 	{
+		Directory.CreateDirectory(Application.persistentDataPath + "/Books");
+		Directory.CreateDirectory(Application.persistentDataPath + "/temp");
+		foreach (string file in defaultDataFiles)
+			FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 		if (!File.Exists(Application.persistentDataPath + "/metaversions.json"))
 			UpgradeHandler.instance.CopyInAppBooks();
 
