@@ -67,14 +67,14 @@ public class PlayerHost
 		return clicks.Count == 0 && !handlers.OfType<IPointerDownHandler>().Any() ? "nothing to tap on " + name : "tapped " + PathOf(go);
 	}
 
-	/// <summary>The screen as text: the active objects, with their texts and controls.</summary>
+	/// <summary>The screen as text: the active objects that show a text or a control, with their parents.</summary>
 	public static string Screen()
 	{
 		var sb = new StringBuilder();
 		foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy)) Print(root, 0, sb);
 		return sb.ToString().TrimEnd();
 	}
-	static void Print(GameObject g, int depth, StringBuilder sb)
+	static bool Print(GameObject g, int depth, StringBuilder sb)
 	{
 		var notes = new List<string>();
 		foreach (Component c in g.GetComponents<Component>())
@@ -85,11 +85,16 @@ public class PlayerHost
 			else if (c is InputField f) notes.Add("[input \"" + f.text + "\"]");
 			else if (c is Slider s) notes.Add("[slider " + s.value + "]");
 			else if (c is Image i && i.sprite != null && i.enabled && i.sprite.name != "") notes.Add("<" + i.sprite.name + ">");
+			else if (c is RawImage r && r.texture != null && r.enabled && r.texture.name != "") notes.Add("<" + r.texture.name + ">");
 		}
-		sb.Append(new string(' ', depth * 2)).Append(g.name);
-		if (notes.Count > 0) sb.Append("  ").Append(string.Join(" ", notes));
-		sb.AppendLine();
-		foreach (Transform c in g.transform) if (c.gameObject.activeSelf) Print(c.gameObject, depth + 1, sb);
+		var line = new StringBuilder().Append(new string(' ', depth * 2)).Append(g.name);
+		if (notes.Count > 0) line.Append("  ").Append(string.Join(" ", notes));
+		var children = new StringBuilder();
+		bool shown = false;
+		foreach (Transform c in g.transform) if (c.gameObject.activeSelf) shown |= Print(c.gameObject, depth + 1, children);
+		if (notes.Count == 0 && !shown) return false;
+		sb.AppendLine(line.ToString()).Append(children);
+		return true;
 	}
 
 	public static int Main(string[] args)

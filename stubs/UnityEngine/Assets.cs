@@ -214,7 +214,9 @@ namespace UnityEngine
 		{
 			string file = AssetFiles.Find(folder, name) ?? Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
 				.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), Path.GetFileName(name), StringComparison.OrdinalIgnoreCase));
-			return file == null ? null : AssetFiles.Load(file, type, name, false);
+			Object asset = file == null ? null : AssetFiles.Load(file, type, name, false);
+			if (asset is Texture || asset is Sprite) asset.name = Path.GetFileName(this.name) + "/" + asset.name;
+			return asset;
 		}
 		public string[] GetAllAssetNames() { return Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Select(f => Path.GetFileNameWithoutExtension(f).ToLowerInvariant()).ToArray(); }
 		public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); }

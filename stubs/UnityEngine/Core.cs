@@ -39,7 +39,8 @@ namespace UnityEngine
 		}
 		public static string streamingAssetsPath { get { return Path.Combine(Engine.ProjectRoot, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static string version { get; set; } = "1.0.0";
+		/// <summary>The build's version (the project's bundle version).</summary>
+		public static string version { get; set; } = "2.5";
 		public static string identifier { get; set; } = "com.example.readinggame";
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }

@@ -212,7 +212,7 @@ namespace UnityEngine
 
 		static GameObject Clone(GameObject src, Dictionary<object, object> map)
 		{
-			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, open = src.open, wireDepth = src.wireDepth };
+			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, open = src.open, wireDepth = src.wireDepth, viewRoot = src.viewRoot || src.isAsset };
 			go.activeSelfFlag = src.activeSelfFlag;
 			map[src] = go;
 			map[src.transform] = go.transform;
@@ -299,9 +299,9 @@ namespace UnityEngine
 				Type ft = f.FieldType == typeof(UI.Graphic) ? typeof(UI.Text) : f.FieldType;
 				object v = f.GetValue(c);
 				if (v != null && !(v is Object o && Object.IsNull(o))) continue;
-				if (!game && !typeof(Component).IsAssignableFrom(ft)) continue;
+				if (!game && !typeof(Component).IsAssignableFrom(ft) || ft.IsArray && ft.GetArrayRank() > 1) continue;
 				if (ft == typeof(string)) f.SetValue(c, "");
-				else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
 				else if (ft == typeof(GameObject)) { if (depth < MaxWireDepth) f.SetValue(c, OpenChild(c.gameObject, f.Name, depth + 1)); }
 				else if (ft == typeof(Transform) || ft == typeof(RectTransform)) { if (depth < MaxWireDepth) f.SetValue(c, OpenChild(c.gameObject, f.Name, depth + 1).transform); }
@@ -319,14 +319,14 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The live object a field of a game script's type takes: a singleton's or an earlier scene's survivor.</summary>
+		/// <summary>The live object a field of a game script's type takes: a singleton's or an earlier scene's survivor (a persistent root).</summary>
 		static Component LiveSingleton(Type t)
 		{
 			var comps = Live.Where(g => !g.isAsset).SelectMany(g => g.components).Where(x => !x.destroyed && t.IsInstanceOfType(x)).ToList();
 			bool singleton = t.GetField("instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy) != null
 				|| t.GetProperty("instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy) != null
 				|| t.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy) != null;
-			return comps.FirstOrDefault(x => singleton || x.gameObject.transform.root.gameObject.dontDestroy);
+			return comps.FirstOrDefault(x => singleton || x.gameObject.transform.parent == null && x.gameObject.dontDestroy);
 		}
 
 		internal static GameObject OpenChild(GameObject parent, string name, int depth)

@@ -69,6 +69,7 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		internal bool dontDestroy;
 		internal bool open;          // a scene or prefab object: missing components and fields are filled in
+		internal bool viewRoot;      // a scene root or a prefab instance's root: it also answers the game's scripts it lacks
 		internal bool isAsset;       // a prefab asset: never active, never updated
 		internal int wireDepth;
 		internal JsonView view;      // for a prefab asset built from a view file
@@ -120,7 +121,8 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x));
-			if (c == null && open && typeof(Component).IsAssignableFrom(type)) c = Engine.AddOpenComponent(this, type);
+			if (c == null && open && typeof(Component).IsAssignableFrom(type) && (viewRoot || !Engine.IsGameScript(type)))
+				c = Engine.AddOpenComponent(this, type);
 			return c;
 		}
 		public Component GetComponent(string type) { return components.FirstOrDefault(x => !x.destroyed && x.GetType().Name == type); }
