@@ -32,6 +32,10 @@ public class PlayerHost
 			case "screen": return Screen();
 			case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return "";
 			case "tap": return Tap(arg);
+			case "type": return Type(arg);
+			case "drag": return Drag(arg);
+			case "say": return Say(arg);
+			case "shake": return Shake();
 			default: return "unknown command: " + parts[0];
 		}
 	}
@@ -65,6 +69,55 @@ public class PlayerHost
 		clicks.ForEach(h => h.OnPointerClick(data));
 		Engine.Frame();
 		return clicks.Count == 0 && !handlers.OfType<IPointerDownHandler>().Any() ? "nothing to tap on " + name : "tapped " + PathOf(go);
+	}
+
+	/// <summary>`type NAME TEXT`: fills the input field, as typing and then leaving the field does.</summary>
+	string Type(string arg)
+	{
+		string[] a = arg.Split(new[] { ' ' }, 2);
+		InputField field = Named(a[0])?.GetComponent<InputField>();
+		if (field == null) return "no input field named " + a[0];
+		field.Type(a.Length > 1 ? a[1] : "");
+		Engine.Frame();
+		return "typed into " + a[0];
+	}
+
+	/// <summary>`drag NAME TARGET`: drags the object onto the target: begin, move, drop, end.</summary>
+	string Drag(string arg)
+	{
+		string[] a = arg.Split(' ');
+		GameObject go = Named(a[0]), target = a.Length > 1 ? Named(a[1]) : null;
+		if (go == null || target == null) return "no active object named " + (go == null ? a[0] : arg);
+		var data = new PointerEventData { pointerDrag = go, position = go.transform.position, dragging = true };
+		go.GetComponents<Behaviour>().OfType<IBeginDragHandler>().ToList().ForEach(h => h.OnBeginDrag(data));
+		Engine.Frame();
+		data.position = target.transform.position;
+		data.pointerEnter = target;
+		go.transform.position = target.transform.position;
+		go.GetComponents<Behaviour>().OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(data));
+		target.GetComponents<Behaviour>().OfType<IPointerEnterHandler>().ToList().ForEach(h => h.OnPointerEnter(data));
+		target.GetComponents<Behaviour>().OfType<IDropHandler>().ToList().ForEach(h => h.OnDrop(data));
+		go.GetComponents<Behaviour>().OfType<IEndDragHandler>().ToList().ForEach(h => h.OnEndDrag(data));
+		Engine.Frame();
+		return "dragged " + PathOf(go) + " onto " + PathOf(target);
+	}
+
+	/// <summary>`say TEXT`: the microphone; the speech recogniser that is listening hears it.</summary>
+	static string Say(string text)
+	{
+		bool heard = AndroidPlugins.SpeechInput.Say(text);
+		Engine.Frame();
+		return heard ? "heard: " + text : "nobody is listening";
+	}
+
+	/// <summary>`shake`: the device is shaken for a few frames.</summary>
+	static string Shake()
+	{
+		Vector3 rest = Input.acceleration;
+		for (int i = 0; i < 10; i++) { Input.acceleration = new Vector3(i % 2 == 0 ? 3f : -3f, -1f, 0f); Engine.Frame(); }
+		Input.acceleration = rest;
+		Engine.Frame();
+		return "shaken";
 	}
 
 	/// <summary>The screen as text: the active objects that show a text or a control, with their parents.</summary>
