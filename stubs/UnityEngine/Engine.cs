@@ -509,7 +509,7 @@ namespace UnityEngine
 		/// <summary>Forgets every object, coroutine and timer (a new player process).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject g in Live.ToList()) g.destroyed = true;
+			foreach (GameObject g in Live.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
 			Live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
 			FrameCount = 0; UnscaledTime = ScaledTime = 0; Time.timeScale = 1;
 			OnFrame = null;
