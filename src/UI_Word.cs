@@ -66,7 +66,7 @@ public abstract class UI_Word : MonoBehaviour
 
 	public virtual IEnumerator Speak_Async(Action onFinished = null, bool isSqueaky = false)
 	{
-		yield return StartCoroutine(AudioManager.instance.SpeakUsingTTS_Async(wordNameText.text, Settings.instance.targetLanguage, onFinished, isSqueaky));
+		yield return StartCoroutine(AudioManager.instance.SpeakUsingTTS_Async(System.Text.RegularExpressions.Regex.Replace(wordNameText.text, "<[^>]*>", ""), Settings.instance.targetLanguage, onFinished, isSqueaky));
 	}
 	#endregion Custom Methods
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D with plain integration (gravity, velocity, impulses,
-// drag), box and circle colliders with a floor for words to fall, settle and move, and Collision2D.
+// drag), box and circle colliders with a floor for words to fall, settle and move, Collision2D, and
+// triggers: OnTriggerEnter2D when a trigger collider starts to overlap another (one of them on a Rigidbody2D).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -61,6 +62,32 @@ namespace UnityEngine
 				rb.transform.position = p;
 				if (!rb.freezeRotation && rb.angularVelocity != 0) rb.transform.Rotate(0, 0, rb.angularVelocity * dt);
 			}
+			var cols = Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
+			var now = new HashSet<(Collider2D, Collider2D)>();
+			for (int i = 0; i < cols.Count; i++)
+				for (int j = i + 1; j < cols.Count; j++)
+				{
+					Collider2D a = cols[i], b = cols[j];
+					if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger) || !HasBody(a) && !HasBody(b) || !Overlap(a, b)) continue;
+					now.Add((a, b));
+					if (touching.Contains((a, b))) continue;
+					a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+					b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+				}
+			touching = now;
+		}
+
+		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+		static bool HasBody(Collider2D c) { return c.gameObject.components.OfType<Rigidbody2D>().Any(); }
+		static Vector2 Extent(Collider2D c)
+		{
+			Vector2 size = c is BoxCollider2D box ? box.size : c is CircleCollider2D circle ? Vector2.one * (2 * circle.radius) : Vector2.zero;
+			return new Vector2(size.x * c.transform.lossyScale.x, size.y * c.transform.lossyScale.y) / 2;
+		}
+		static bool Overlap(Collider2D a, Collider2D b)
+		{
+			Vector2 d = (Vector2)(a.transform.position - b.transform.position) + a.offset - b.offset, e = Extent(a) + Extent(b);
+			return Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y;
 		}
 	}
 }
