@@ -115,6 +115,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute, playOnAwake;
+		// Audio plays in real time: Time.timeScale does not slow it.
 		float startedAt = -1f, pausedAt = -1f, playLength;
 		/// <summary>Every clip this source was asked to play, for the Player and tests.</summary>
 		public static event Action<AudioSource, AudioClip> Played;
@@ -124,13 +125,13 @@ namespace UnityEngine
 			get
 			{
 				if (startedAt < 0 || pausedAt >= 0 || AudioListener.pause || !isActiveAndEnabled) return false;
-				return loop || Time.time - startedAt < playLength;
+				return loop || Time.unscaledTime - startedAt < playLength;
 			}
 		}
 		public float time
 		{
-			get { return startedAt < 0 ? 0 : Math.Min((pausedAt >= 0 ? pausedAt : Time.time) - startedAt, playLength); }
-			set { startedAt = Time.time - value; }
+			get { return startedAt < 0 ? 0 : Math.Min((pausedAt >= 0 ? pausedAt : Time.unscaledTime) - startedAt, playLength); }
+			set { startedAt = Time.unscaledTime - value; }
 		}
 		public void Play() { Start(clip); }
 		public void PlayDelayed(float delay) { Start(clip); startedAt += delay; }
@@ -138,12 +139,12 @@ namespace UnityEngine
 		void Start(AudioClip c)
 		{
 			if (c == null) return;
-			startedAt = Time.time; pausedAt = -1f; playLength = c.length;
+			startedAt = Time.unscaledTime; pausedAt = -1f; playLength = c.length;
 			Played?.Invoke(this, c);
 		}
 		public void Stop() { startedAt = -1f; pausedAt = -1f; }
-		public void Pause() { if (startedAt >= 0 && pausedAt < 0) pausedAt = Time.time; }
-		public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1f; } }
+		public void Pause() { if (startedAt >= 0 && pausedAt < 0) pausedAt = Time.unscaledTime; }
+		public void UnPause() { if (pausedAt >= 0) { startedAt += Time.unscaledTime - pausedAt; pausedAt = -1f; } }
 	}
 
 	public class AudioListener : Behaviour

@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 7: the Chase game, played from the library's details popup.</summary>
+public class ChaseTests
+{
+	static MiniGameManager Game { get { return MiniGameManager.instance; } }
+	static int Score { get { return GameSupportManagers.instance.scoreManager.GetAccumulatedScore(); } }
+	/// <summary>What a first badge (the first word spoken, the first star) adds.</summary>
+	const int FirstBadgeScore = 100;
+	static GameState.AppStateController State { get { return GameInitManager.instance.stateManager.appStateController; } }
+
+	/// <summary>A new user taps Play on daddy_and_me: after the cut scene the first (training) word runs.</summary>
+	static PlayerHost AtFirstWord(string data = null)
+	{
+		PlayerHost host = StartTests.NewUserInLibrary(data);
+		StartTests.Run(host, "tap Book1", "wait 2", "tap button_Play", "wait 25");
+		return host;
+	}
+
+	/// <summary>Once the recorder listens, says text (the running word when none is given).</summary>
+	static void SayWhenListening(PlayerHost host, string text = null)
+	{
+		for (int i = 0; i < 200 && !Game.recorder.isRecording; i++)
+			host.Execute("wait 0.5");
+		host.Execute("say " + (text ?? Game.currentUiword.mWord.wordName));
+	}
+
+	static void SayRunningWords(PlayerHost host, int words)
+	{
+		for (int i = 0; i < words; i++)
+			SayWhenListening(host);
+	}
+
+	[Fact]
+	public void SayingTheRunningWordScoresItAndFillsTheBlank()
+	{
+		PlayerHost host = AtFirstWord();
+		Assert.Contains("wordNameText  \"hello\"", PlayerHost.Screen());
+		SayRunningWords(host, 2);
+		StartTests.Run(host, "wait 10");
+		string page = PlayerHost.Screen();
+		Assert.Contains("nameText  \"_____\"", page);
+		Assert.Contains("wordNameText  \"Daddy\"", page);
+
+		int before = Score;
+		StartTests.Run(host, "say daddy", "wait 8");
+		Assert.True(Score > before);
+		Assert.Contains("nameText  \"Daddy\"", PlayerHost.Screen());
+	}
+
+	[Fact]
+	public void PartialSoundsScoreHalfOnTimeoutAndAMissLetsTheWordEscape()
+	{
+		PlayerHost host = AtFirstWord();
+		StartTests.Run(host, "say low", "say hen", "wait 1");
+		Assert.Equal(0, Score);
+		StartTests.Run(host, "wait 20");
+		Assert.Equal(ScoreManager.ScorePerWord / 2 + FirstBadgeScore, Score);
+
+		Assert.DoesNotContain("trigger Cry", Game.worm.animator.Record);
+		SayWhenListening(host, "banana");
+		StartTests.Run(host, "wait 25");
+		Assert.Equal(ScoreManager.ScorePerWord / 2 + FirstBadgeScore, Score);
+		Assert.Contains("trigger Cry", Game.worm.animator.Record);
+	}
+
+	[Fact]
+	public void TheLastPageEndsTheBookSavesItsScoreAndReturnsToTheLibrary()
+	{
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		PlayerHost host = AtFirstWord(data);
+		SayRunningWords(host, 2 + 5);
+		StartTests.Run(host, "wait 60");
+		Assert.False(Game.isShowing);
+		Assert.Equal(MiniGameType.None, GameSupportManagers.instance.currentGameType);
+		int score = Score;
+
+		host = StartTests.Start(data);
+		StartTests.Run(host, "wait 1");
+		var book = (Dictionary<string, object>)State.GetCompletedBooks()["daddy_and_me"];
+		Assert.Equal(score, System.Convert.ToInt32(book["score"]));
+	}
+
+	[Fact]
+	public void ResumeOfAChaseBookResumesTheChaseGameAtItsPage()
+	{
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		PlayerHost host = AtFirstWord(data);
+		SayRunningWords(host, 3);
+		StartTests.Run(host, "wait 30");
+
+		host = StartTests.Start(data);
+		StartTests.Run(host, "wait 12", "tap button_Resume", "wait 20");
+		Assert.Equal(MiniGameType.Chase, State.GetCurrentGameType());
+		Assert.Equal(MiniGameType.Chase, GameSupportManagers.instance.currentGameType);
+		Assert.Equal(1, Game.currentPageIndex);
+		Assert.Contains("nameText  \"runs\"", PlayerHost.Screen());
+	}
+
+	[Fact]
+	public void ThePhonemeButtonFreezesTheGameWhileItsSoundsPlayAndASecondTapStopsIt()
+	{
+		PlayerHost host = AtFirstWord();
+		StartTests.Run(host, "tap MiniGameManager/words/RunningWord1/button_PlayPhoneme", "wait 0.5");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Contains("<color=#00CE24FF>", Game.currentUiword.wordNameText.text);
+
+		StartTests.Run(host, "tap MiniGameManager/words/RunningWord1/button_PlayPhoneme");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("hello", Game.currentUiword.wordNameText.text);
+	}
+
+	[Fact]
+	public void TheRunningWordCatchesTheDriftingStar()
+	{
+		PlayerHost host = AtFirstWord();
+		Assert.Equal((int)GameType.RUNNING, (int)GameSupportManagers.instance.currentGameType);
+		Game.starCollectionManager.ShowStar();
+		StartTests.Run(host, "wait 12");
+		Assert.Equal(ScoreManager.StarScore + FirstBadgeScore, Score);
+	}
+
+	[Fact]
+	public void APromoBookWithoutSubscriptionStopsAtPageThree()
+	{
+		var promoBooks = typeof(RemoteSettingsHelper).GetField("PromoBooks");
+		PlayerHost host = StartTests.NewUserInLibrary();
+		try
+		{
+			promoBooks.SetValue(RemoteSettingsHelper.instance, "at_the_store");
+			Game.StartCoroutine(Game.Show_Async("at_the_store", 3));
+			StartTests.Run(host, "wait 10");
+			Assert.Contains("TEXT_POPUP_MSG_SUBSCRIPTION_INFO".Localize(), PlayerHost.Screen());
+			Assert.False(Game.recorder.isRecording);
+		}
+		finally
+		{
+			promoBooks.SetValue(RemoteSettingsHelper.instance, string.Empty);
+		}
+	}
+}
