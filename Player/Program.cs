@@ -71,10 +71,17 @@ public class PlayerHost
 		return clicks.Count == 0 && !handlers.OfType<IPointerDownHandler>().Any() ? "nothing to tap on " + name : "tapped " + PathOf(go);
 	}
 
-	/// <summary>`type NAME TEXT`: fills the input field, as typing and then leaving the field does.</summary>
+	/// <summary>`type NAME TEXT`: fills the input field, as typing and then leaving the field does; on a slider, moves it to the number.</summary>
 	string Type(string arg)
 	{
 		string[] a = arg.Split(new[] { ' ' }, 2);
+		Slider slider = Named(a[0])?.GetComponents<Component>().OfType<Slider>().FirstOrDefault();
+		if (slider != null && a.Length > 1)
+		{
+			slider.value = float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture);
+			Engine.Frame();
+			return "moved " + a[0] + " to " + slider.value;
+		}
 		InputField field = Named(a[0])?.GetComponent<InputField>();
 		if (field == null) return "no input field named " + a[0];
 		field.Type(a.Length > 1 ? a[1] : "");

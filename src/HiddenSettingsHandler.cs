@@ -434,7 +434,7 @@ public class HiddenSettingsHandler : MonoBehaviour
         int.TryParse(webViewInputs.inputField_PaddingTop.text, out paddingTop);
         int.TryParse(webViewInputs.inputField_PaddingBottom.text, out paddingBottom);
 
-        ResourceLoader.instance.CreatePopup_WebView(url);
+        ResourceLoader.instance.CreatePopup_WebView(url, new Padding { left = paddingLeft, right = paddingRight, top = paddingTop, bottom = paddingBottom });
         HideHiddenSettings();
     }
     #endregion Update_UI

@@ -214,7 +214,7 @@ public class UpgradeHandler : MonoBehaviour
 			string bookCode = books.Key;
 			int oldCount = Convert.ToInt32(books.Value);
 			Dictionary<string, object> values = new Dictionary<string, object> ();
-			values ["count"] = 1;
+			values ["count"] = oldCount;
 			newBooksRead [bookCode] = values;
 		}
 		destDict ["booksRead"] = newBooksRead;

@@ -74,8 +74,6 @@ public class GameInitManager : MonoBehaviour
 	{
 		Directory.CreateDirectory(Application.persistentDataPath + "/Books");
 		Directory.CreateDirectory(Application.persistentDataPath + "/temp");
-		foreach (string file in defaultDataFiles)
-			FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 		if (!File.Exists(Application.persistentDataPath + "/metaversions.json"))
 			UpgradeHandler.instance.CopyInAppBooks();
 
@@ -84,6 +82,9 @@ public class GameInitManager : MonoBehaviour
 
 		UpgradeHandler.instance.UpgradeAppIfNeed(() =>
 		{
+			// after the upgrade, which clears the old bundles and the similarity table
+			foreach (string file in defaultDataFiles)
+				FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 			AppAssetsHandler.instance.Initialize();
 			AppAssetsHandler.instance.StartAppAssetDownloaderIfNeeded();
 			StoryResourceHandler.instance.Initialize();
