@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameState;
+using GameState.Internal;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules the jobs rest on: saved state, event dispatch, enum parsing, the subscription checks, word equality.</summary>
+public class StateRulesTests
+{
+	static AppStateController StartedState()
+	{
+		StartTests.Run(StartTests.Start(), "wait 1");
+		return GameInitManager.instance.stateManager.appStateController;
+	}
+
+	[Fact]
+	public void StateFilesAreEncodedAndComeBackOnTheNextStart()
+	{
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		StartTests.Run(StartTests.Start(data), "wait 1");
+		GameInitManager.instance.stateManager.HandleEvent(GameState.TriggerEvent.AgeSelection, new System.Collections.Generic.List<object> { 7 });
+		string path = data + "/gamestate.json";
+		Assert.True(FileUtils.IsEncryptedJsonFile(path));
+
+		StartTests.Run(StartTests.Start(data), "wait 1");
+		Assert.False(GameInitManager.instance.stateManager.appStateController.ShouldShowAgeSelectionPage());
+		Assert.Equal(7, (int)Newtonsoft.Json.Linq.JObject.Parse(FileUtils.ReadContent(path, true))["age"]);
+	}
+
+	[Fact]
+	public void EveryTriggerEventReachesAHandlerOfItsName()
+	{
+		var missing = Enum.GetNames(typeof(GameState.TriggerEvent)).Where(n => typeof(TriggerEventHandler).GetMethod(n) == null);
+		Assert.Empty(missing);
+	}
+
+	[Fact]
+	public void SavedEnumTextParsesBackAndUnknownTextGivesTheDefault()
+	{
+		Assert.Equal(SubscriptionState.Expired, "Expired".GetValueFromDescription<SubscriptionState>());
+		Assert.Equal(default(DownloadState), "no such state".GetValueFromDescription<DownloadState>());
+	}
+
+	[Fact]
+	public void TrialAndExpiredOpenOnlyFreeBooksAndSubscribedOpensAll()
+	{
+		AppStateController state = StartedState();
+		Assert.Equal(SubscriptionState.Trial, state.GetSubscriptionState());
+		Assert.True(state.HasValidSubscription("daddy_and_me"));
+		Assert.False(state.HasValidSubscription("at_the_store"));
+
+		state.SetSubscriptionStartDateEndDate(DateTime.UtcNow, DateTime.UtcNow.AddDays(30));
+		Assert.Equal(SubscriptionState.Subscribed, state.GetSubscriptionState());
+		Assert.True(state.HasValidSubscription("at_the_store"));
+
+		state.SetSubscriptionStartDateEndDate(DateTime.UtcNow.AddDays(-60), DateTime.UtcNow.AddDays(-30));
+		Assert.Equal(SubscriptionState.Expired, state.GetSubscriptionState());
+		Assert.True(state.HasValidSubscription("mommy_and_i"));
+		Assert.False(state.HasValidSubscription("at_the_store"));
+	}
+
+	[Fact]
+	public void WordsAreEqualByName()
+	{
+		Assert.Equal(new Word { wordName = "ball" }, new Word { wordName = "ball" });
+		Assert.True(new Word { wordName = "ball" } != new Word { wordName = "red" });
+		Assert.Single(new[] { new Word { wordName = "ball" }, new Word { wordName = "ball" } }.Distinct());
+	}
+}
