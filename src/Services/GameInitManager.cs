@@ -82,7 +82,9 @@ public class GameInitManager : MonoBehaviour
 
 		UpgradeHandler.instance.UpgradeAppIfNeed(() =>
 		{
-			// after the upgrade, which clears the old bundles and the similarity table
+			// after the upgrade, which merges the state files (read them again) and clears the old bundles and the similarity table
+			if (UpgradeHandler.instance.isUpgrade)
+				stateManager = new GameStateManager();
 			foreach (string file in defaultDataFiles)
 				FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 			AppAssetsHandler.instance.Initialize();
