@@ -3,8 +3,8 @@
  * not reached: a link is made here as a plain URL carrying its parameters, and the referral the
  * service would report is read from branch_referral.json in the data folder, e.g.
  *   { "isReceiver": true, "unlockedBooks": [ "daddy_and_me" ] }
- * Reading the gifted books takes them out of the file, so the gift is announced once. Announcing
- * a gift unlocks nothing: which books open stays with the subscription checks.
+ * Reading the gifted books takes them out of the file, so the gift is announced once, and adds them
+ * to the free books lists (AppStateController.AddBooksToFreeBooksList).
  */
 using System;
 using System.Collections.Generic;
@@ -64,7 +64,7 @@ public class BranchIOManager
 		return ReadReferral().isReceiver;
 	}
 
-	/// <summary>The gifted books; they are taken out of the referral file.</summary>
+	/// <summary>The gifted books; they are taken out of the referral file and join the free books lists.</summary>
 	public List<string> GetUnlockedBooks()
 	{
 		ReferralData referral = ReadReferral();
@@ -73,6 +73,7 @@ public class BranchIOManager
 		{
 			referral.unlockedBooks = new List<string>();
 			File.WriteAllText(ReferralPath, JsonConvert.SerializeObject(referral));
+			GameInitManager.instance.stateManager.appStateController.AddBooksToFreeBooksList(books);
 		}
 		return books;
 	}
