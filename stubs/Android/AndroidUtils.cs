@@ -1,5 +1,6 @@
 // Stand-in for the game's Java helper AndroidUtils: the APK's assets are the repository's StreamingAssets
-// folder (copied or read from there); share requests are logged.
+// folder (copied or read from there); share requests are logged, and answered done through UnitySendMessage
+// to IntroManager.OnShareCompleted (the scene object introManager), as the share sheet does once closed.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -9,6 +10,7 @@ namespace AndroidPlugins
 	public class AndroidUtils
 	{
 		const string BuildNumber = "1";
+		public const string ShareReceiver = "introManager", ShareCallback = "OnShareCompleted";
 
 		static string Asset(string resName) { return Path.Combine(Application.streamingAssetsPath, resName); }
 
@@ -56,6 +58,7 @@ namespace AndroidPlugins
 		static void Share(string text, string imagePath, string url)
 		{
 			Debug.Log("[Share] text=" + text + (imagePath == null ? "" : " image=" + imagePath) + (url == null ? "" : " link=" + url));
+			UnityPlayer.UnitySendMessage(ShareReceiver, ShareCallback, "done");
 		}
 	}
 }
