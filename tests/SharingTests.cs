@@ -20,11 +20,13 @@ public class SharingTests
 	public void ShareOnWeChatWritesTheThumbnailAndSharesTheStoryLink()
 	{
 		PlayerHost host = StartTests.NewUserInLibrary();
+		var stateManager = GameInitManager.instance.stateManager;
+		stateManager.HandleEvent(GameState.TriggerEvent.OpenBook, new List<object> { "daddy_and_me", 0, 0, "Chase" });
+		stateManager.HandleEvent(GameState.TriggerEvent.EndBook, new List<object> { "daddy_and_me", 0, 0, "Chase" });
+		StartTests.Run(host, "tap Book1", "wait 2", "tap button_Read", "wait 1");
+		for (int i = 0; i < 5; i++) StartTests.Run(host, "tap button_Next", "wait 0.5");
 		List<string> log = Logged();
-		// The end page's Share (UIPage.OnButtonClick_Share): the popup with the book and its page image.
-		GameObject popup = ResourceLoader.instance.CreatePopup_Share_OnWeChat();
-		popup.GetComponent<Popup_Share_OnWeChat>().Initialize(AppUtils.GetMBook("daddy_and_me"), new Texture2D(1024, 768));
-		StartTests.Run(host, "tap button_WeChatMoments", "wait 1");
+		StartTests.Run(host, "tap button_Share", "wait 0.5", "tap button_WeChatMoments", "wait 1");
 
 		Assert.True(File.Exists(Application.persistentDataPath + "/temp/daddy_and_me.png"));
 		Assert.Contains(log, l => l.StartsWith("[WeChat] share SHARETYPE_LINK to Moments") && l.Contains("link=https://link.example.org/story?bookcode=daddy_and_me")
@@ -40,7 +42,7 @@ public class SharingTests
 		StartTests.Run(host, "tap button_RedPack", "wait 1", "tap button_WeChat", "wait 2");
 
 		RedPackVIP row = new ParseQuery<RedPackVIP>().FindAsync().Result.Single();
-		Assert.Equal("None", row.UserName);
+		Assert.Equal(ParseUser.CurrentUser?.Username ?? "None", row.UserName);
 		Assert.Equal(RemoteSettingsHelper.instance.NumberOfInviteTokens, row.NoOfTokens);
 		Assert.Contains(log, l => l.StartsWith("[WeChat] share") && l.Contains("?ID=" + row.VIPKey + "&mode=live"));
 		Assert.DoesNotContain("Popup_RedPacket", StartTests.Run(host, "screen"));
