@@ -216,7 +216,7 @@ public class BookShelfScreenManager : MonoBehaviour
     {
         UI_BookCover uI_BookCover = GetNextBookCover(bookcode, pageIndex);
         if(uI_BookCover != null)
-            uI_BookCover.SetUI(bookcode);
+            GetBookShelfSection(pageIndex).SetUI_BookPlaceHolder(uI_BookCover, bookcode, ()=>OnButtonClick_Book(uI_BookCover));
     }
 
     /// <summary>
