@@ -119,5 +119,6 @@ public class LibraryTests
 		GameInitManager.instance.stateManager.appStateController.GetCompletedBooks()["daddy_and_me"] = 1;
 		Run(host, "tap button_ClosePopup", "wait 6");
 		Assert.NotNull(Object.FindObjectOfType<UIBook>());
+		Assert.Equal(string.Empty, BookShelfScreenManager.instance.CurrentlyOpenedUnreadBookCode);
 	}
 }
