@@ -81,6 +81,7 @@ public class SharingTests
 		PlayerHost host = StartTests.NewUserInLibrary(data);
 		Assert.Contains("Popup_BookGifted", StartTests.Run(host, "screen"));
 		Assert.True(GameInitManager.instance.stateManager.appStateController.IsFreeBook("at_the_store"));
+		Assert.DoesNotContain("Popup_BookGifted", StartTests.Run(host, "tap Popup_BookGifted(Clone)/button_Close", "wait 1", "screen"));
 		Assert.Contains("Popup_BookDetails(Clone)", StartTests.Run(host, "tap Book3", "wait 2", "screen"));
 
 		host = StartTests.Start(data);
