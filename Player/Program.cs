@@ -95,11 +95,22 @@ public class PlayerHost
 		data.pointerEnter = target;
 		go.transform.position = target.transform.position;
 		go.GetComponents<Behaviour>().OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(data));
-		target.GetComponents<Behaviour>().OfType<IPointerEnterHandler>().ToList().ForEach(h => h.OnPointerEnter(data));
-		target.GetComponents<Behaviour>().OfType<IDropHandler>().ToList().ForEach(h => h.OnDrop(data));
+		Handlers<IPointerEnterHandler>(target).ForEach(h => h.OnPointerEnter(data));
+		Handlers<IDropHandler>(target).ForEach(h => h.OnDrop(data));
 		go.GetComponents<Behaviour>().OfType<IEndDragHandler>().ToList().ForEach(h => h.OnEndDrag(data));
 		Engine.Frame();
 		return "dragged " + PathOf(go) + " onto " + PathOf(target);
+	}
+
+	/// <summary>The handlers of the object or, as Unity's event system does, of its nearest parent that has one.</summary>
+	static List<T> Handlers<T>(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			var found = t.GetComponents<Behaviour>().OfType<T>().ToList();
+			if (found.Count > 0) return found;
+		}
+		return new List<T>();
 	}
 
 	/// <summary>`say TEXT`: the microphone; the speech recogniser that is listening hears it.</summary>

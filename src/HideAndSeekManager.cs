@@ -1393,7 +1393,7 @@ public class HideAndSeekManager : GamesManager
 
 		var pr = new GameState.Internal.HSPuzzleResult();
 		pr.wordName = _uiWord.wordNameText.text.ToLower();
-		pr.time = MiniGameManager.instance.timer.time;
+		pr.time = timer.time;
 
 		GameInitManager.instance.stateManager.HandleEvent(GameState.TriggerEvent.HSPuzzleDone,
 			new List<object>{

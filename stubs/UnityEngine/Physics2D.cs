@@ -1,5 +1,7 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D with plain integration (gravity, velocity, impulses,
 // drag), box and circle colliders with a floor for words to fall, settle and move, and Collision2D.
+// A falling body lands on the top of a solid box collider that has no body of its own (the ground):
+// OnCollisionEnter2D on landing, OnCollisionExit2D when it leaves that top or stops being dynamic.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -49,18 +51,40 @@ namespace UnityEngine
 		/// <summary>The height below which dynamic bodies rest (the ground of the play area), in world units.</summary>
 		public static float floor = float.NegativeInfinity;
 
+		static readonly Dictionary<Rigidbody2D, BoxCollider2D> contacts = new Dictionary<Rigidbody2D, BoxCollider2D>();
+
 		internal static void Step(float dt)
 		{
-			foreach (Rigidbody2D rb in Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
+			foreach (Rigidbody2D gone in contacts.Keys.Where(k => k.destroyed).ToList()) contacts.Remove(gone);
+			var live = Engine.Live.Where(g => g.activeInHierarchy).ToList();
+			var grounds = live.SelectMany(g => g.components.OfType<BoxCollider2D>()).Where(c => c.enabled && !c.isTrigger && !c.gameObject.components.OfType<Rigidbody2D>().Any()).ToList();
+			foreach (Rigidbody2D rb in live.SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
 			{
-				if (!rb.simulated || rb.isKinematic) continue;
+				contacts.TryGetValue(rb, out BoxCollider2D touching);
+				if (!rb.simulated || rb.isKinematic) { if (touching != null) Leave(rb, touching); continue; }
 				rb.velocity += gravity * rb.gravityScale * dt;
 				rb.velocity *= 1f / (1f + rb.drag * dt);
-				Vector3 p = rb.transform.position + (Vector3)(rb.velocity * dt);
+				Vector3 old = rb.transform.position, p = old + (Vector3)(rb.velocity * dt);
 				if (p.y < floor) { p.y = floor; rb.velocity = new Vector2(rb.velocity.x * 0.8f, 0); }
+				BoxCollider2D ground = grounds.FirstOrDefault(c => Top(c) <= old.y + 0.01f && p.y <= Top(c) + 0.01f && Mathf.Abs(p.x - c.transform.position.x - c.offset.x) <= c.size.x / 2);
+				if (ground != null) { p.y = Top(ground); rb.velocity = new Vector2(rb.velocity.x * 0.8f, 0); }
 				rb.transform.position = p;
 				if (!rb.freezeRotation && rb.angularVelocity != 0) rb.transform.Rotate(0, 0, rb.angularVelocity * dt);
+				if (touching != null && touching != ground) Leave(rb, touching);
+				if (ground != null && touching != ground)
+				{
+					contacts[rb] = ground;
+					rb.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = ground.gameObject, collider = ground }, SendMessageOptions.DontRequireReceiver);
+				}
 			}
+		}
+
+		static float Top(BoxCollider2D c) { return c.transform.position.y + c.offset.y + c.size.y / 2; }
+
+		static void Leave(Rigidbody2D rb, BoxCollider2D ground)
+		{
+			contacts.Remove(rb);
+			rb.gameObject.SendMessage("OnCollisionExit2D", new Collision2D { gameObject = ground.gameObject, collider = ground }, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
