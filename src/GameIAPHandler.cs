@@ -33,7 +33,7 @@ public class GameIAPHandler : MonoBehaviour {
 
     public void Initialize()
     {
-        iapManager = new AndroidIAPManager(this);
+        iapManager = Application.platform == RuntimePlatform.IPhonePlayer ? (IAPManager)new IOSIAPManager(this) : new AndroidIAPManager(this);
     }
 
 	public bool IsInitialized()

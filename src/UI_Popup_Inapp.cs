@@ -180,7 +180,7 @@ public class UI_Popup_Inapp : MonoBehaviour
             GameIAPHandler.instance.Init((string error) =>
             {
                 ScreenManager.instance.HideLoadingPopup();
-                if (error != null)
+                if (error == null)
                 {
                     StartRestore();
                 }
@@ -363,7 +363,7 @@ public class UI_Popup_Inapp : MonoBehaviour
             GameIAPHandler.instance.Init((string error) =>
             {
                 ScreenManager.instance.HideLoadingPopup();
-                if (error != null)
+                if (error == null)
                 {
                     StartPurchasing(productID);
                 }

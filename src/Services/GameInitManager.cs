@@ -2,7 +2,7 @@
  * The game's start-up object. It lives across scenes and does the boot work: Parse and its classes,
  * the default state files (copied from StreamingAssets on a first start, with the in-app books), the
  * state manager every screen reads, the subscription upkeep, the app upgrade, the asset, book and store
- * handlers; then, once the first scene is loaded, the route: a new user gets the feature slides, a
+ * handlers (the store's plans are fetched); then, once the first scene is loaded, the route: a new user gets the feature slides, a
  * returning one the library. It also holds the switch that hides in-app purchases and the calls
  * other screens make on it: push registration and the feature slides.
  */
@@ -88,7 +88,10 @@ public class GameInitManager : MonoBehaviour
 			AppAssetsHandler.instance.StartAppAssetDownloaderIfNeeded();
 			StoryResourceHandler.instance.Initialize();
 			if (!DisableIAPModule)
+			{
 				GameIAPHandler.instance.Initialize();
+				GameIAPHandler.instance.Init(null);
+			}
 		});
 	}
 
