@@ -1,7 +1,7 @@
 /*
  * The game's start-up object. It lives across scenes and does the boot work: Parse and its classes,
  * the default state files (copied from StreamingAssets on a first start, with the in-app books), the
- * state manager every screen reads, the subscription upkeep, the app upgrade, the asset, book and store
+ * state manager every screen reads, the subscription upkeep (trial dates, expiry, the redeemed promo code re-read), the app upgrade, the asset, book and store
  * handlers (the store's plans are fetched); then, once the first scene is loaded, the route: a new user gets the feature slides, a
  * returning one the library. It also holds the switch that hides in-app purchases and the calls
  * other screens make on it: push registration and the feature slides.
@@ -81,6 +81,7 @@ public class GameInitManager : MonoBehaviour
 
 		stateManager.appStateController.SetStartAndEndDateForTrailIfNotSet();
 		stateManager.appStateController.UpdateSubscriptionStateIfNeed();
+		stateManager.appStateController.UpdatePromocodeFromSeverIfNeeded();
 
 		UpgradeHandler.instance.UpgradeAppIfNeed(() =>
 		{
