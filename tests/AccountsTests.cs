@@ -63,7 +63,7 @@ public class AccountsTests
 		Assert.Contains("[Alert] " + "TEXT_HEADER_INCORRECT_OTP".Localize(), wrong);
 		string otherNumber = SubscriptionsTests.Logged(host, "type mobileNumberInput 13900000000", "type otpInput " + code, "tap button_SignUp");
 		Assert.Contains("[Alert] " + "TEXT_HEADER_INVALID_MOBILE_NUMBER".Localize(), otherNumber);
-		Assert.Null(ParseUser.CurrentUser);
+		Assert.False(FSUserUtility.IsRegisteredUser(ParseUser.CurrentUser));
 
 		StartTests.Run(host, "type mobileNumberInput " + Mobile, "tap button_SignUp", "wait 1");
 		Assert.Equal(Mobile, ParseUser.CurrentUser.Username);
@@ -73,13 +73,24 @@ public class AccountsTests
 	}
 
 	[Fact]
-	public void SkippingRegistrationMakesAnAnonymousUser()
+	public void TheChaseGamesStartMakesAnAnonymousUser()
+	{
+		StartTests.NewUserInLibrary();
+		Assert.NotNull(MiniGameManager.instance);
+		Assert.NotNull(ParseUser.CurrentUser);
+		Assert.False(FSUserUtility.IsRegisteredUser(ParseUser.CurrentUser));
+		Assert.Contains(ParseUser.CurrentUser.ObjectId, File.ReadAllText(Application.persistentDataPath + "/ParseStore/_User.json"));
+	}
+
+	[Fact]
+	public void SkippingRegistrationMakesAnotherAnonymousUser()
 	{
 		PlayerHost host = StartTests.NewUserInLibrary();
+		string before = ParseUser.CurrentUser.ObjectId;
 		StartTests.Run(host, "tap button_Subscribe", "tap button_MoreInfo", "tap button02");
 		UnityEngine.Object.FindObjectOfType<Popup_Login_Signup>().OnButtonClick_Skip();
 		StartTests.Run(host, "wait 1");
-		Assert.NotNull(ParseUser.CurrentUser);
+		Assert.NotEqual(before, ParseUser.CurrentUser.ObjectId);
 		Assert.False(FSUserUtility.IsRegisteredUser(ParseUser.CurrentUser));
 		Assert.DoesNotContain("Popup_Login_Signup", PlayerHost.Screen());
 	}
