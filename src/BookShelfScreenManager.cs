@@ -815,7 +815,10 @@ public class BookShelfScreenManager : MonoBehaviour
                     // bookCover is declared inside the loop body, so each click lambda captures
                     // its own cover instead of the last one.
                     if(isTutorialValid)
+                    {
                         section.SetUI_BookPlaceHolder(bookCover, bookcode,  ()=>OnButtonClick_Book(bookCover));
+                        OnBookDownload(bookcode, section.sectionNumber);
+                    }
                     else
                         bookCover.gameObject.SetActive(false);
                 }

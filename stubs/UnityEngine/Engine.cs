@@ -240,6 +240,7 @@ namespace UnityEngine
 				{
 					if (f.Name == "go" || f.IsInitOnly && t.Assembly == typeof(Engine).Assembly && t != typeof(Transform)) continue;
 					object v = f.GetValue(from);
+					if (v is Events.UnityEventBase) continue; // a copy keeps its own event: listeners added at run time are not copied
 					if (v != null && map.TryGetValue(v, out object mapped)) v = mapped;
 					else if (v is IList list && !(v is Array) && f.FieldType.IsGenericType)
 					{
