@@ -358,7 +358,7 @@ public class Popup_BookDetails : MonoBehaviour
 		// sort the badges based on the collection state
 		var theSortedBadges = new List<Badge> ();
 
-		var grouped = badges.GroupBy(x => x.isCollected, x => x).ToList();
+		var grouped = badges.GroupBy(x => x.isCollected, x => x).OrderByDescending(g => g.Key).ToList();
 
 		foreach (var items in grouped)
 		{

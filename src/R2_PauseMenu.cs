@@ -209,6 +209,7 @@ public class PauseMenu : MonoBehaviour
 			AudioManager.instance.ResumeBGMusic ();
 		}
 
+		Settings.instance.SaveSettings ();
 		var eventParams = new Dictionary<string,object> ();
 		eventParams ["Status"] = Settings.instance.playMusic.ToString();
 		eventParams ["type"] = "background" as object;
@@ -228,6 +229,7 @@ public class PauseMenu : MonoBehaviour
 			button_SFX.myImage.sprite = buttonImages_SFX.sprite_On;
 		}
 
+		Settings.instance.SaveSettings ();
 		var eventParams = new Dictionary<string,object> ();
 		eventParams ["Status"] = Settings.instance.playSFX.ToString();
 		eventParams ["type"] = "sound effect" as object;

@@ -40,7 +40,7 @@ namespace GameState.LearningModel
     {
         public List<LearningElement> RelatedLElements = new List<LearningElement>();
 
-        /// <summary>Adds the elements not listed yet.</summary>
+        /// <summary>Adds the elements not listed yet and takes their best recording and exposures.</summary>
         public void AddRelatedLElements(List<LearningElement> elements)
         {
             foreach (LearningElement le in elements)
@@ -48,6 +48,8 @@ namespace GameState.LearningModel
                 if (!RelatedLElements.Contains(le))
                     RelatedLElements.Add(le);
             }
+            SetBestScoreAndAudio();
+            SetExposures();
         }
 
         /// <summary>Takes the recording of the related element with the highest score.</summary>
