@@ -74,8 +74,6 @@ public class GameInitManager : MonoBehaviour
 	{
 		Directory.CreateDirectory(Application.persistentDataPath + "/Books");
 		Directory.CreateDirectory(Application.persistentDataPath + "/temp");
-		foreach (string file in defaultDataFiles)
-			FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 		if (!File.Exists(Application.persistentDataPath + "/metaversions.json"))
 			UpgradeHandler.instance.CopyInAppBooks();
 
@@ -84,6 +82,11 @@ public class GameInitManager : MonoBehaviour
 
 		UpgradeHandler.instance.UpgradeAppIfNeed(() =>
 		{
+			// after the upgrade, which merges the state files (read them again) and clears the old bundles and the similarity table
+			if (UpgradeHandler.instance.isUpgrade)
+				stateManager = new GameStateManager();
+			foreach (string file in defaultDataFiles)
+				FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 			AppAssetsHandler.instance.Initialize();
 			AppAssetsHandler.instance.StartAppAssetDownloaderIfNeeded();
 			StoryResourceHandler.instance.Initialize();
