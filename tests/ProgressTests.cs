@@ -71,15 +71,21 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void TheLibraryOffersResumeAfterLeavingAGameMidBookOnly()
+	public void ResumeReturnsToTheSavedPageOfAGameLeftMidBookOnly()
 	{
 		string data = Data();
 		StartTests.NewUserInLibrary(data);
 		PlayWords("mommy_and_i", 2, 80, "cake");
 
-		Assert.Contains("button_Resume", StartTests.Run(StartTests.Start(data), "wait 12", "screen"));
-		Assert.Equal("mommy_and_i", State.appStateController.GetCurrentStory());
-		Assert.Equal(2, State.appStateController.GetCurrentPage());
+		PlayerHost host = StartTests.Start(data);
+		Assert.Contains("button_Resume", StartTests.Run(host, "wait 12", "screen"));
+		StartTests.Run(host, "tap button_Resume", "wait 3");
+		Assert.True(MiniGameManager.instance.isShowing);
+		Assert.Equal("mommy_and_i", GameSupportManagers.instance.Bookcode);
+		Assert.Equal(2, MiniGameManager.instance.currentPageIndex);
+
+		Assert.Contains("button_Resume", StartTests.Run(host, "tap button_Pause", "wait 1", "tap button_ExitGame", "wait 8", "screen"));
+		Assert.True(GameSupportManagers.instance.introManager.isShowing);
 
 		PlayWords("mommy_and_i", 2, 80, "mommy");
 		State.HandleEvent(TriggerEvent.EndBook, new List<object> { "mommy_and_i", 2, 200, MiniGameType.Chase.ToString() });
