@@ -36,6 +36,7 @@ public class PlayerHost
 			case "drag": return Drag(arg);
 			case "say": return Say(arg);
 			case "shake": return Shake();
+			case "swipe": return Swipe(arg);
 			default: return "unknown command: " + parts[0];
 		}
 	}
@@ -126,6 +127,19 @@ public class PlayerHost
 		bool heard = AndroidPlugins.SpeechInput.Say(text);
 		Engine.Frame();
 		return heard ? "heard: " + text : "nobody is listening";
+	}
+
+	/// <summary>`swipe left|right|up|down`: a quick finger stroke across the screen (the finger moves the other way).</summary>
+	static string Swipe(string direction)
+	{
+		var centre = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		Vector3 move = direction == "right" ? Vector3.left : direction == "left" ? Vector3.right : direction == "up" ? Vector3.down : direction == "down" ? Vector3.up : Vector3.zero;
+		if (move == Vector3.zero) return "swipe left, right, up or down";
+		Input.SetMouseButton(true, centre - move * 300f);
+		for (int i = 1; i <= 4; i++) { Engine.Frame(); Input.mousePosition = centre - move * 300f + move * 150f * i; }
+		Input.SetMouseButton(false, Input.mousePosition);
+		Engine.Frame();
+		return "swiped " + direction;
 	}
 
 	/// <summary>`shake`: the device is shaken for a few frames.</summary>

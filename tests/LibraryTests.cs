@@ -37,6 +37,9 @@ public class LibraryTests
 		Assert.Contains("button_Nav_Down", screen);
 		Assert.DoesNotContain("button_Nav_Up", screen);
 		Assert.Equal(At("Section4").y, CameraAt().y, 0.5f);
+
+		Run(host, "swipe left", "wait 2");
+		Assert.Equal(At("Section3").x, CameraAt().x, 0.5f);
 	}
 
 	[Fact]

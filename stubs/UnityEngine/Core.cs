@@ -120,6 +120,14 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return 0; } }
 		internal static bool mouseHeld, mouseDown, mouseUp;
+		/// <summary>The finger (mouse button 0) goes down or up at a point; Down/Up last until the frame's end.</summary>
+		public static void SetMouseButton(bool held, Vector3 position)
+		{
+			mousePosition = position;
+			mouseDown = held && !mouseHeld;
+			mouseUp = !held && mouseHeld;
+			mouseHeld = held;
+		}
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }

@@ -491,6 +491,7 @@ namespace UnityEngine
 			RunCoroutines(true);
 			endOfFramePhase = false;
 			foreach (var d in destroys.Where(d => d.at <= ScaledTime + 1e-5f).ToList()) { destroys.Remove(d); DestroyNow(d.obj); }
+			Input.mouseDown = Input.mouseUp = false;
 			SceneManagement.SceneManager.LoadPending();
 		}
 
