@@ -140,5 +140,7 @@ public class ChaseTests
 		{
 			promoBooks.SetValue(RemoteSettingsHelper.instance, string.Empty);
 		}
+		StartTests.Run(host, "tap button01", "wait 3");
+		Assert.Contains("InappManager", PlayerHost.Screen());
 	}
 }
