@@ -18,11 +18,18 @@ public class PlayerHost
 		Application.platform = platform;
 		Application.persistentDataPath = dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 		Parse.ParseClient.StoreDirectory = null;
-		UnityEngine.SceneManagement.SceneManager.LoadFirstScene();
+		Engine.OnMain(UnityEngine.SceneManagement.SceneManager.LoadFirstScene);
 	}
 
 	/// <summary>Runs one command and returns what it prints.</summary>
 	public string Execute(string line)
+	{
+		string output = null;
+		Engine.OnMain(() => output = Run(line));
+		return output;
+	}
+
+	string Run(string line)
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 2);
 		string arg = parts.Length > 1 ? parts[1].Trim() : "";

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -462,8 +463,39 @@ namespace UnityEngine
 
 		#region The frame
 		/// <summary>Runs one frame of the player loop.</summary>
-		public static void Frame()
+		public static void Frame() { OnMain(FrameBody); }
+
+		/// <summary>Runs game code on the main thread's task scheduler: a task it continues (ContinueWith)
+		/// runs on the main thread at the next frame's start, not on a pool thread racing the simulated clock.</summary>
+		public static void OnMain(Action action)
 		{
+			if (TaskScheduler.Current == Main) { action(); return; }
+			new Task(action).RunSynchronously(Main);
+		}
+
+		static readonly MainThreadScheduler Main = new MainThreadScheduler();
+		sealed class MainThreadScheduler : TaskScheduler
+		{
+			readonly Queue<Task> queue = new Queue<Task>();
+			internal System.Threading.Thread thread;
+			protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
+			protected override bool TryExecuteTaskInline(Task task, bool wasQueued) { return System.Threading.Thread.CurrentThread == thread && TryExecuteTask(task); }
+			protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+			internal void RunQueued()
+			{
+				for (int n = 0; n < 1000; n++)
+				{
+					Task task;
+					lock (queue) { if (queue.Count == 0) return; task = queue.Dequeue(); }
+					TryExecuteTask(task);
+				}
+			}
+			internal void Clear() { lock (queue) queue.Clear(); thread = System.Threading.Thread.CurrentThread; }
+		}
+
+		static void FrameBody()
+		{
+			Main.RunQueued();
 			FrameCount++;
 			UnscaledTime += FrameStep;
 			Time.unscaledDeltaTime = FrameStep;
@@ -511,6 +543,7 @@ namespace UnityEngine
 		/// <summary>Forgets every object, coroutine and timer (a new player process).</summary>
 		public static void Reset()
 		{
+			Main.Clear();
 			foreach (GameObject g in Live.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
 			Live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
 			FrameCount = 0; UnscaledTime = ScaledTime = 0; Time.timeScale = 1;
