@@ -122,21 +122,22 @@ public class SubscriptionsTests
 	[Fact]
 	public void APreviewOpensEveryBookUntilItEndsThenTheTrialIsBack()
 	{
-		PlayerHost host = StartTests.Start();
-		StartTests.Run(host, "wait 1");
-		Assert.False(State.ShowAppPreview());
-		Assert.False(State.HasValidSubscription("at_the_store"));
+		string data = DataWithPlans();
+		File.WriteAllText(data + "/remotesettings.json", "{\"EnablePreview\": true}");
+		PlayerHost host = StartTests.NewUserInLibrary(data);
 		DateTime start = State.GetSubscriptionStartDate();
+		Assert.Contains("Popup_BookDetails_Subscribe", StartTests.Run(host, "tap Book3", "wait 1", "screen"));
 
-		State.SetSubscriptionStateToPreview();
+		StartTests.Run(host, "tap button_Subscribe", "wait 1", "tap button_PurchaseTrial", "wait 1");
 		Assert.Equal(SubscriptionState.Preview, State.GetSubscriptionState());
 		Assert.Equal(start.AddDays(14), State.GetSubscriptionEndDate());
-		Assert.True(State.HasValidSubscription("at_the_store"));
+		Assert.Contains("Popup_BookDetails(Clone)", StartTests.Run(host, "tap Book3", "wait 1", "screen"));
 
 		State.SetSubscriptionEndDate(DateTime.UtcNow.AddMinutes(-1), true);
 		State.UpdateSubscriptionStateIfNeed();
 		Assert.Equal(SubscriptionState.Trial, State.GetSubscriptionState());
 		Assert.False(State.HasValidSubscription("at_the_store"));
+		Assert.False(State.ShowAppPreview());
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 /*
- * The settings the game lets a remote config tune, with the values it ships with: no remote config
- * service is reached, so these are the values the game runs on.
+ * The settings the game lets a remote config tune, with the values it ships with. EnablePreview is read
+ * from the remote config (UnityEngine.RemoteSettings); the others are the values the game runs on.
  *
  * The subscription checks are Lua sources that callers run with MoonSharp (AppStateController's
  * HasValidSubscription, BookShelfScreenManager's promo books). The subscription state reaches Lua as
@@ -56,7 +56,7 @@ public class RemoteSettingsHelper
 
 	#region Features
 
-	public readonly bool EnablePreview = false;
+	public bool EnablePreview { get { return UnityEngine.RemoteSettings.GetBool("EnablePreview", false); } }
 	public readonly bool EnablePromocode = true;
 	public readonly bool triggerNotificationPermissionAtFirst = false;
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's core services: Time (simulated), Application (paths and platform from the
-// Player's settings), PlayerPrefs (kept in a file under persistentDataPath), Debug (standard output),
+// Player's settings), PlayerPrefs (kept in a file under persistentDataPath), RemoteSettings (the remote
+// config's answer, read from remotesettings.json in that folder), Debug (standard output),
 // Screen, Input, SystemInfo, the yield instructions and the inspector attributes.
 using System;
 using System.Collections.Generic;
@@ -74,6 +75,18 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { return Prefs.TryGetValue(key, out object v) && !(v is string) ? Convert.ToInt32(v) : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Prefs.TryGetValue(key, out object v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+	}
+
+	/// <summary>The remote config service is not reached: its answer is the JSON object in remotesettings.json
+	/// under persistentDataPath, when there is one.</summary>
+	public static class RemoteSettings
+	{
+		public static bool GetBool(string key, bool defaultValue = false)
+		{
+			string path = Path.Combine(Application.persistentDataPath, "remotesettings.json");
+			var values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(path)) : null;
+			return values != null && values.TryGetValue(key, out object v) && v is bool b ? b : defaultValue;
+		}
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
