@@ -126,20 +126,16 @@ public class ChaseTests
 	[Fact]
 	public void APromoBookWithoutSubscriptionStopsAtPageThree()
 	{
-		var promoBooks = typeof(RemoteSettingsHelper).GetField("PromoBooks");
-		PlayerHost host = StartTests.NewUserInLibrary();
-		try
-		{
-			promoBooks.SetValue(RemoteSettingsHelper.instance, "at_the_store");
-			Game.StartCoroutine(Game.Show_Async("at_the_store", 3));
-			StartTests.Run(host, "wait 10");
-			Assert.Contains("TEXT_POPUP_MSG_SUBSCRIPTION_INFO".Localize(), PlayerHost.Screen());
-			Assert.False(Game.recorder.isRecording);
-		}
-		finally
-		{
-			promoBooks.SetValue(RemoteSettingsHelper.instance, string.Empty);
-		}
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		File.WriteAllText(data + "/remotesettings.json",
+			"{\"PromoBooks\": \"at_the_store\", \"PromoBookSubscription\": \"function PromoBookSubscription() return true end\"}");
+		PlayerHost host = StartTests.NewUserInLibrary(data);
+		StartTests.Run(host, "tap Book3", "wait 2", "tap button_Play", "wait 25");
+		string notSubscribed = "TEXT_POPUP_MSG_SUBSCRIPTION_INFO".Localize();
+		for (int i = 0; i < 400 && !PlayerHost.Screen().Contains(notSubscribed); i++)
+			host.Execute(Game.recorder.isRecording ? "say " + Game.currentUiword.mWord.wordName : "wait 0.5");
+		Assert.Equal(3, Game.currentPageIndex);
+		Assert.False(Game.recorder.isRecording);
 		StartTests.Run(host, "tap button01", "wait 3");
 		Assert.Contains("InappManager", PlayerHost.Screen());
 	}

@@ -112,9 +112,14 @@ public class ProgressTests
 
 	static bool HandTapped()
 	{
-		Thread.Sleep(300); // the prompt's timer runs in real time; its answer comes on the next frame
-		Engine.Run(0.1f);
-		return PromptManager.instance.GetComponentsInChildren<Animator>().Any(a => a.Record.Contains("play Tap"));
+		for (int i = 0; i < 10; i++)
+		{
+			Thread.Sleep(200); // the prompt's timer runs in real time (late on a busy machine); its answer comes on the next frame
+			Engine.Run(0.1f);
+			if (PromptManager.instance.GetComponentsInChildren<Animator>().Any(a => a.Record.Contains("play Tap")))
+				return true;
+		}
+		return false;
 	}
 
 	[Fact]

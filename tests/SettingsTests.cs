@@ -144,7 +144,8 @@ public class SettingsTests
 		state["booksRead"] = new JObject { ["daddy_and_me"] = 2 };
 		state["numStories"] = 3;
 		state["oldKey"] = "gone";
-		state.Remove("UsedPreview");
+		foreach (string key in new[] { "Promocode", "SubscriptionConfig", "SubscriptionState", "SubscriptionStartDate", "SubscriptionEndDate", "UseServerDate", "UsedPreview" })
+			state.Remove(key);  // added by later versions
 		FileUtils.WriteContent(state.ToString(), statePath, true);
 
 		PlayerHost host = StartTests.Start(data);
@@ -157,6 +158,10 @@ public class SettingsTests
 		Assert.Equal(3, (int)state["numStories"]);
 		Assert.Null(state["oldKey"]);
 		Assert.False((bool)state["UsedPreview"]);
+		Assert.Equal("", (string)state["Promocode"]);
+		Assert.Equal("Trial", (string)state["SubscriptionState"]);
+		Assert.NotEqual("", (string)state["SubscriptionEndDate"]);
+		Assert.Equal(5, (int)state["age"]);
 		Assert.True(File.Exists(data + "/similarity.csv"));
 		Assert.True(File.Exists(data + "/appassets/features"));
 	}

@@ -177,7 +177,7 @@ public class SubscriptionsTests
 	{
 		string data = Directory.CreateTempSubdirectory("test-").FullName;
 		StartTests.NewUserInLibrary(data);
-		GameInitManager.instance.stateManager.HandleEvent(GameState.TriggerEvent.AppAssetUpdated, new List<object> { "Subscription", "subscription", "old" });
+		File.WriteAllText(Path.Combine(data, "remotesettings.json"), "{\"SubscriptionKeyName\": \"spring\"}");
 
 		string bundle = Path.Combine(data, "bundle"), upload = Path.Combine(data, "ParseStore", "files", "subscription.zip");
 		Directory.CreateDirectory(bundle);
@@ -188,18 +188,18 @@ public class SubscriptionsTests
 		File.Move(bundle + ".zip", bundle);
 		using (var zip = ZipFile.Open(upload, ZipArchiveMode.Create))
 			zip.CreateEntryFromFile(bundle, "subscription");
-		var row = new JObject { ["objectId"] = "a1", ["FeatureName"] = "Subscription", ["KeyName"] = "default", ["BundleName"] = "subscription",
+		var row = new JObject { ["objectId"] = "a1", ["FeatureName"] = "Subscription", ["KeyName"] = "spring", ["BundleName"] = "subscription",
 			["SupportedVersions"] = new JArray("all"), ["Checksum"] = FileUtils.checkMD5(upload),
 			["AppAsset"] = new JObject { ["__type"] = "File", ["name"] = "subscription.zip", ["url"] = new Uri(upload).AbsoluteUri } };
 		File.WriteAllText(Path.Combine(data, "ParseStore", "AppAssetsAndroid.json"), new JArray(row).ToString());
 
 		StartTests.Run(StartTests.Start(data), "wait 2");
 		Assert.True(File.Exists(Path.Combine(data, "temp_appassets", "subscription")));
-		Assert.Equal("old", State.GetAppAssetsKeyName("Subscription"));
+		Assert.Equal("default", State.GetAppAssetsKeyName("Subscription"));
 
 		PlayerHost host = StartTests.Start(data);
 		StartTests.Run(host, "wait 12");
-		Assert.Equal("default", State.GetAppAssetsKeyName("Subscription"));
+		Assert.Equal("spring", State.GetAppAssetsKeyName("Subscription"));
 		Assert.Contains("button_NewOffer", StartTests.Run(host, "tap button_Subscribe", "screen"));
 	}
 

@@ -1,7 +1,7 @@
 /*
  * The game's start-up object. It lives across scenes and does the boot work: Parse and its classes,
  * the default state files (copied from StreamingAssets on a first start, with the in-app books), the
- * state manager every screen reads, the subscription upkeep (trial dates, expiry, the redeemed promo code re-read), the app upgrade, the asset, book and store
+ * state manager every screen reads, the app upgrade, then the subscription upkeep on the upgraded state (trial dates, expiry, the redeemed promo code re-read), the asset, book and store
  * handlers (the store's plans are fetched); then, once the first scene is loaded, the route: a new user gets the feature slides, a
  * returning one the library. It also holds the switch that hides in-app purchases and the calls
  * other screens make on it: push registration and the feature slides.
@@ -59,7 +59,6 @@ public class GameInitManager : MonoBehaviour
 		ParseObject.RegisterSubclass<AudioResources>();
 		ParseObject.RegisterSubclass<LogData>();
 
-		bool firstStart = !File.Exists(Application.persistentDataPath + "/" + defaultStateFiles[0]);
 		foreach (string file in defaultStateFiles)
 		{
 			string path = Application.persistentDataPath + "/" + file;
@@ -77,15 +76,14 @@ public class GameInitManager : MonoBehaviour
 		if (!File.Exists(Application.persistentDataPath + "/metaversions.json"))
 			UpgradeHandler.instance.CopyInAppBooks();
 
-		stateManager.appStateController.SetStartAndEndDateForTrailIfNotSet();
-		stateManager.appStateController.UpdateSubscriptionStateIfNeed();
-		stateManager.appStateController.UpdatePromocodeFromSeverIfNeeded();
-
 		UpgradeHandler.instance.UpgradeAppIfNeed(() =>
 		{
 			// after the upgrade, which merges the state files (read them again) and clears the old bundles and the similarity table
 			if (UpgradeHandler.instance.isUpgrade)
 				stateManager = new GameStateManager();
+			stateManager.appStateController.SetStartAndEndDateForTrailIfNotSet();
+			stateManager.appStateController.UpdateSubscriptionStateIfNeed();
+			stateManager.appStateController.UpdatePromocodeFromSeverIfNeeded();
 			foreach (string file in defaultDataFiles)
 				FileUtils.CopyDirFromStreamingAssetsIfNotExist(file, Application.persistentDataPath + "/" + file);
 			AppAssetsHandler.instance.Initialize();

@@ -1,6 +1,8 @@
 /*
- * The settings the game lets a remote config tune, with the values it ships with. EnablePreview is read
- * from the remote config (UnityEngine.RemoteSettings); the others are the values the game runs on.
+ * The settings the game lets a remote config tune, with the values it ships with. The asset bundle key
+ * names (FeaturesKeyName, PhonemesKeyName, RedpacketKeyName, SubscriptionKeyName), EnablePreview, PromoBooks
+ * and PromoBookSubscription are read from the remote config (UnityEngine.RemoteSettings), the shipped
+ * values as defaults; the others are the values the game runs on.
  *
  * The subscription checks are Lua sources that callers run with MoonSharp (AppStateController's
  * HasValidSubscription, BookShelfScreenManager's promo books). The subscription state reaches Lua as
@@ -9,7 +11,7 @@
  *   Trial free list (isFreeBook); anything else goes on to the second check.
  * - SecondCheck(isValidBook, debugModeEnabled): the book must be on the current state's own list
  *   (for Expired, the Expired free list); the debug flag opens nothing.
- * - PromoBookSubscription(): runs only for a book on PromoBooks, and PromoBooks is empty.
+ * - PromoBookSubscription(): runs only for a book on PromoBooks, which is empty unless the remote config names some.
  */
 using System.Collections.Generic;
 
@@ -42,14 +44,14 @@ public class RemoteSettingsHelper
 
 	#region App asset bundles
 
-	public readonly string FeaturesKeyName = "default";
-	public readonly string PhonemesKeyName = "default";
-	public readonly string RedpacketKeyName = "default";
+	public string FeaturesKeyName { get { return UnityEngine.RemoteSettings.GetString("FeaturesKeyName", "default"); } }
+	public string PhonemesKeyName { get { return UnityEngine.RemoteSettings.GetString("PhonemesKeyName", "default"); } }
+	public string RedpacketKeyName { get { return UnityEngine.RemoteSettings.GetString("RedpacketKeyName", "default"); } }
 
 	/// <summary>The paywall variant: "default"; "page_A" and "page_B" are the variants with their own prefabs.</summary>
 	public string GetSubscriptionKeyName()
 	{
-		return "default";
+		return UnityEngine.RemoteSettings.GetString("SubscriptionKeyName", "default");
 	}
 
 	#endregion
@@ -91,13 +93,13 @@ function SecondCheck(isValidBook, debugModeEnabled)
 	return isValidBook == true
 end";
 
-	/// <summary>Comma-separated book codes of a promotion: none.</summary>
-	public readonly string PromoBooks = string.Empty;
+	/// <summary>Comma-separated book codes of a promotion: none by default.</summary>
+	public string PromoBooks { get { return UnityEngine.RemoteSettings.GetString("PromoBooks", string.Empty); } }
 
-	public readonly string PromoBookSubscription = @"
+	public string PromoBookSubscription { get { return UnityEngine.RemoteSettings.GetString("PromoBookSubscription", @"
 function PromoBookSubscription()
 	return false
-end";
+end"); } }
 
 	#endregion
 }

@@ -81,12 +81,14 @@ namespace UnityEngine
 	/// under persistentDataPath, when there is one.</summary>
 	public static class RemoteSettings
 	{
-		public static bool GetBool(string key, bool defaultValue = false)
+		static object Get(string key)
 		{
 			string path = Path.Combine(Application.persistentDataPath, "remotesettings.json");
 			var values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(path)) : null;
-			return values != null && values.TryGetValue(key, out object v) && v is bool b ? b : defaultValue;
+			return values != null && values.TryGetValue(key, out object v) ? v : null;
 		}
+		public static bool GetBool(string key, bool defaultValue = false) { return Get(key) is bool b ? b : defaultValue; }
+		public static string GetString(string key, string defaultValue = "") { return Get(key) is string s ? s : defaultValue; }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
