@@ -728,11 +728,14 @@ public class BookShelfScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the whole map and mini map for two seconds, then sets the default section as the last
-    /// used one before hiding the mini map.
+    /// Once Initialize_Async has listed the sections, shows the whole map and mini map for two seconds,
+    /// then sets the default section as the last used one before hiding the mini map.
     /// </summary>
     public IEnumerator ShowIntroAnimation_Async()
     {
+        while (ScreenSections.Count == 0)
+            yield return null;
+
         cameraMan.ZoomOutToMap(false);
         minMapManager.OnButtonClick_ShowMinMap();
 

@@ -53,10 +53,15 @@ public class SettingsTests
 		string panel = PlayerHost.Screen();
 		Assert.Contains("TargetLanguage", panel);
 		Assert.DoesNotContain("inputField_Password", panel);
-		StartTests.Run(host, "tap TargetLanguage/Spanish", "type SmallWinThreshold 0.7", "tap DebugMode/On", "tap HiddenSettings/button_Close");
+		StartTests.Run(host, "tap TargetLanguage/Spanish", "type SmallWinThreshold 0.7", "tap DebugMode/On", "tap ShowPreStoryIntro/Off", "tap HiddenSettings/button_Close");
 		Assert.DoesNotContain("TargetLanguage", PlayerHost.Screen());
 
-		StartTests.Run(StartTests.Start(data), "wait 1");
+		host = StartTests.Start(data);
+		string library = StartTests.Run(host, "wait 3", "screen");
+		// no pre-story intro: the library opens at once with its arrows, and a cover opens its book
+		Assert.DoesNotContain("IntroCutScene", library);
+		Assert.Contains("button_Nav_Right", library);
+		Assert.Contains("Popup_BookDetails", StartTests.Run(host, "tap Book1", "wait 2", "screen"));
 		Assert.Equal(Language.Spanish, Settings.instance.targetLanguage);
 		Assert.Equal(0.7f, Settings.instance.SmallWinThreshold);
 		Assert.True(Settings.instance.DebugModeEnabled);
