@@ -37,7 +37,11 @@ public class ChaseTests
 	[Fact]
 	public void SayingTheRunningWordScoresItAndFillsTheBlank()
 	{
-		PlayerHost host = AtFirstWord();
+		PlayerHost host = StartTests.NewUserInLibrary();
+		StartTests.Run(host, "tap Book1", "wait 2", "tap button_Play", "wait 1");
+		// no word runs yet, so the first chase's once-only hint on the running word waits for one
+		Assert.Null(Game.currentUiword);
+		StartTests.Run(host, "wait 24");
 		Assert.Contains("wordNameText  \"hello\"", PlayerHost.Screen());
 		SayRunningWords(host, 2);
 		StartTests.Run(host, "wait 10");

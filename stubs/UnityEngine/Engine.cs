@@ -298,6 +298,7 @@ namespace UnityEngine
 			bool game = IsGameScript(c.GetType());
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
+				if (f.IsDefined(typeof(HideInInspector), true)) continue;  // the inspector can't set it
 				Type ft = f.FieldType == typeof(UI.Graphic) ? typeof(UI.Text) : f.FieldType;
 				object v = f.GetValue(c);
 				if (v != null && !(v is Object o && Object.IsNull(o))) continue;
