@@ -35,6 +35,8 @@ public class HideAndSeekTests
 	{
 		PlayerHost host = CompletedBookInLibrary();
 		string game = OpenHideAndSeek(host);
+		// every hiding word of the cut scene jumped out of the book before the game started
+		Assert.Equal(3, GameSupportManagers.instance.introManager.anim_TileJumpOutOfBook.Record.Count(r => r == "play JumpOutOfBook"));
 		Assert.Contains("UI_HidingWord_Verb(Clone)", game);
 		Assert.Contains("\"runs\"", game);
 		Assert.Contains("\"_____\"", game);
