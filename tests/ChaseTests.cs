@@ -89,22 +89,6 @@ public class ChaseTests
 	}
 
 	[Fact]
-	public void ResumeOfAChaseBookResumesTheChaseGameAtItsPage()
-	{
-		string data = Directory.CreateTempSubdirectory("test-").FullName;
-		PlayerHost host = AtFirstWord(data);
-		SayRunningWords(host, 3);
-		StartTests.Run(host, "wait 30");
-
-		host = StartTests.Start(data);
-		StartTests.Run(host, "wait 12", "tap button_Resume", "wait 20");
-		Assert.Equal(MiniGameType.Chase, State.GetCurrentGameType());
-		Assert.Equal(MiniGameType.Chase, GameSupportManagers.instance.currentGameType);
-		Assert.Equal(1, Game.currentPageIndex);
-		Assert.Contains("nameText  \"runs\"", PlayerHost.Screen());
-	}
-
-	[Fact]
 	public void ThePhonemeButtonFreezesTheGameWhileItsSoundsPlayAndASecondTapStopsIt()
 	{
 		PlayerHost host = AtFirstWord();

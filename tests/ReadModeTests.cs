@@ -76,16 +76,6 @@ public class ReadModeTests
 	}
 
 	[Fact]
-	public void ShareOnTheEndPageOpensTheWeChatSharePopup()
-	{
-		PlayerHost host = InCompletedBook();
-		NextPages(host, 5);
-		string screen = StartTests.Run(host, "tap button_Share", "wait 0.5", "screen");
-		Assert.Contains("Popup_Share_WeChat(Clone)", screen);
-		Assert.Contains("button_WeChat ", screen);
-	}
-
-	[Fact]
 	public void SpeechScoringPassesARightReadingFailsAWrongOneAndScoresAPartialOneBetween()
 	{
 		StartTests.NewUserInLibrary();

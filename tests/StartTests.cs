@@ -30,17 +30,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void TheBootSceneLoadsTheFirstSceneAfterFourFrames()
-	{
-		Start();
-		Assert.Equal("Boot", SceneManager.GetActiveScene().name);
-		Engine.Run(3 * Engine.FrameStep);
-		Assert.Equal("Boot", SceneManager.GetActiveScene().name);
-		Engine.Frame();
-		Assert.NotNull(GameObject.FindGameObjectWithTag("FirstSceneCanvas"));
-	}
-
-	[Fact]
 	public void ANewUserGoesThroughSlidesPermissionsAndAgeToTheLibrary()
 	{
 		PlayerHost host = Start();

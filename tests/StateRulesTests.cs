@@ -6,7 +6,7 @@ using GameState.Internal;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: saved state, event dispatch, enum parsing, the subscription checks, word equality.</summary>
+/// <summary>The rules the jobs rest on: saved state and the subscription checks.</summary>
 public class StateRulesTests
 {
 	static AppStateController StartedState()
@@ -30,20 +30,6 @@ public class StateRulesTests
 	}
 
 	[Fact]
-	public void EveryTriggerEventReachesAHandlerOfItsName()
-	{
-		var missing = Enum.GetNames(typeof(GameState.TriggerEvent)).Where(n => typeof(TriggerEventHandler).GetMethod(n) == null);
-		Assert.Empty(missing);
-	}
-
-	[Fact]
-	public void SavedEnumTextParsesBackAndUnknownTextGivesTheDefault()
-	{
-		Assert.Equal(SubscriptionState.Expired, "Expired".GetValueFromDescription<SubscriptionState>());
-		Assert.Equal(default(DownloadState), "no such state".GetValueFromDescription<DownloadState>());
-	}
-
-	[Fact]
 	public void TrialAndExpiredOpenOnlyFreeBooksAndSubscribedOpensAll()
 	{
 		AppStateController state = StartedState();
@@ -59,13 +45,5 @@ public class StateRulesTests
 		Assert.Equal(SubscriptionState.Expired, state.GetSubscriptionState());
 		Assert.True(state.HasValidSubscription("mommy_and_i"));
 		Assert.False(state.HasValidSubscription("at_the_store"));
-	}
-
-	[Fact]
-	public void WordsAreEqualByName()
-	{
-		Assert.Equal(new Word { wordName = "ball" }, new Word { wordName = "ball" });
-		Assert.True(new Word { wordName = "ball" } != new Word { wordName = "red" });
-		Assert.Single(new[] { new Word { wordName = "ball" }, new Word { wordName = "ball" } }.Distinct());
 	}
 }

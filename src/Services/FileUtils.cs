@@ -1,7 +1,7 @@
 /*
  * File helpers for the game's data. A file written with encode is the Base64 of its UTF-8 text, and
- * is read back with the same flag; streaming assets are read as they ship. An asset bundle is a
- * folder under the engine stand-in, so copying a bundle copies its folder.
+ * is read back with the same flag; streaming assets are read as they ship. An asset bundle is a zip
+ * file and is copied as it is; a folder (such as appassets, which holds the bundles) is copied whole.
  */
 using System;
 using System.IO;
@@ -51,7 +51,7 @@ public static class FileUtils
 
 	#region Files and folders
 
-	/// <summary>Copies a file, or a bundle folder, creating the destination's folder.</summary>
+	/// <summary>Copies a file, or a folder with its content, creating the destination's folder.</summary>
 	public static void CopyFile(string sourcePath, string destPath, bool overwrite)
 	{
 		if (Directory.Exists(sourcePath))

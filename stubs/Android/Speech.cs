@@ -1,7 +1,7 @@
 // Stand-in for the game's Java speech recognisers, AzureDataRecognitionListener (Azure) and SpeechUtils
 // (Baidu): the microphone is SpeechInput.Say (the Player's `say TEXT`). While a recogniser listens, what
 // is said is recorded as silence at the recording path and answered to SpeechToText.onResults as
-// "json;text;audiofile", json being {"text": {"text": "confidence-score"}}.
+// "json;text;audiofile", json being {"text": {"text": "start-duration"}} (seconds into the recording).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -13,7 +13,7 @@ namespace Parse
     {
         static string storeDirectory;
 
-        /// <summary>The store folder. Set it to choose (the Player's --parse); when unset: env PARSE_STORE_DIR, else ParseStore/ under persistentDataPath.</summary>
+        /// <summary>The store folder: the value set here (the Player sets none), else env PARSE_STORE_DIR, else ParseStore/ in the data folder (persistentDataPath, the Player's --data).</summary>
         public static string StoreDirectory
         {
             get

@@ -41,6 +41,9 @@ namespace UnityEngine
 	{
 		/// <summary>The controller's clips (from a view file: "Animator.clips": [{"clipName":..., "length":..., "events":[...]}]).</summary>
 		public AnimationClip[] clips = new AnimationClip[0];
+		/// <summary>The controller's entry state (from a view file: "Animator.defaultState"), entered when the animator is enabled.</summary>
+		public string defaultState;
+		void OnEnable() { if (!string.IsNullOrEmpty(defaultState)) Enter(defaultState); }
 		RuntimeAnimatorController controller;
 		public RuntimeAnimatorController runtimeAnimatorController
 		{

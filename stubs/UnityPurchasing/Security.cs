@@ -1,13 +1,9 @@
 // Stands in for Unity IAP's receipt validation (UnityEngine.Purchasing.Security) and for the
-// generated AppleTangle class. No key exists here: AppleTangle.Data() is empty, and a validator
-// given no tangle data refuses every receipt with IAPSecurityException. Given tangle bytes (a
-// test's own), it accepts only a well-formed Apple receipt as the stand-in store writes them;
-// nothing is signed, so there is nothing more to check.
+// generated AppleTangle class. No store key exists here: AppleTangle.Data() is empty, and both
+// validators refuse every receipt with IAPSecurityException.
 namespace UnityEngine.Purchasing.Security
 {
 	using System;
-	using System.Text;
-	using Newtonsoft.Json.Linq;
 
 	public class IAPSecurityException : Exception
 	{
@@ -40,36 +36,18 @@ namespace UnityEngine.Purchasing.Security
 
 	public class AppleValidator
 	{
-		readonly byte[] root;
-		public AppleValidator(byte[] appleRootCertificate) { root = appleRootCertificate; }
-		public AppleReceipt Validate(byte[] receiptData) =>
-			new AppleReceipt { inAppPurchaseReceipts = new[] { Receipts.Parse(root, receiptData == null ? null : Encoding.UTF8.GetString(receiptData)) } };
+		public AppleValidator(byte[] appleRootCertificate) { }
+		public AppleReceipt Validate(byte[] receiptData) => throw Receipts.Refused();
 	}
 
 	public class CrossPlatformValidator
 	{
-		readonly byte[] appleRoot;
-		public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { appleRoot = appleRootCert; }
-		public IPurchaseReceipt[] Validate(string unityIAPReceipt) => new IPurchaseReceipt[] { Receipts.Parse(appleRoot, unityIAPReceipt) };
+		public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { }
+		public IPurchaseReceipt[] Validate(string unityIAPReceipt) => throw Receipts.Refused();
 	}
 
 	static class Receipts
 	{
-		internal static AppleInAppPurchaseReceipt Parse(byte[] root, string receipt)
-		{
-			if (root == null || root.Length == 0)
-				throw new IAPSecurityException("No tangle data: the receipt cannot be verified");
-			try {
-				var o = JObject.Parse(receipt);
-				if ((string)o["Store"] != AppleAppStore.Name || o["TransactionID"] == null)
-					throw new IAPSecurityException("Not an Apple store receipt");
-				return new AppleInAppPurchaseReceipt {
-					productID = (string)o["ProductID"] ?? throw new IAPSecurityException("Receipt names no product"),
-					purchaseDate = (DateTime)o["PurchaseDate"],
-				};
-			} catch (Exception e) when (!(e is IAPSecurityException)) {
-				throw new IAPSecurityException("Unreadable receipt: " + e.Message);
-			}
-		}
+		internal static IAPSecurityException Refused() { return new IAPSecurityException("No store key here: the receipt cannot be verified"); }
 	}
 }
