@@ -96,6 +96,7 @@ public class UpgradeHandler : MonoBehaviour
 			OnUpgradeCompleted();
 			break;
 		default:
+			OnUpgradeCompleted();
 			break;
 		}
 	}

@@ -169,6 +169,11 @@ public class SettingsTests
 		Assert.Equal(5, (int)state["age"]);
 		Assert.True(File.Exists(data + "/similarity.csv"));
 		Assert.True(File.Exists(data + "/appassets/features"));
+
+		PlayerPrefs.SetString(Settings.APP_VERSION, "2.4.1");  // a release the upgrade does not list
+		screen = StartTests.Run(StartTests.Start(data), "wait 2", "screen");
+		Assert.Equal("2.5", PlayerPrefs.GetString(Settings.APP_VERSION));
+		Assert.Contains("<at_the_store_meta/cover>", screen);
 	}
 
 	[Fact]
