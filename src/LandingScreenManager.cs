@@ -20,6 +20,7 @@ public class LandingScreenManager : MonoBehaviour
     private string speechRecogStatus = string.Empty;
 
     private Coroutine wormCorutine = null;
+    private GameObject popup_AgeSelection = null;
 
     public const string UserName = "USERNAME";
     public const string Phone = "PHONE";
@@ -84,9 +85,9 @@ public class LandingScreenManager : MonoBehaviour
 
     public void UpdateUI()
     {
-        if (micStatus.Equals("granted") && speechRecogStatus.Equals("authorized"))
+        if (micStatus.Equals("granted") && speechRecogStatus.Equals("authorized") && popup_AgeSelection == null)
         {
-            GameObject popup_AgeSelection = ResourceLoader.instance.CreatePopup_AgeSelection();
+            popup_AgeSelection = ResourceLoader.instance.CreatePopup_AgeSelection();
             GameObject firstSceneCanvas = GameObject.FindGameObjectWithTag("FirstSceneCanvas");
             popup_AgeSelection.transform.SetParent(firstSceneCanvas.transform, false);
             popup_AgeSelection.transform.localPosition = new Vector3 (0f, 0f, 0f);

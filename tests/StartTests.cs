@@ -37,8 +37,10 @@ public class StartTests
 		Assert.Contains("Popup_Features", first);
 		Run(host, "tap button_Next", "tap button_Next", "tap button_Start", "wait 1");
 		Assert.Contains("button_GrantPermission", Run(host, "screen"));
-		Run(host, "tap button_GrantPermission", "wait 1");
-		Assert.Contains("Age5", Run(host, "screen"));
+		Run(host, "tap button_GrantPermission", "wait 1", "tap button_GrantPermission");
+		string ages = Run(host, "screen");
+		Assert.Contains("Age5", ages);
+		Assert.Single(ages.Split('\n'), l => l.Contains("UIAgeSelection"));  // a second press makes no second popup
 		Run(host, "tap Age5", "wait 12");
 
 		Assert.Equal("BookSelection", SceneManager.GetActiveScene().name);
