@@ -51,6 +51,7 @@ namespace UserStateManagement
 		public AppStateMachine(string _name, S _item){
 			name = _name;
 			CurrentState = _item;
+			StateMachine = new List<AppStateTransition<S,T>> ();
 		}
 		
 		/// <summary>
@@ -61,6 +62,7 @@ namespace UserStateManagement
 		/// <param name="transitions">Transitions.</param>
 		public AppStateMachine (string _name, S initState, List<AppStateTransition<S,T>> transitions)
 		{
+			name = _name;
 			StateMachine = transitions;
 			CurrentState = initState;
 		}
