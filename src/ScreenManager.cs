@@ -33,7 +33,7 @@ public class ScreenManager : MonoBehaviour
         }
         else
         {
-            Destroy(this);
+            Destroy(gameObject);
         }
     }
 

@@ -51,7 +51,7 @@ public class Settings : MonoBehaviour
         }
         else
         {
-            Destroy(this);
+            Destroy(gameObject);
         }
     }
 
