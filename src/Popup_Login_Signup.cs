@@ -152,7 +152,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
         user = new AppUser();
 
-        if(mobileNumberInput.text=="0000")
+        if(mobileNumberInput.text=="0000" && Settings.instance.DebugModeEnabled)
         {
             UnityEngine.Analytics.Analytics.SetUserId("0000");
         }
@@ -170,7 +170,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
     private bool ValidateUserInputData()
     {
-		if(mobileNumberInput.text=="0000")
+		if(mobileNumberInput.text=="0000" && Settings.instance.DebugModeEnabled)
 		{
 			return true;
 		}

@@ -61,6 +61,8 @@ public class AccountsTests
 
 		string wrong = SubscriptionsTests.Logged(host, "type otpInput 0000", "tap button_SignUp");
 		Assert.Contains("[Alert] " + "TEXT_HEADER_INCORRECT_OTP".Localize(), wrong);
+		string fixedNumber = SubscriptionsTests.Logged(host, "type mobileNumberInput 0000", "tap button_SignUp", "wait 1");
+		Assert.Contains("[Alert] " + "TEXT_HEADER_INVALID_MOBILE_NUMBER".Localize(), fixedNumber);
 		string otherNumber = SubscriptionsTests.Logged(host, "type mobileNumberInput 13900000000", "type otpInput " + code, "tap button_SignUp");
 		Assert.Contains("[Alert] " + "TEXT_HEADER_INVALID_MOBILE_NUMBER".Localize(), otherNumber);
 		Assert.False(FSUserUtility.IsRegisteredUser(ParseUser.CurrentUser));
