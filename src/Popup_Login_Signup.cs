@@ -46,6 +46,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
     private string verifyMobile = string.Empty;
     private string verificationCode = string.Empty;
+    private string signUpError = null;
 
     //BUTTON CLICK EVENTS;
     private void Initialize_ButtonClickEvents()
@@ -163,6 +164,11 @@ public class Popup_Login_Signup : MonoBehaviour
         }
         yield return StartCoroutine(SaveUser_Async(user));
         this.HideLoadingPopup();
+        if (signUpError != null)
+        {
+            new MobileNativeMessage("TEXT_HEADER_ERROR".Localize(), signUpError, "OK".Localize());
+            yield break;
+        }
         onUserCreated();
         HideScreen();
     }
@@ -229,7 +235,7 @@ public class Popup_Login_Signup : MonoBehaviour
             { "Mobile",user.countryCode+user.mobileNumber}
         };
 
-        yield return StartCoroutine(Login_Signup_Manager.instance.CreateAndSaveUser_Async(userInfo, null, false));
+        yield return StartCoroutine(Login_Signup_Manager.instance.CreateAndSaveUser_Async(userInfo, (error, parseUser) => { signUpError = error; }, false));
     }
 
     #region UnityLifecycle methods
