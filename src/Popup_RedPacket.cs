@@ -80,7 +80,7 @@ public class Popup_RedPacket : MonoBehaviour
 			modeValue = "test";
 		}
 
-		string shareLink = RemoteSettingsHelper.instance.InviteLink + "?ID=" + RedPackValue + "&mode=" + modeValue;
+		string shareLink = RemoteSettingsHelper.instance.InviteLink + "?ID=" + RedPackValue.MyEscapeURL() + "&mode=" + modeValue;
 			
 		if (m_weChatShareObject.m_isWeChatInstalled)
 		{

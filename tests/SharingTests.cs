@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -44,7 +46,9 @@ public class SharingTests
 		RedPackVIP row = new ParseQuery<RedPackVIP>().FindAsync().Result.Single();
 		Assert.Equal(ParseUser.CurrentUser?.Username ?? "None", row.UserName);
 		Assert.Equal(RemoteSettingsHelper.instance.NumberOfInviteTokens, row.NoOfTokens);
-		Assert.Contains(log, l => l.StartsWith("[WeChat] share") && l.Contains("?ID=" + row.VIPKey + "&mode=live"));
+		string link = log.Select(l => Regex.Match(l, @"^\[WeChat\] share .* link=(\S+)")).Single(m => m.Success).Groups[1].Value;
+		Assert.Equal(row.VIPKey, HttpUtility.ParseQueryString(new System.Uri(link).Query)["ID"]);
+		Assert.EndsWith("&mode=live", link);
 		Assert.DoesNotContain("Popup_RedPacket", StartTests.Run(host, "screen"));
 	}
 
