@@ -5,45 +5,45 @@ public class MixpanelAndroidUtils
 	public static void mixpanelSetToken(string mixToken){
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-			au.Call("mixpanelSetToken" , ojc , mixToken);
+			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				au.Call("mixpanelSetToken" , ojc , mixToken);
 		}
 	}
 
 	public static void mixpanelTrack(string eventName){
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-			au.Call("mixpanelTrack" , ojc , eventName);
+			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				au.Call("mixpanelTrack" , ojc , eventName);
 		}
 	}
 
 	public static void mixpanelTrackWithProps(string eventName, string propsKeys, string propsValues){
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-			au.Call("mixpanelTrackWithProps" , ojc , eventName, propsKeys, propsValues);
+			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				au.Call("mixpanelTrackWithProps" , ojc , eventName, propsKeys, propsValues);
 		}
 	}
 
 	public static void mixpanelSetSuperProperties(string propsKeys, string propsValues){
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-			au.Call("mixpanelSetSuperProperties" , ojc , propsKeys, propsValues);
+			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				au.Call("mixpanelSetSuperProperties" , ojc , propsKeys, propsValues);
 		}
 	}
 
 	public static void mixpanelUpdateProfile(string distinct_id, string propsKeys, string propsValues){
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-			au.Call("mixpanelUpdateProfile" , ojc , distinct_id, propsKeys, propsValues);
+			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				au.Call("mixpanelUpdateProfile" , ojc , distinct_id, propsKeys, propsValues);
 		}
 	}
 
@@ -51,9 +51,9 @@ public class MixpanelAndroidUtils
         Debug.Log("mixpanelSetPushToken unity0");
         using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]);
-            au.Call("mixpanelSetPushToken", ojc, pushToken);
+            using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+                au.Call("mixpanelSetPushToken", ojc, pushToken);
             Debug.Log("mixpanelSetPushToken unity1");
         }
     }

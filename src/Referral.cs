@@ -39,6 +39,11 @@ public class Referral : MonoBehaviour {
 		myTimer.Start ();
 	}
 
+	void OnDestroy()
+	{
+		myTimer.Dispose ();
+	}
+
 	public void MyTimeEvent (System.Object source, ElapsedEventArgs eea) {
 		timeTaken++;
 		Loom.QueueOnMainThread(() => {

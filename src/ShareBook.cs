@@ -62,11 +62,14 @@ public class ShareBook : MonoBehaviour
         Texture2D readableTextur2D = new Texture2D(texture2D.width, texture2D.height);
         readableTextur2D.ReadPixels(new Rect(0, 0, texture2D.width, texture2D.height), 0, 0);
         readableTextur2D.Apply();
+        RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(renderTexture);
 
         Vector2 size = GetSizeWithAspect(texture2D.width, texture2D.height);
 
         TextureScale.Bilinear(readableTextur2D, (int)size.x, (int)size.y);
         byte[] bytes = readableTextur2D.EncodeToPNG();
+        Destroy(readableTextur2D);
 
         return bytes;
     }

@@ -34,7 +34,8 @@ public class TextLocal : MonoBehaviour
             Debug.Log("WWW Ok!: " + www.text);
         }
         else {
-            Debug.Log("WWW Error: " + www.text);
+            Debug.Log("WWW Error: " + www.error);
         }
+        www.Dispose();
     }
 }

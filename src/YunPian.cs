@@ -32,7 +32,8 @@ public class YunPian : MonoBehaviour {
             Debug.Log("WWW Ok!: " + www.text);
         }
         else {
-            Debug.Log("WWW Error: " + www.text);
+            Debug.Log("WWW Error: " + www.error);
         }
+        www.Dispose();
     }
 }
