@@ -91,7 +91,7 @@ public class AndroidIAPManager : IAPManager
 
 		var info = new Dictionary<string, object>();
 		info["purchased"] = iapDetails.ID;
-	    info["purchased_date"] = end.ToUniversalTime().ToString();
+	    info["purchased_date"] = DateTime.UtcNow.ToString();
 		FSEventManager.Instance.UpdateProfile(info);
 	}
 

@@ -87,8 +87,8 @@ public class FSEventManager
 
 	/// <summary>
 	/// Takes the queued event out of the map, or makes a new one when none is queued. The timer is
-	/// stopped before the elapsed time is read. The time is minutes times sixty plus seconds, so 2
-	/// min 5.7 s gives "125". Analytics receives only the name and the caller's dictionary, which
+	/// stopped before the elapsed time is read. The time is in whole seconds, so 1 h 2 min 5.7 s
+	/// gives "3725". Analytics receives only the name and the caller's dictionary, which
 	/// may be null. The returned event holds the merged properties and the time.
 	/// </summary>
 	public MXPEvent SendEvent(string name, Dictionary<string,object> _properties = null)
@@ -113,7 +113,7 @@ public class FSEventManager
 		}
 
 		System.TimeSpan timer = mxpEvent.timer.Elapsed;
-		mxpEvent.AddProperty ("Total time taken", "" + (timer.Minutes * 60 + timer.Seconds));
+		mxpEvent.AddProperty ("Total time taken", "" + (int)timer.TotalSeconds);
         UpdateProfileWithStates();
         Analytics.instance.SendEvent (name, _properties);
         return mxpEvent;
@@ -151,9 +151,10 @@ public class FSEventManager
 			}
 		}
 		System.TimeSpan timer = mxpEvent.timer.Elapsed;
-		mxpEvent.AddProperty ("Total time taken", "" + (timer.Minutes * 60 + timer.Seconds));
+		mxpEvent.AddProperty ("Total time taken", "" + (int)timer.TotalSeconds);
 
-		SendEvent (name, _properties);
+		UpdateProfileWithStates ();
+		Analytics.instance.SendEvent (name, _properties);
 
 		return mxpEvent;
 	}

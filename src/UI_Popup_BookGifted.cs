@@ -59,7 +59,7 @@ public class UI_Popup_BookGifted : MonoBehaviour
 
             image_BookCover.SetCoverImage(bookcode, book.titleImage, localPath);
         }
-        catch (Exception){}
+        catch (Exception e){ DebugExtension.LogError("CANNOT LOAD COVER OF " + bookcode + " :" + e.Message); }
     }
 
 	public void ClosePanel()
