@@ -46,6 +46,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
     private string verifyMobile = string.Empty;
     private string verificationCode = string.Empty;
+    private string signUpError = null;
 
     //BUTTON CLICK EVENTS;
     private void Initialize_ButtonClickEvents()
@@ -152,7 +153,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
         user = new AppUser();
 
-        if(mobileNumberInput.text=="0000")
+        if(mobileNumberInput.text=="0000" && Settings.instance.DebugModeEnabled)
         {
             UnityEngine.Analytics.Analytics.SetUserId("0000");
         }
@@ -163,6 +164,11 @@ public class Popup_Login_Signup : MonoBehaviour
         }
         yield return StartCoroutine(SaveUser_Async(user));
         this.HideLoadingPopup();
+        if (signUpError != null)
+        {
+            new MobileNativeMessage("TEXT_HEADER_ERROR".Localize(), signUpError, "OK".Localize());
+            yield break;
+        }
         onUserCreated();
         HideScreen();
     }
@@ -170,7 +176,7 @@ public class Popup_Login_Signup : MonoBehaviour
 
     private bool ValidateUserInputData()
     {
-		if(mobileNumberInput.text=="0000")
+		if(mobileNumberInput.text=="0000" && Settings.instance.DebugModeEnabled)
 		{
 			return true;
 		}
@@ -229,7 +235,7 @@ public class Popup_Login_Signup : MonoBehaviour
             { "Mobile",user.countryCode+user.mobileNumber}
         };
 
-        yield return StartCoroutine(Login_Signup_Manager.instance.CreateAndSaveUser_Async(userInfo, null, false));
+        yield return StartCoroutine(Login_Signup_Manager.instance.CreateAndSaveUser_Async(userInfo, (error, parseUser) => { signUpError = error; }, false));
     }
 
     #region UnityLifecycle methods
