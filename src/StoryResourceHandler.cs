@@ -18,6 +18,7 @@ public class StoryResourceHandler : MonoBehaviour
     public const int TIME_INTERVAL =60; // in minutes
 
     private Dictionary<string, MetaVersionsLocal> metaVersionDict;
+    private bool metaVersionsRead;
    
     private string metaversionPath, booksRootDir, tempRootDir;
 
@@ -116,15 +117,21 @@ public class StoryResourceHandler : MonoBehaviour
         {
             string content = FileUtils.ReadContent(metaversionPath, true);
             metaVersionDict = JsonConvert.DeserializeObject<Dictionary<string, MetaVersionsLocal>>(content);
+            metaVersionsRead = metaVersionDict != null;
         }
         catch (Exception ex)
         {
-            metaVersionDict = new Dictionary<string, MetaVersionsLocal>();
         }
+        // an unread file starts again from the shipped one, as a missing file does
+        if (!metaVersionsRead)
+            metaVersionDict = JsonConvert.DeserializeObject<Dictionary<string, MetaVersionsLocal>>(FileUtils.ReadContentFromStreamingAssets("metaversions.json"));
     }
 
     public void DeleteInvalidBooksIfAny()
     {
+        // an unread metaversions file may have listed any of them: keep them all
+        if (!metaVersionsRead)
+            return;
         DirectoryInfo dirInfo = new DirectoryInfo(booksRootDir);
         DirectoryInfo[] dirs = dirInfo.GetDirectories();
 
@@ -242,7 +249,7 @@ public class StoryResourceHandler : MonoBehaviour
         {
             StoryResources temp = rList[i];
 			StoryResources sr;
-			if (allStoryResources.ContainsKey (temp.BookCode)) {
+			if (allStoryResources.ContainsKey (temp.BookCode) && allStoryResources [temp.BookCode].IsDownloaingContent ()) {
 				sr = allStoryResources [temp.BookCode];
 			} else {
 				allStoryResources [temp.BookCode] = temp;
@@ -472,7 +479,7 @@ public class StoryResourceHandler : MonoBehaviour
     {
         string booksBookPath = booksRootDir + bookcode;
         string tempBookPath = tempRootDir + bookcode;
-        if (Directory.Exists(booksBookPath))
+        if (Directory.Exists(booksBookPath) && !Directory.Exists(booksBookPath + "_old"))
         {
             Directory.Move(booksBookPath, booksBookPath + "_old");
         }
@@ -800,7 +807,7 @@ public class StoryResourceHandler : MonoBehaviour
                 ValidateDownloadedBookContent(bookcode);
 
             }
-            else if (status < DownloadState.CONTENT_VERIFIED)
+            else if (status <= DownloadState.CONTENT_VERIFIED)
             {
                 //Move
                 OnBookVerified(bookcode);

@@ -75,6 +75,32 @@ public class LibraryTests
 		Run(host, "wait 1");
 
 		Assert.Contains("Popup_BookDetails(Clone)", Run(host, "tap Section2/Book1", "wait 1", "screen"));
+
+		// the next re-query reads the catalogue afresh: a book the server marks deleted goes
+		string store = data + "/ParseStore/StoryResourcesAndroid.json";
+		File.WriteAllText(store, File.ReadAllText(store).Replace("\"active\"", "\"delete\""));
+		StoryResourceHandler.instance.MyTimeEvent(null, null);
+		Run(host, "wait 1");
+		Assert.False(Directory.Exists(data + "/Books/fox_crow"));
+	}
+
+	[Fact]
+	public void ARestartKeepsTheBooksOfATruncatedIndexAndMovesInAVerifiedDownload()
+	{
+		string data = NewData();
+		Seed(data);
+		NewUserInLibrary(data);
+		// fox_crow's next version was verified in temp/ when the app stopped, before it moved in
+		FileUtils.CopyDirectory(data + "/Books/fox_crow", data + "/temp/fox_crow", true);
+		File.WriteAllText(data + "/temp/fox_crow/v2.txt", "v2");
+		File.WriteAllText(data + "/temp/fox_crow_downloadProgress.json", "{\"MetaVersion\": 2, \"PageIndex\": 2, \"State\": \"CONTENT_VERIFIED\"}");
+		string index = File.ReadAllText(data + "/metaversions.json");
+		File.WriteAllText(data + "/metaversions.json", index.Substring(0, index.Length / 2));
+		string screen = Run(Start(data), "wait 3", "screen");
+
+		Assert.True(File.Exists(data + "/Books/daddy_and_me/daddy_and_me.json"));
+		Assert.Contains("<daddy_and_me_meta/cover>", screen);
+		Assert.True(File.Exists(data + "/Books/fox_crow/v2.txt"));
 	}
 
 	[Fact]

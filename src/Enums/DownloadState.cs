@@ -2,9 +2,9 @@
  * A book download's progress, saved by name in its download.json. The order is the order of the
  * steps, which StoryResourceHandler compares with < (e.g. "not yet CONTENT_DOWNLOADED").
  * CONTENT_TO_BE_UPDATED (verified content held back while the book is the current story) stands
- * before CONTENT_VERIFIED: on the next start ProcessDownloadedBook sends the states below
- * CONTENT_VERIFIED to OnBookVerified, which moves the book in once it is no longer the current
- * story, and clears the rest.
+ * before CONTENT_VERIFIED: on the next start ProcessDownloadedBook sends the states from
+ * CONTENT_VALIDATED up to CONTENT_VERIFIED to OnBookVerified, which moves the book in once it is no
+ * longer the current story, and clears STORY_UPDATED's leftovers.
  */
 public enum DownloadState
 {
