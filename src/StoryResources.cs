@@ -87,7 +87,9 @@ public class StoryResources : ParseObject {
 
     public IEnumerator DownloadMetaContent(Action<StoryResources, WWW, string, string> action, Action<string, float> onProgress = null)
     {
-        metaDownloadCompleted = action;
+        // each callback of the callers waiting on this download is called once
+        metaDownloadCompleted -= action;
+        metaDownloadCompleted += action;
         // download persistence of this class, one by one
         // checks if meta is already downloading, if it is then wait until it finishes.
         if (!downloadingMeta)
@@ -95,6 +97,7 @@ public class StoryResources : ParseObject {
             downloadingMeta = true;
             yield return DownloadResource(MetaContent.Url.AbsoluteUri, false, onProgress);
             downloadingMeta = false;
+            metaDownloadCompleted = null;
         }
         else
         {
@@ -109,7 +112,8 @@ public class StoryResources : ParseObject {
 
     public IEnumerator DownloadBookContent(Action<StoryResources, WWW, string, string> action, Action<string, float> onProgress = null)
     {
-        contentDownloadCompleted = action;
+        contentDownloadCompleted -= action;
+        contentDownloadCompleted += action;
         bool startDownload = false;
 
         // thread safe locking
@@ -127,6 +131,7 @@ public class StoryResources : ParseObject {
         {
             yield return DownloadResource(BookContent.Url.AbsoluteUri, true, onProgress);
             downloadingContent = false;
+            contentDownloadCompleted = null;
         }
         else
         {
