@@ -15,7 +15,7 @@ public class MLibrary
 
 	public void AddBookMetaData(MBookMetaData meta){
 
-
+		RemoveBookMeta (meta.bookcode);
 		metaDict[meta.bookcode] = meta;
 
 		if (!metaDictbyLevel.ContainsKey (meta.level)) {
@@ -34,6 +34,7 @@ public class MLibrary
 
 	public void RemoveBookMeta(string bookcode){
 		if (metaDict.ContainsKey (bookcode)) {
+			metaDictbyLevel [metaDict [bookcode].level].Remove (metaDict [bookcode]);
 			metaDict.Remove(bookcode);
 		}
 	}
