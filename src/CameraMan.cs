@@ -162,6 +162,7 @@ public class CameraMan : MonoBehaviour
 	void DragCamera ()
 	{
 		autoNavigate = false;
+		t_Move = 0.0f;
 		Vector3 toPosition = origin - diference;
 		MoveCamera (toPosition);
 	}
@@ -219,7 +220,7 @@ public class CameraMan : MonoBehaviour
 		restrictDrag_X = false;
 		restrictDrag_Y = false;
 
-		if (mousePositionBeforeDrag.x != Input.mousePosition.x && mousePositionBeforeDrag.y != Input.mousePosition.y) {
+		if (mousePositionBeforeDrag.x != Input.mousePosition.x || mousePositionBeforeDrag.y != Input.mousePosition.y) {
 			hasDragged = true;
 		} else {
 			hasDragged = false;

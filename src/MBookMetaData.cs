@@ -35,7 +35,7 @@ public class MBookMetaData
 		if (this.word_list != null) {
 			string[] words = this.word_list.Split (new[] { ';' });
 			foreach (string word in words) {
-				string word_without_level = word;
+				string word_without_level = word.ToLower();
 				if (word.Contains ("=")) {
 					word_without_level = word.Split (new[] { '=' })[0].ToLower();
 				}

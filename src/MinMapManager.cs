@@ -48,8 +48,11 @@ public class MinMapManager : MonoBehaviour
 	public void ShowMapButtons ()
 	{
 		parentNavButtons.SetActive (true);
-		button_HideMinMap.Show (1.0f);
-		button_ShowMinMap.Show (1.0f);
+		if (isShowingMiniMap) {
+			button_HideMinMap.Show (1.0f);
+		} else {
+			button_ShowMinMap.Show (1.0f);
+		}
 	}
 
 	/// <summary>

@@ -36,7 +36,8 @@ public class ResourceLoader : MonoBehaviour
 		}
 			
 		string fileUrl = PREFABPATH + _wordForm;
-		GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
+		GameObject prefab = Resources.Load<GameObject>(fileUrl);
+		GameObject shape = prefab != null ? Instantiate(prefab) : null;
 
 		if (shape == null) {
 			DebugExtension.LogError ("Cannot create Hint Shape from path :" + fileUrl);
@@ -178,7 +179,7 @@ public class ResourceLoader : MonoBehaviour
 
     public Sprite LoadSprite_WordForm(string partOfSpeech, string wordForm)
 	{
-		Sprite im = Resources.Load ("Images/WordForm/" + partOfSpeech + "/" + wordForm) as Sprite;
+		Sprite im = Resources.Load<Sprite> ("Images/WordForm/" + partOfSpeech + "/" + wordForm);
 		return im;
 	}
 	
