@@ -43,9 +43,9 @@ public class GamePageData
 			if (Regex.Match(this.sentence, "(^|\\W)" + word.wordName + "($|\\W)", RegexOptions.IgnoreCase).Success)
 			{
 				bool isLEFullyLearned = false;
-				if (learningModel.ContainsKey (word.wordName.ToLower ()))
+				if (learningModel.ContainsKey (word.wordName.ToLower ().Trim ()))
 				{
-					Dictionary<string, object> le = (Dictionary<string, object>)learningModel [word.wordName.ToLower ()];
+					Dictionary<string, object> le = (Dictionary<string, object>)learningModel [word.wordName.ToLower ().Trim ()];
 					int successCount = Convert.ToInt32 (le [GameState.Internal.LearningElementState.Status.ToString ()]);
 					isLEFullyLearned = (successCount >= RemoteSettingsHelper.instance.MAX_SUCCESS_COUNT);
 				}
@@ -86,7 +86,7 @@ public class GamePageData
 		{
 			bool isLEFullyLearned = false;
 			word.UpdateWordSetForLevel ();
-			if (hsLearningModel.ContainsKey (word.wordName.ToLower ()))
+			if (hsLearningModel.ContainsKey (word.wordName.ToLower ().Trim ()))
 			{
 				Dictionary<string, object> le = (Dictionary<string, object>)hsLearningModel [word.wordName.ToLower ()];
 				int correctAttempts = Convert.ToInt32 (le [GameState.Internal.HSLearningElementState.CorrectAttempts.ToString ()]);

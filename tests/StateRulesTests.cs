@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameState;
@@ -45,5 +46,20 @@ public class StateRulesTests
 		Assert.Equal(SubscriptionState.Expired, state.GetSubscriptionState());
 		Assert.True(state.HasValidSubscription("mommy_and_i"));
 		Assert.False(state.HasValidSubscription("at_the_store"));
+	}
+
+	[Fact]
+	public void AWordWithSpacesAroundItKeepsCountingItsChaseAndHideAndSeekResults()
+	{
+		AppStateController state = StartedState();
+		GameStateManager events = GameInitManager.instance.stateManager;
+		events.HandleEvent(TriggerEvent.OpenBook, new List<object> { "daddy_and_me", 0, 0, MiniGameType.Chase.ToString() });
+		for (int i = 0; i < 2; i++)
+		{
+			events.HandleEvent(TriggerEvent.PuzzleDone, new List<object> { new PuzzleResult { wordName = " cake ", accuracy = 80 } });
+			events.HandleEvent(TriggerEvent.HSPuzzleDone, new List<object> { new HSPuzzleResult { wordName = " cake " } });
+		}
+		Assert.Equal(2, Convert.ToInt32(state.GetLearningElementDict("cake")["Attempts"]));
+		Assert.Equal(2, Convert.ToInt32(((Dictionary<string, object>)state.GetHSLearningModel()["cake"])["CorrectAttempts"]));
 	}
 }

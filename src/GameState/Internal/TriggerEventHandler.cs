@@ -412,8 +412,8 @@ namespace GameState.Internal
 
 			Debug.Log("UpdateLEState:"+ JsonConvert.SerializeObject(elementData));
 
-			gameStateHandle.UpdateState(GameStateName.LearningModel, wordName.ToLower(), elementData);
-			leData.UpdateLearningElement(wordName.ToLower(), elementData);
+			gameStateHandle.UpdateState(GameStateName.LearningModel, wordName.ToLower().Trim(), elementData);
+			leData.UpdateLearningElement(wordName.ToLower().Trim(), elementData);
 		}
 
 		public void UpdateWordStreakAndBadges()
@@ -605,7 +605,7 @@ namespace GameState.Internal
 
 			Debug.Log("UpdateLEState:" + JsonConvert.SerializeObject(elementData));
 
-			gameStateHandle.UpdateState(GameStateName.HideAndSeekLearningModel, wordName.ToLower(), elementData);
+			gameStateHandle.UpdateState(GameStateName.HideAndSeekLearningModel, wordName.ToLower().Trim(), elementData);
 		}
 
 	}
