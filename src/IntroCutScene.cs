@@ -166,23 +166,23 @@ public class IntroCutScene : MonoBehaviour
 
 		private IEnumerator PlayNarration_Chinese_Async ()
 		{
-				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_Chinese));
+				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_Chinese, Language.Chinese));
 		}
 
 		private IEnumerator PlayNarration_English_Async ()
 		{
-				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_English));
+				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_English, Language.English));
 		}
  
 
-		private IEnumerator PlayNarration_Async (List<AudioClip> _audioClips, List<string> _paragraphTexts)
+		private IEnumerator PlayNarration_Async (List<AudioClip> _audioClips, List<string> _paragraphTexts, Language language)
 		{
 				// The clip count, not the text count, decides how many paragraphs play, and each
 				// waits for the previous one to finish.
 				for (var i = 0; i < _audioClips.Count; i++) {
 						var _clip = _audioClips [i];
 						var _text = (i < _paragraphTexts.Count) ? _paragraphTexts [i] : string.Empty;
-						yield return StartCoroutine (PlayFromAudioOrFallBackToTTS (_clip, _text, Language.Chinese));
+						yield return StartCoroutine (PlayFromAudioOrFallBackToTTS (_clip, _text, language));
 				}
 		}
 
