@@ -215,6 +215,8 @@ public class MiniGameManager : GamesManager
 		else
 		{
 			DebugExtension.LogError("wordlist file not exist:" + bookcode);
+			ResourceLoader.instance.ShowInformationPopup(StringExtensions.Localize("TEXT_INFO_CONTENT_NOT_AVAILABLE"), null);
+			ExitGame();
 		}
 	}
 
@@ -1370,7 +1372,8 @@ public class MiniGameManager : GamesManager
 		Show();
         
 		InitializeGame(code, pageIndex);
-		ExecuteChasing();
+		if (isShowing)
+			ExecuteChasing();
 
 		if (showFade)
 		{

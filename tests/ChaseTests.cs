@@ -89,6 +89,21 @@ public class ChaseTests
 	}
 
 	[Fact]
+	public void ResumingABookWithoutItsWordListSaysTheContentIsNotAvailable()
+	{
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		StartTests.NewUserInLibrary(data);
+		GameInitManager.instance.stateManager.HandleEvent(GameState.TriggerEvent.OpenBook,
+			new List<object> { "mommy_and_i", 2, 0, MiniGameType.Chase.ToString() });
+		File.Delete(Application.persistentDataPath + "/Books/mommy_and_i/wordlist.json");
+
+		PlayerHost host = StartTests.Start(data);
+		string screen = StartTests.Run(host, "wait 12", "tap button_Resume", "wait 30", "screen");
+		Assert.Contains("TEXT_INFO_CONTENT_NOT_AVAILABLE".Localize(), screen);
+		Assert.False(Game.isShowing);
+	}
+
+	[Fact]
 	public void ThePhonemeButtonFreezesTheGameWhileItsSoundsPlayAndASecondTapStopsIt()
 	{
 		PlayerHost host = AtFirstWord();
