@@ -1491,6 +1491,7 @@ public class MiniGameManager : GamesManager
 		{
 			matchedString = (string)matchResult[1];
 			isSpokenCorrectly = true;
+			hasDetectedCorrectWord = true;
 
 			StartCoroutine(WordSpokenProperly(spokenString, true)); //true => spoken correctly
 		}
