@@ -57,6 +57,7 @@ public class UI_Canvas_Timer : MonoBehaviour
 	Sprite sprite_CorrectAnswer_Complete;
 
 	float colorChangeTime = 0f;
+	Coroutine coroutine_WarningSound;
 
 	public Transform parentGameManager;
 	TimerRanOutListener timerRanOutListener;
@@ -299,7 +300,7 @@ public class UI_Canvas_Timer : MonoBehaviour
             return;
         }
 
-        StartCoroutine(PlayWarningSound_Async());
+        coroutine_WarningSound = StartCoroutine(PlayWarningSound_Async());
     }
 
     IEnumerator PlayWarningSound_Async()
@@ -327,6 +328,11 @@ public class UI_Canvas_Timer : MonoBehaviour
 
     void StopAudio()
     {
+        if (coroutine_WarningSound != null)
+        {
+            StopCoroutine(coroutine_WarningSound);
+            coroutine_WarningSound = null;
+        }
         audioSource.Stop();
     }
 

@@ -89,6 +89,18 @@ public class ChaseTests
 	}
 
 	[Fact]
+	public void AWordSaidJustAfterTheTimersWarningLeavesNoWarningSoundPlaying()
+	{
+		PlayerHost host = AtFirstWord();
+		SayRunningWords(host, 2 + 1);
+		UI_Canvas_Timer timer = Game.timer;
+		for (int i = 0; i < 600 && !(Game.recorder.isRecording && timer.time > Mathf.Ceil(timer.timeLimit * 0.6f)); i++)
+			host.Execute("wait 0.1");
+		StartTests.Run(host, "say " + Game.currentUiword.mWord.wordName, "wait 3");
+		Assert.False(timer.audioSource.isPlaying);
+	}
+
+	[Fact]
 	public void ResumingABookWithoutItsWordListSaysTheContentIsNotAvailable()
 	{
 		string data = Directory.CreateTempSubdirectory("test-").FullName;
