@@ -390,6 +390,7 @@ public class Prompt : MonoBehaviour {
 		float waitTime = AnimatorUtils.GetAnimationClipLength (hintingHand, "Tap");
 
 		yield return new WaitForSeconds(waitTime);
+		handEnumerator = ShowHand_Tap_Async (posGameObject);
 		StartCoroutine (handEnumerator);
 	}
 

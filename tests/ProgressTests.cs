@@ -128,6 +128,12 @@ public class ProgressTests
 		string data = Data();
 		PlayerHost host = StartTests.NewUserInLibrary(data);
 		Assert.True(HandTapped());
+		// the hand taps again after each tap's clip
+		Engine.Run(0.1f);
+		Animator hand = PromptManager.instance.GetComponentsInChildren<Animator>().First(a => a.Record.Contains("play Tap"));
+		int taps = hand.Record.Count(r => r == "play Tap");
+		Engine.Run(3.5f);
+		Assert.True(hand.Record.Count(r => r == "play Tap") >= taps + 3);
 		StartTests.Run(host, "tap Book1");
 
 		StartTests.Run(StartTests.Start(data), "wait 12");
