@@ -129,6 +129,8 @@ namespace SpeechRecognition.Internal
 
 		public static List<object> AlignScore(List<string> a, List<string> b, double W1 = 1.0, Comparator s = null)
 		{
+			if (s == null)
+				s = (x, y) => x.Equals(y) ? 1.0 : 0.0;
 			List<List<List<object>>> scoringMatrix = ScoringMatrix(a, b, W1, s);
 			List<object> max = MaxScore(scoringMatrix);
 			List<List<int>> tb = Trackback(scoringMatrix, (List<int>)max[0]);
