@@ -168,12 +168,11 @@ namespace SpeechRecognition.Internal
 				int index = actual.IndexOf(checkString);
 				if (index != -1)
 				{
-					matchedString += checkString;
-					List<object> Listobj = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString);
+					List<object> Listobj = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString + checkString);
 					flag = (bool)Listobj[0];
-					matchedString = (string)Listobj[1];
 					if (flag)
 					{
+						matchedString = (string)Listobj[1];
 						break;
 					}
 				}
