@@ -52,7 +52,7 @@ namespace SpeechRecognition.Internal
 				{
 					string word = ex.Get<string>("Word");
 					IList<string> wordMapList = ex.Get<IList<string>>("ExceptionList");
-					wordMap[word] = wordMapList;
+					wordMap[word.ToLower()] = wordMapList.Select(w => w.ToLower()).ToList();
 				}
 			});
 		}
