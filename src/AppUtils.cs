@@ -181,7 +181,7 @@ public class AppUtils
             {
                 MPage page = book.pages[pageIndex];
                 int pageIndexCount = pagesAdded.Where(x => x == pageIndex).Count();
-                if(Regex.Match(page.en_text, @"(^|\W)" + hiddenWord.wordName + @"($|\W)", RegexOptions.IgnoreCase).Success && pageIndexCount < 3)
+                if(Regex.Match(page.en_text, @"(^|\W)" + Regex.Escape(hiddenWord.wordName) + @"($|\W)", RegexOptions.IgnoreCase).Success && pageIndexCount < 3)
                 {
                     pagesAdded.Add(pageIndex);
                     thisWordCount++;

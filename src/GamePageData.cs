@@ -40,7 +40,7 @@ public class GamePageData
 				continue;
 			}
 
-			if (Regex.Match(this.sentence, "(^|\\W)" + word.wordName + "($|\\W)", RegexOptions.IgnoreCase).Success)
+			if (Regex.Match(this.sentence, "(^|\\W)" + Regex.Escape(word.wordName) + "($|\\W)", RegexOptions.IgnoreCase).Success)
 			{
 				bool isLEFullyLearned = false;
 				if (learningModel.ContainsKey (word.wordName.ToLower ().Trim ()))

@@ -1051,7 +1051,7 @@ public class HideAndSeekManager : GamesManager
 		// find the first match from the hiding words
 		foreach (HideAndSeekWord word in hsWordsToShowInGame)
 		{
-			bool isMatch = Regex.Match(currentPageData.sentence, "(^|\\W)" + word.wordName + "($|\\W)", RegexOptions.IgnoreCase).Success;
+			bool isMatch = Regex.Match(currentPageData.sentence, "(^|\\W)" + Regex.Escape(word.wordName) + "($|\\W)", RegexOptions.IgnoreCase).Success;
 			if (isMatch && !previousWord.Equals(word))
 			{
 				previousWord = word;
@@ -1064,7 +1064,7 @@ public class HideAndSeekManager : GamesManager
 		{
 			foreach (HideAndSeekWord word in currentPageData.GetHSWordsLearnt())
 			{
-				bool isMatch = Regex.Match(currentPageData.sentence, "(^|\\W)" + word.wordName + "($|\\W)", RegexOptions.IgnoreCase).Success;
+				bool isMatch = Regex.Match(currentPageData.sentence, "(^|\\W)" + Regex.Escape(word.wordName) + "($|\\W)", RegexOptions.IgnoreCase).Success;
 				if (isMatch && !previousWord.Equals(word))
 				{
 					previousWord = word;
@@ -1077,7 +1077,7 @@ public class HideAndSeekManager : GamesManager
 
 			if (resultList.Count == 0)
 			{
-				if (!previousWord.wordName.Equals(String.Empty) && Regex.Match(currentPageData.sentence, "(^|\\W)" + previousWord.wordName + "($|\\W)", RegexOptions.IgnoreCase).Success)
+				if (!previousWord.wordName.Equals(String.Empty) && Regex.Match(currentPageData.sentence, "(^|\\W)" + Regex.Escape(previousWord.wordName) + "($|\\W)", RegexOptions.IgnoreCase).Success)
 				{
 					resultList.Add(previousWord);
 				}
