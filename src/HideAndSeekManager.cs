@@ -1095,7 +1095,7 @@ public class HideAndSeekManager : GamesManager
 		var uiWord = CreateUIWord(resultList[0]);
 		if (uiWord != null)
 		{
-			if (!hidingWords.Contains(uiWord))
+			if (!hidingWords.Exists(w => w.hsWord.Equals(uiWord.hsWord)))
 			{
 				hidingWords.Add(uiWord);
 			}
