@@ -1276,6 +1276,8 @@ public class HideAndSeekManager : GamesManager
 	public override void ExitGame()
 	{
 		PromptManager.instance.StopPrompting();
+		MeasureShaking.instance.enableShake = false;
+		MeasureShaking.instance.SetOnDeviceShakenAction(null);
 
 		GameSupportManagers.instance.scoreManager.HideScoreDisplay();
 		GameSupportManagers.instance.pauseMenu.ToggleGameMode(false);
