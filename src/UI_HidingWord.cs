@@ -130,14 +130,17 @@ public abstract class UI_HidingWord : UI_Word
 
 				// lerping the angle with a timer normally, can restrict to a portion of the 360, here 0-1 to always rotate to a angle going forward
 				rigidBody2D.velocity = new Vector2 (0, 0);
+				rigidBody2D.angularVelocity = 0f;
 				// The rotation branch either eases the angle toward 0 with MoveRotation or, in the
 				// settled case, starts the walk home. SmoothStep clamps RotationSpeed to 0..1; a
-				// value of 0.5 gives 0.5, which halves the remaining angle each step.
-				if (-5 > transform.localRotation.z || transform.localRotation.z > 5) {
+				// value of 0.5 gives 0.5, which halves the remaining angle each step. The angle is
+				// read in degrees, from -180 to 180.
+				float angle = Mathf.Repeat (transform.localEulerAngles.z + 180f, 360f) - 180f;
+				if (-5 > angle || angle > 5) {
 
 					rigidBody2D.MoveRotation (Mathf.LerpAngle (rigidBody2D.rotation, 0, Mathf.SmoothStep (0f, 1f, RotationSpeed)));
 
-				} else if (-5 <= transform.localRotation.z && transform.localRotation.z <= 5 && !isMovingBackToHidingPlace) {
+				} else if (-5 <= angle && angle <= 5 && !isMovingBackToHidingPlace) {
 
 					// Rotation is frozen at 0 so the kinematic walk starts upright.
 					// MoveBackToHidingPlace sets isMovingBackToHidingPlace, so this branch does
