@@ -938,6 +938,7 @@ public class AudioManager : MonoBehaviour
 					yield return new WaitForEndOfFrame();
 				}
 			}
+			audioLoader.Dispose();
 		}
 	}
 
