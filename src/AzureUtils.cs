@@ -47,7 +47,7 @@ public class AzureUtils
 			if (azureRecognition != null) {
 				wavPath = azureRecognition.Call<string> ("ConvertToWave", pcmPath, tmpPath);
 				wavPath = "file://" + wavPath;
-				if( !pcmPath.Equals( wavPath)){
+				if( !pcmPath.Equals( wavPath.Replace("file://", string.Empty))){
 					File.Delete(pcmPath.Replace("file://", string.Empty));
 				}
 			}
