@@ -2,8 +2,8 @@
  * Plays the pre-story intro when settings enable it: loads the narration clips and zooms the
  * background over their combined length. Meanwhile it plays each paragraph's clip, or speaks its
  * text by TTS when the clip is missing, and then closes. Close, reached at the end or from the
- * skip button, clears the cut-scene flag, shows the intro manager and destroys the parent canvas,
- * which also ends this component's coroutines.
+ * skip button, stops the speech, clears the cut-scene flag, shows the intro manager and destroys
+ * the parent canvas, which also ends this component's coroutines.
  */
 using UnityEngine;
 using System.Collections;
@@ -230,6 +230,10 @@ public class IntroCutScene : MonoBehaviour
 
 		public void Close ()
 		{
+				canPlayAudio = false;
+				if (TTS.TTSManager.instance.isSpeaking ()) {
+						TTS.TTSManager.instance.Speak (string.Empty, Settings.instance.language, false);
+				}
 				GameSupportManagers.instance.isShowingIntroCutScene = false;
 				GameSupportManagers.instance.introManager.Show (true);
 				// Destroying the parent removes the whole cut-scene canvas, including this object,
