@@ -748,8 +748,8 @@ public class MiniGameManager : GamesManager
 	bool IsCloseVectors(Vector2 vector1, Vector2 vector2, float distanceDelta)
 	{
 		if (
-			(vector1.x - distanceDelta) >= vector2.x && (vector1.x + distanceDelta) <= vector2.x &&
-			(vector1.y - distanceDelta) >= vector2.y && (vector1.y + distanceDelta) <= vector2.y
+			(vector1.x - distanceDelta) <= vector2.x && (vector1.x + distanceDelta) >= vector2.x &&
+			(vector1.y - distanceDelta) <= vector2.y && (vector1.y + distanceDelta) >= vector2.y
 		)
 		{
 			return true;
