@@ -2095,7 +2095,7 @@ public class MiniGameManager : GamesManager
 		word.PlayJumpAnimation();
 		word.myButton.interactable = false;
 
-		float waitTime = AnimatorUtils.GetAnimationClipLength(currentUiword.animator, "Jump");
+		float waitTime = AnimatorUtils.GetAnimationClipLength(word.animator, "Jump");
 
 		yield return new WaitForSeconds(waitTime+0.1f);
 
