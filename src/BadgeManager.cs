@@ -225,6 +225,20 @@ public class BadgeManager
             }
         }
         
+        if(badge.badgeType == BadgeType.SentencesSpoken) 
+		{
+            if (isMany)
+            {
+			    localizedText = string.Format(BADGE_TEXT_SENTENCE_SPOKEN_COUNT_MANY.Localize(), badge.badgeLevel);
+			    englishText = string.Format(GetEnglishTextForKey(BADGE_TEXT_SENTENCE_SPOKEN_COUNT_MANY), badge.badgeLevel);
+            }
+            else
+            {
+                localizedText = BADGE_TEXT_SENTENCE_SPOKEN_COUNT_ONE.Localize();
+                englishText = GetEnglishTextForKey(BADGE_TEXT_SENTENCE_SPOKEN_COUNT_ONE);
+            }
+        }
+        
         if(badge.badgeType == BadgeType.BookStreak) 
 		{
 			if (isMany)
