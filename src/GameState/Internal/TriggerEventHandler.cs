@@ -292,7 +292,7 @@ namespace GameState.Internal
 				if (bookdata.ContainsKey("score"))
 				{
 					int old_score = Convert.ToInt32(bookdata["score"]);
-					if (score < old_score)
+					if (score <= old_score)
 					{
 						score = old_score;
 					}
