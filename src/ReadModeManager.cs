@@ -109,7 +109,8 @@ public class ReadModeManager : MonoBehaviour {
 			System.IO.Directory.CreateDirectory(recFolderPath);
 			AudioManager.instance.PauseBGMusic ();
 			recorder.ShowRecordButton ();
-			recorder.StartRecording ( recFolderPath + "/" + UI_Book.CurrentPage.GetText().Replace(" ","_").Replace(".",string.Empty), true);
+			string fileName = System.Text.RegularExpressions.Regex.Replace (UI_Book.CurrentPage.GetText().Replace(" ","_"), @"\W", string.Empty);
+			recorder.StartRecording ( recFolderPath + "/" + fileName.Substring (0, Mathf.Min (fileName.Length, 100)), true);
 			timer.StartTimer (0f, Vector2.zero, false, false);
 		} else {
             FSEventManager.Instance.SendEvent("another bug found - duplicate startrecording called when codepath is" + currentCodePath + "from codepath" + codepath);
