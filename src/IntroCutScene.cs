@@ -2,8 +2,8 @@
  * Plays the pre-story intro when settings enable it: loads the narration clips and zooms the
  * background over their combined length. Meanwhile it plays each paragraph's clip, or speaks its
  * text by TTS when the clip is missing, and then closes. Close, reached at the end or from the
- * skip button, clears the cut-scene flag, shows the intro manager and destroys the parent canvas,
- * which also ends this component's coroutines.
+ * skip button, stops the speech, clears the cut-scene flag, shows the intro manager and destroys
+ * the parent canvas, which also ends this component's coroutines.
  */
 using UnityEngine;
 using System.Collections;
@@ -166,23 +166,23 @@ public class IntroCutScene : MonoBehaviour
 
 		private IEnumerator PlayNarration_Chinese_Async ()
 		{
-				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_Chinese));
+				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_Chinese, Language.Chinese));
 		}
 
 		private IEnumerator PlayNarration_English_Async ()
 		{
-				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_English));
+				yield return StartCoroutine (PlayNarration_Async (this.audioClips_Narration, this.text_Narrative_English, Language.English));
 		}
  
 
-		private IEnumerator PlayNarration_Async (List<AudioClip> _audioClips, List<string> _paragraphTexts)
+		private IEnumerator PlayNarration_Async (List<AudioClip> _audioClips, List<string> _paragraphTexts, Language language)
 		{
 				// The clip count, not the text count, decides how many paragraphs play, and each
 				// waits for the previous one to finish.
 				for (var i = 0; i < _audioClips.Count; i++) {
 						var _clip = _audioClips [i];
 						var _text = (i < _paragraphTexts.Count) ? _paragraphTexts [i] : string.Empty;
-						yield return StartCoroutine (PlayFromAudioOrFallBackToTTS (_clip, _text, Language.Chinese));
+						yield return StartCoroutine (PlayFromAudioOrFallBackToTTS (_clip, _text, language));
 				}
 		}
 
@@ -230,6 +230,10 @@ public class IntroCutScene : MonoBehaviour
 
 		public void Close ()
 		{
+				canPlayAudio = false;
+				if (TTS.TTSManager.instance.isSpeaking ()) {
+						TTS.TTSManager.instance.Speak (string.Empty, Settings.instance.language, false);
+				}
 				GameSupportManagers.instance.isShowingIntroCutScene = false;
 				GameSupportManagers.instance.introManager.Show (true);
 				// Destroying the parent removes the whole cut-scene canvas, including this object,

@@ -215,6 +215,8 @@ public class MiniGameManager : GamesManager
 		else
 		{
 			DebugExtension.LogError("wordlist file not exist:" + bookcode);
+			ResourceLoader.instance.ShowInformationPopup(StringExtensions.Localize("TEXT_INFO_CONTENT_NOT_AVAILABLE"), null);
+			ExitGame();
 		}
 	}
 
@@ -746,8 +748,8 @@ public class MiniGameManager : GamesManager
 	bool IsCloseVectors(Vector2 vector1, Vector2 vector2, float distanceDelta)
 	{
 		if (
-			(vector1.x - distanceDelta) >= vector2.x && (vector1.x + distanceDelta) <= vector2.x &&
-			(vector1.y - distanceDelta) >= vector2.y && (vector1.y + distanceDelta) <= vector2.y
+			(vector1.x - distanceDelta) <= vector2.x && (vector1.x + distanceDelta) >= vector2.x &&
+			(vector1.y - distanceDelta) <= vector2.y && (vector1.y + distanceDelta) >= vector2.y
 		)
 		{
 			return true;
@@ -1370,7 +1372,8 @@ public class MiniGameManager : GamesManager
 		Show();
         
 		InitializeGame(code, pageIndex);
-		ExecuteChasing();
+		if (isShowing)
+			ExecuteChasing();
 
 		if (showFade)
 		{
@@ -1488,6 +1491,7 @@ public class MiniGameManager : GamesManager
 		{
 			matchedString = (string)matchResult[1];
 			isSpokenCorrectly = true;
+			hasDetectedCorrectWord = true;
 
 			StartCoroutine(WordSpokenProperly(spokenString, true)); //true => spoken correctly
 		}
@@ -2091,7 +2095,7 @@ public class MiniGameManager : GamesManager
 		word.PlayJumpAnimation();
 		word.myButton.interactable = false;
 
-		float waitTime = AnimatorUtils.GetAnimationClipLength(currentUiword.animator, "Jump");
+		float waitTime = AnimatorUtils.GetAnimationClipLength(word.animator, "Jump");
 
 		yield return new WaitForSeconds(waitTime+0.1f);
 

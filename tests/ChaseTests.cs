@@ -89,6 +89,33 @@ public class ChaseTests
 	}
 
 	[Fact]
+	public void AWordSaidJustAfterTheTimersWarningLeavesNoWarningSoundPlaying()
+	{
+		PlayerHost host = AtFirstWord();
+		SayRunningWords(host, 2 + 1);
+		UI_Canvas_Timer timer = Game.timer;
+		for (int i = 0; i < 600 && !(Game.recorder.isRecording && timer.time > Mathf.Ceil(timer.timeLimit * 0.6f)); i++)
+			host.Execute("wait 0.1");
+		StartTests.Run(host, "say " + Game.currentUiword.mWord.wordName, "wait 3");
+		Assert.False(timer.audioSource.isPlaying);
+	}
+
+	[Fact]
+	public void ResumingABookWithoutItsWordListSaysTheContentIsNotAvailable()
+	{
+		string data = Directory.CreateTempSubdirectory("test-").FullName;
+		StartTests.NewUserInLibrary(data);
+		GameInitManager.instance.stateManager.HandleEvent(GameState.TriggerEvent.OpenBook,
+			new List<object> { "mommy_and_i", 2, 0, MiniGameType.Chase.ToString() });
+		File.Delete(Application.persistentDataPath + "/Books/mommy_and_i/wordlist.json");
+
+		PlayerHost host = StartTests.Start(data);
+		string screen = StartTests.Run(host, "wait 12", "tap button_Resume", "wait 30", "screen");
+		Assert.Contains("TEXT_INFO_CONTENT_NOT_AVAILABLE".Localize(), screen);
+		Assert.False(Game.isShowing);
+	}
+
+	[Fact]
 	public void ThePhonemeButtonFreezesTheGameWhileItsSoundsPlayAndASecondTapStopsIt()
 	{
 		PlayerHost host = AtFirstWord();

@@ -52,7 +52,7 @@ namespace SpeechRecognition.Internal
 				{
 					string word = ex.Get<string>("Word");
 					IList<string> wordMapList = ex.Get<IList<string>>("ExceptionList");
-					wordMap[word] = wordMapList;
+					wordMap[word.ToLower()] = wordMapList.Select(w => w.ToLower()).ToList();
 				}
 			});
 		}
@@ -168,12 +168,11 @@ namespace SpeechRecognition.Internal
 				int index = actual.IndexOf(checkString);
 				if (index != -1)
 				{
-					matchedString += checkString;
-					List<object> Listobj = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString);
+					List<object> Listobj = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString + checkString);
 					flag = (bool)Listobj[0];
-					matchedString = (string)Listobj[1];
 					if (flag)
 					{
+						matchedString = (string)Listobj[1];
 						break;
 					}
 				}
