@@ -88,7 +88,7 @@ public class GamePageData
 			word.UpdateWordSetForLevel ();
 			if (hsLearningModel.ContainsKey (word.wordName.ToLower ().Trim ()))
 			{
-				Dictionary<string, object> le = (Dictionary<string, object>)hsLearningModel [word.wordName.ToLower ()];
+				Dictionary<string, object> le = (Dictionary<string, object>)hsLearningModel [word.wordName.ToLower ().Trim ()];
 				int correctAttempts = Convert.ToInt32 (le [GameState.Internal.HSLearningElementState.CorrectAttempts.ToString ()]);
 				isLEFullyLearned = (correctAttempts > 3);
 			}

@@ -36,6 +36,6 @@ public class SubscriptionStatusBoard : MonoBehaviour {
     }
 
     public void OnButtonClick_Subscribe() {
-        GameSupportManagers.instance.introManager.ShowSubscriptionScreen ("library");
+        GameSupportManagers.instance.introManager.ShowSubscriptionScreen (screen);
     }
 }
