@@ -35,10 +35,9 @@ public abstract class Popup_BillBoardImage : MonoBehaviour
     public void ShowPage(string bookcode, int index, Vector3 _toPos, Action _beginAction, Action _middleAction, Action _endAction)
     {
         Debug.Log("SHOW BILLBOARD PAGE");
-        Initialize(bookcode, index, _toPos, _beginAction, _middleAction, _endAction);
         try
         {
-       
+            Initialize(bookcode, index, _toPos, _beginAction, _middleAction, _endAction);
             if (mPage != null)
             {
                 pageCoroutine = StartCoroutine(PlayAnimation_Async());

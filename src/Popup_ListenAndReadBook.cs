@@ -72,8 +72,8 @@ public class Popup_ListenAndReadBook : MonoBehaviour
                 }
             }
         }
-        catch
-        { }
+        catch (System.Exception e)
+        { DebugExtension.LogError("CANNOT SHOW THE SENTENCES OF " + bookcode + " :" + e.Message); }
     }
 
     /// <summary>

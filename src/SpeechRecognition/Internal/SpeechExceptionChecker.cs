@@ -94,9 +94,9 @@ namespace SpeechRecognition.Internal
 
 			for (int i = 0; i < correctWords.Length; i++)
 			{
-				if (wordMap.ContainsKey(correctWords[i]))
+				if (correctWords[i].Length > 0)
 				{
-					IList<string> variations = wordMap[correctWords[i]];
+					IList<string> variations = wordMap.ContainsKey(correctWords[i]) ? wordMap[correctWords[i]] : new List<string> { correctWords[i] };
 					bool isFound = false;
 
 					while (index < spokenWords.Length)
