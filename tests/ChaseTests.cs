@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 7: the Chase game, played from the library's details popup.</summary>
+/// <summary>The Chase game, played from the library's details popup.</summary>
 public class ChaseTests
 {
 	static MiniGameManager Game { get { return MiniGameManager.instance; } }

@@ -7,7 +7,7 @@ using Parse;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 12: sharing, invites, red packets, gifted books, analytics, time in app and push registration.</summary>
+/// <summary>Sharing, invites, red packets, gifted books, analytics, time in app and push registration.</summary>
 public class SharingTests
 {
 	/// <summary>The lines logged from now on.</summary>
