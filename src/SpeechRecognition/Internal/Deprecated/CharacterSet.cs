@@ -1,4 +1,4 @@
-namespace SpeechRecognition.Internal.Deprectated
+namespace SpeechRecognition.Internal.Deprecated
 {
 	public class CharacterSet
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using SpeechRecognition;
 using System.Linq;
 
-namespace SpeechRecognition.Internal.Deprectated
+namespace SpeechRecognition.Internal.Deprecated
 {
 	public class PhonemeSequenceMap
 	{
