@@ -38,7 +38,7 @@ public class UI_ScoreBoard : MonoBehaviour
 	{
 		IEnumerable<LearningElementWord> words = GameInitManager.instance.stateManager.leData.GetLEWordDict().Values;
 		if (!lhs_Words.showAllWords)
-			words = words.Where(word => word.Exposurues > 0);
+			words = words.Where(word => word.Exposures > 0);
 		return words.OrderBy(word => word.Name).ToList();
 	}
 

@@ -47,9 +47,9 @@ public class ProgressTests
 	public void AWordTakesTheBestScoreAndTheExposuresOfTheElementsHoldingIt()
 	{
 		var word = new LearningElementWord { Name = "cake" };
-		word.AddRelatedLElements(new List<LearningElement> { new LearningElement { Name = "cake", BestScore = 60, Exposurues = 2 }, new LearningElement { Name = "a cake", BestScore = 90, Exposurues = 1 } });
+		word.AddRelatedLElements(new List<LearningElement> { new LearningElement { Name = "cake", BestScore = 60, Exposures = 2 }, new LearningElement { Name = "a cake", BestScore = 90, Exposures = 1 } });
 		Assert.Equal(90, word.BestScore);
-		Assert.Equal(3, word.Exposurues);
+		Assert.Equal(3, word.Exposures);
 	}
 
 	[Fact]

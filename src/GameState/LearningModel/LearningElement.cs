@@ -14,7 +14,7 @@ namespace GameState.LearningModel
         public string Name;
         public int State;
         public int BestScore;
-        public int Exposurues;
+        public int Exposures;
         public string BestAudio;
         public float StartTime;
         public float Duration;
@@ -32,7 +32,7 @@ namespace GameState.LearningModel
 
         public void IncrementExposures(int count)
         {
-            Exposurues += count;
+            Exposures += count;
         }
     }
 
@@ -72,8 +72,8 @@ namespace GameState.LearningModel
         {
             int total = 0;
             foreach (LearningElement le in RelatedLElements)
-                total += le.Exposurues;
-            Exposurues = total;
+                total += le.Exposures;
+            Exposures = total;
         }
     }
 
@@ -91,7 +91,7 @@ namespace GameState.LearningModel
         }
 
         /// <summary>A sentence met again (another page, another run) gets the elements it lacks.</summary>
-        public void AddLearningElemetsToSentence(string sentence, List<LearningElement> elements)
+        public void AddLearningElementsToSentence(string sentence, List<LearningElement> elements)
         {
             List<LearningElement> list;
             if (!Sentences.TryGetValue(sentence, out list))

@@ -114,7 +114,7 @@ namespace GameState.LearningModel
 					yield return null;
 				}
 
-				leStory.AddLearningElemetsToSentence(sentence,sentenceRelatedLE);
+				leStory.AddLearningElementsToSentence(sentence,sentenceRelatedLE);
 			}
 			// The story is stored only after every page is processed.
 			AddLEStoryToDict (leStory);
@@ -140,7 +140,7 @@ namespace GameState.LearningModel
 			}
 			if (temp.ContainsKey (LearningElementState.Attempts.ToString())) {
 				int exposures = Convert.ToInt32 (temp [LearningElementState.Attempts.ToString()]);
-				le.Exposurues = exposures;
+				le.Exposures = exposures;
 			}
 			if (temp.ContainsKey (LearningElementState.AudioPath.ToString())) {
 				// A direct cast, so a non-string value throws InvalidCastException.
@@ -163,7 +163,7 @@ namespace GameState.LearningModel
 		/// </summary>
 		/// <returns>The LE words.</returns>
 		/// <param name="le">Le.</param>
-		public List<LearningElementWord> GetLEWords(LearningElement le, bool createIFNotExist){
+		public List<LearningElementWord> GetLEWords(LearningElement le, bool createIfNotExist){
 			HashSet<LearningElementWord> set = new HashSet<LearningElementWord> ();
 
 			string name = le.Name;
@@ -172,7 +172,7 @@ namespace GameState.LearningModel
 				if(leWordDict.ContainsKey (wordName)){
 					LearningElementWord leWord = leWordDict [wordName];
 					set.Add (leWord);
-				}else if(createIFNotExist){
+				}else if(createIfNotExist){
 					LearningElementWord leWord = new LearningElementWord ();
 					leWord.Name = wordName;
 					set.Add (leWord);
