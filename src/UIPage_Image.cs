@@ -13,7 +13,7 @@ public class UIPage_Image : UIPageContent
     public void SetImage(MPage _mPage, string _resourcePath, string aspectRatio)
     {
         string imagePath = _resourcePath + "/" + _mPage.image;
-        LoadImageAndPreseveAspect(imagePath, aspectRatio);
+        LoadImageAndPreserveAspect(imagePath, aspectRatio);
     }
     
     public void SetCoverImage(string bookcode,string imgPath, string _resourcePath)
@@ -27,9 +27,9 @@ public class UIPage_Image : UIPageContent
     }
     public void SetCoverImage(string imagePath)
     {
-        LoadImageAndPreseveAspect(imagePath, "768*1136");
+        LoadImageAndPreserveAspect(imagePath, "768*1136");
     }
-    private void LoadImageAndPreseveAspect(string imagePath, string aspectRatio)
+    private void LoadImageAndPreserveAspect(string imagePath, string aspectRatio)
     {
         rawImage.texture = null; // Clear image before setting it
         Texture2D tex = ILoadAssets.LoadBundle<Texture2D>(imagePath);

@@ -83,7 +83,7 @@ public class UIProgressBar : MonoBehaviour
 				AudioManager.instance.PlaySFX_ProgressBarUpdate();
 			}
 			tile.SetTrigger_Fill();
-			yield return tile.UpdatFillImage_Async(mBook.pages[i], resourcePath, aspectRatio);
+			yield return tile.UpdateFillImage_Async(mBook.pages[i], resourcePath, aspectRatio);
 		}
 	}
 	#endregion Custom Methods

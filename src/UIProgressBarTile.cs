@@ -25,7 +25,7 @@ public class UIProgressBarTile : MonoBehaviour
             uiPage_Image.PreserveAspectRatio(aspectRatio);
     }
 
-    public IEnumerator UpdatFillImage_Async(MPage mPage, string resourcePath, string aspectRatio)
+    public IEnumerator UpdateFillImage_Async(MPage mPage, string resourcePath, string aspectRatio)
     {
         uiPage_Image.SetImage(mPage, resourcePath, aspectRatio);
         this.isFilled = true;

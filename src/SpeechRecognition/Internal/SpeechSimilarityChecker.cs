@@ -194,7 +194,7 @@ namespace SpeechRecognition.Internal
 			return word;
 		}
 
-		List<List<string>> GeneratePhomemeForUnknownWord(string word) {
+		List<List<string>> GeneratePhonemeForUnknownWord(string word) {
 			var char_to_phoneme_l = new List<string>();
 			foreach ( var alpha in word.ToCharArray())
 			{
@@ -220,7 +220,7 @@ namespace SpeechRecognition.Internal
 			{
 				return phd[word];
 			}
-			return GeneratePhomemeForUnknownWord(word);
+			return GeneratePhonemeForUnknownWord(word);
 		}
 
 		List<List<List<object>>> GetPhoneticSequence(string word)
