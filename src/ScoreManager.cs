@@ -124,7 +124,7 @@ public class ScoreManager : MonoBehaviour
 
     public int GetAccuracyScore(double speechAccuracy)
     {
-        if (speechAccuracy == 1)
+        if (speechAccuracy == AccurateWord)
         {
             return ScorePerWord;
         }

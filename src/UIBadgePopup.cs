@@ -30,7 +30,7 @@ public class UIBadgePopup : MonoBehaviour
     {
         yield return new WaitForSeconds(0.3f); //Wait for badge animation
         Vector2 pos = new Vector2(badgeTrans.position.x, badgeTrans.position.y + 55f);
-        StartCoroutine(GameSupportManagers.instance.scoreManager.PlayAnimation_ScorePopup(pos, 100, false));
+        StartCoroutine(GameSupportManagers.instance.scoreManager.PlayAnimation_ScorePopup(pos, ScoreManager.BadgeScore, false));
     }
 
     private void SetUI(Badge badge)
