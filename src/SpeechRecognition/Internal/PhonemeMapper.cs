@@ -168,7 +168,7 @@ namespace SpeechRecognition.Internal
 				{
 					string p = string.Join(" ", phonemes.GetRange(0, i).ToArray());
 					usedSep.Add( new List<string>() { p, string.Empty });
-					scoreSoFar -= 0.200 * (double)i;
+					scoreSoFar -= 0.200 * i;
 				}
 
 				for (int j = 0; j < wordLen; ++j)
@@ -242,7 +242,7 @@ namespace SpeechRecognition.Internal
 				if (usedPhonemesAndChars.Count != 0)
 				{
 					usedPhonemesAndChars = usedMis.Concat(usedPhonemesAndChars).ToList();
-					score -= 0.100 * (double)usedMis.Count;
+					score -= 0.100 * usedMis.Count;
 				}
 
 			}

@@ -41,13 +41,13 @@ namespace SpeechRecognition.Internal
 				}
 				else if (trace[0]-1-phonATraceback >= ((List<string>)phonemes_a[phonIndexA][1]).Count)
 				{
-					phonA += (string)phonemes_a[phonIndexA][0] + (string)" ";
+					phonA += (string)phonemes_a[phonIndexA][0] + " ";
 					phonATraceback += ((List<string>)phonemes_a[phonIndexA][1]).Count;
 					phonIndexA++;
 				}
 				else if (trace[1]-1-phonBTraceback >= ((List<string>)phonemes_b[phonIndexB][1]).Count)
 				{
-					phonB += (string)phonemes_b[phonIndexB][0] + (string)" ";
+					phonB += (string)phonemes_b[phonIndexB][0] + " ";
 					phonBTraceback += ((List<string>)phonemes_b[phonIndexB][1]).Count;
 					phonIndexB++;
 				}

@@ -327,7 +327,7 @@ namespace SpeechRecognition.Internal
 					var optimal_alignment_map = (List<List<int>>) ret[1];
 
 			 		Dictionary<int, WordMatchSet> wms = SeqMatch.FindMatchPhoneme(p1, p2, optimal_alignment_map, new Comparator(CompareSounds));
-					sim_score = sim_score / (double) total_num_phonemes;
+					sim_score = sim_score / total_num_phonemes;
 					if (sim_score > max_similarity_score)
 					{
 						max_similarity_score = sim_score;
