@@ -325,9 +325,9 @@ public class AudioManager : MonoBehaviour
 		yield return null;
 	}
 
-	public System.Collections.IEnumerator PlayAudioAsync(string clicpName)
+	public System.Collections.IEnumerator PlayAudioAsync(string clipName)
 	{
-		yield return StartCoroutine(PlayAndUnloadWormAudio(LoadAudioClip(clicpName)));
+		yield return StartCoroutine(PlayAndUnloadWormAudio(LoadAudioClip(clipName)));
 	}
 
 	#region Story CutScene
@@ -784,22 +784,18 @@ public class AudioManager : MonoBehaviour
 	public System.Collections.IEnumerator SpeakSentence_Async(string filePath, string textToSpeak, Language language) {
 		AudioClip clip = ILoadAssets.LoadBundle<AudioClip>(filePath);
 		if(clip != null) {
-			Coroutine co1 = StartCoroutine(PlayFromClip_Async(clip));
-			yield return co1;
+			yield return StartCoroutine(PlayFromClip_Async(clip));
 		}
 		else {
-			Coroutine co2 = StartCoroutine(SpeakUsingTTS_Async(textToSpeak, language));
-			yield return co2;
+			yield return StartCoroutine(SpeakUsingTTS_Async(textToSpeak, language));
 		}
 	}
 
-	public System.Collections.IEnumerator PlayFromClip_Async(AudioClip clip, System.Action k=null) {
-		AudioClip loadedWav  = clip;
-
-		while(loadedWav.loadState == AudioDataLoadState.Loading)
+	public System.Collections.IEnumerator PlayFromClip_Async(AudioClip clip, System.Action onFinished=null) {
+		while(clip.loadState == AudioDataLoadState.Loading)
 			yield return new WaitForEndOfFrame();
 
-		audioSource_Speak.clip = loadedWav;
+		audioSource_Speak.clip = clip;
 		audioSource_Speak.Play();
 
 		yield return new WaitForEndOfFrame();
@@ -808,11 +804,11 @@ public class AudioManager : MonoBehaviour
 		while (audioSource_Speak.isPlaying) {
 			yield return new WaitForEndOfFrame();
 		}
-		if (k != null)
-			k();
+		if (onFinished != null)
+			onFinished();
 	}
 
-	public System.Collections.IEnumerator SpeakUsingTTS_Async(string sentence, Language language, System.Action k = null, bool isSqueaky=false) {
+	public System.Collections.IEnumerator SpeakUsingTTS_Async(string sentence, Language language, System.Action onFinished = null, bool isSqueaky=false) {
 		while (audioSource_Speak.isPlaying) {
 			yield return new WaitForEndOfFrame();
 		}
@@ -826,8 +822,8 @@ public class AudioManager : MonoBehaviour
 		while (tts.isSpeaking()) {
 			yield return new WaitForEndOfFrame();
 		}
-		if (k != null)
-			k();
+		if (onFinished != null)
+			onFinished();
 	}
 
 	public void StopSpeakingSentence()
