@@ -5,29 +5,29 @@ public class AzureUtils
 {
 	public static AndroidJavaObject azureRecognition=null;
 
-	public static void InitAzure(string langugage)
+	public static void InitAzure(string language)
 	{
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			azureRecognition = new AndroidJavaObject("com.elvavio.fs.ms.speechutils.AzureDataRecognitionListener", ojc, langugage);
+			AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+			azureRecognition = new AndroidJavaObject("com.elvavio.fs.ms.speechutils.AzureDataRecognitionListener", activity, language);
 		}
 	}
 
 
-	public static void startRecognition(string langugage, string filePath){
+	public static void startRecognition(string language, string filePath){
 
 		if (azureRecognition == null) {
-			InitAzure(langugage);
+			InitAzure(language);
 		}
 
 		azureRecognition.Call ("startRecognition", filePath);
 	}
 
-	public static void stopRecognition(string langugage){
+	public static void stopRecognition(string language){
 
 		if (azureRecognition == null) {
-			InitAzure(langugage);
+			InitAzure(language);
 		}
 
 		azureRecognition.Call ("stopRecognition");

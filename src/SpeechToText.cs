@@ -121,7 +121,7 @@ public class SpeechToText : MonoBehaviour
             this.onResultCallback(_results);
         }
 	}
-	public void onPartialResults(string _temp)
+	public void onPartialResults(string _partialResults)
 	{
         bool doRecord = false;
         if (MiniGameManager.instance.recorder != null && MiniGameManager.instance.recorder.isRecording)

@@ -62,10 +62,10 @@ namespace SpeechRecognition.Internal
 			List<List<string>> combos = FindAllCombos(expected);
 			foreach (List<string> combo in combos)
 			{
-				List<object> Listobj = MatchComboInSpoken(combo, spoken);
-				if ((bool)Listobj[0])
+				List<object> match = MatchComboInSpoken(combo, spoken);
+				if ((bool)match[0])
 				{
-					return Listobj;
+					return match;
 				}
 			}
 			return (new object[] { false, string.Empty }).ToList();
@@ -168,11 +168,11 @@ namespace SpeechRecognition.Internal
 				int index = actual.IndexOf(checkString);
 				if (index != -1)
 				{
-					List<object> Listobj = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString + checkString);
-					flag = (bool)Listobj[0];
+					List<object> match = MatchComboInSpoken(combo.GetRange(1, combo.Count - 1), actual.Substring(index + checkString.Length), matchedString + checkString);
+					flag = (bool)match[0];
 					if (flag)
 					{
-						matchedString = (string)Listobj[1];
+						matchedString = (string)match[1];
 						break;
 					}
 				}
