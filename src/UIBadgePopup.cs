@@ -37,15 +37,15 @@ public class UIBadgePopup : MonoBehaviour
     {
         mBadge = badge;
 
-        string w_Resource = BadgeManager.GetResourcePath(badge.badgeType);
-        Texture2D w_Texture = Resources.Load(w_Resource) as Texture2D;
-        if (w_Texture != null)
+        string resourcePath = BadgeManager.GetResourcePath(badge.badgeType);
+        Texture2D texture = Resources.Load(resourcePath) as Texture2D;
+        if (texture != null)
         {
-            badgeImage.texture = w_Texture;
+            badgeImage.texture = texture;
         }
         else
         {
-            DebugExtension.LogError("Cannot Load Resource Texture form: " + w_Resource);
+            DebugExtension.LogError("Cannot Load Resource Texture form: " + resourcePath);
         }
 
         Tuple<string, string> displayText = BadgeManager.GetDisplayText(badge);

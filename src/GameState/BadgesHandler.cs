@@ -40,18 +40,18 @@ namespace GameState{
 
 		}
 
-		public void ClearNewlyUnlockedBadgesFor(BadgeType stateName){
-			if (newlyUnlockedBadges.ContainsKey (stateName)) {
-				newlyUnlockedBadges [stateName].Clear();
+		public void ClearNewlyUnlockedBadgesFor(BadgeType badgeType){
+			if (newlyUnlockedBadges.ContainsKey (badgeType)) {
+				newlyUnlockedBadges [badgeType].Clear();
 			} 
 		}
-		public void AddBadgeFor(BadgeType stateName,Badge badge){
+		public void AddBadgeFor(BadgeType badgeType,Badge badge){
 			List<Badge> badges = new List<Badge> ();
-			if (newlyUnlockedBadges.ContainsKey (stateName)) {
-				badges = newlyUnlockedBadges [stateName];
+			if (newlyUnlockedBadges.ContainsKey (badgeType)) {
+				badges = newlyUnlockedBadges [badgeType];
 			}
 			badges.Add (badge);
-			newlyUnlockedBadges [stateName] = badges;
+			newlyUnlockedBadges [badgeType] = badges;
 		}
 
 		public Badge GetStarsCaughtBadge(string bookcode,bool isExactMatch){

@@ -58,14 +58,14 @@ namespace GameState.Internal
 			currentBookState = GetBookStateData(bookcode);
 		}
 
-		public void EndBook(string bookcode, int allWordsCount, int socre, string mode, TriggerEvent evt)
+		public void EndBook(string bookcode, int allWordsCount, int score, string mode, TriggerEvent evt)
 		{
 			if (!mode.Equals("Read"))
 			{
 				bool isbookRead = false;
 				if (mode.Equals(MiniGameType.Chase.ToString()))
 				{
-					isbookRead = UpdateBookDataForChase(bookcode, socre);
+					isbookRead = UpdateBookDataForChase(bookcode, score);
 				}
 				else
 				{
