@@ -49,8 +49,7 @@ namespace GameState.LearningModel
 			{
 				// Each saved value must itself be a string-to-object map; any other shape throws
 				// InvalidCastException here.
-				Dictionary<string,object> temp =(Dictionary<string,object>)kvp.Value;
-				LearningElement le = CreateLEFromDict(kvp.Key, temp);
+				LearningElement le = CreateLEFromDict(kvp.Key, (Dictionary<string,object>)kvp.Value);
 				leDict[le.Name] = le;
 			}
 		}
@@ -124,36 +123,30 @@ namespace GameState.LearningModel
 		/// Creates the LE from dictionary.
 		/// </summary>
 		/// <returns>The LE from dictionary.</returns>
-		/// <param name="temp">Temp.</param>
-		public LearningElement CreateLEFromDict(string name, Dictionary<string, object> temp){
+		/// <param name="values">Values of the learning element.</param>
+		public LearningElement CreateLEFromDict(string name, Dictionary<string, object> values){
 			LearningElement le = new LearningElement ();
 			le.Name = name;
 			// Every field is optional; a missing key leaves the element's default value. Convert
 			// throws if a stored value is not numeric.
-			if (temp.ContainsKey (LearningElementState.Status.ToString())) {
-				int state = Convert.ToInt32 (temp [LearningElementState.Status.ToString()]);
-				le.State = state;
+			if (values.ContainsKey (LearningElementState.Status.ToString())) {
+				le.State = Convert.ToInt32 (values [LearningElementState.Status.ToString()]);
 			}
-			if (temp.ContainsKey (LearningElementState.BestScore.ToString())) {
-				int score = Convert.ToInt32 (temp [LearningElementState.BestScore.ToString()]);
-				le.BestScore = score;
+			if (values.ContainsKey (LearningElementState.BestScore.ToString())) {
+				le.BestScore = Convert.ToInt32 (values [LearningElementState.BestScore.ToString()]);
 			}
-			if (temp.ContainsKey (LearningElementState.Attempts.ToString())) {
-				int exposures = Convert.ToInt32 (temp [LearningElementState.Attempts.ToString()]);
-				le.Exposures = exposures;
+			if (values.ContainsKey (LearningElementState.Attempts.ToString())) {
+				le.Exposures = Convert.ToInt32 (values [LearningElementState.Attempts.ToString()]);
 			}
-			if (temp.ContainsKey (LearningElementState.AudioPath.ToString())) {
+			if (values.ContainsKey (LearningElementState.AudioPath.ToString())) {
 				// A direct cast, so a non-string value throws InvalidCastException.
-				string path = (string)temp [LearningElementState.AudioPath.ToString()];
-				le.BestAudio = path;
+				le.BestAudio = (string)values [LearningElementState.AudioPath.ToString()];
 			}
-			if (temp.ContainsKey (LearningElementState.StartTime.ToString())) {
-				float startTime = Convert.ToSingle (temp [LearningElementState.StartTime.ToString()]);
-				le.StartTime = startTime;
+			if (values.ContainsKey (LearningElementState.StartTime.ToString())) {
+				le.StartTime = Convert.ToSingle (values [LearningElementState.StartTime.ToString()]);
 			}
-			if (temp.ContainsKey (LearningElementState.Duration.ToString())) {
-				float duration = Convert.ToSingle (temp [LearningElementState.Duration.ToString()]);
-				le.Duration = duration;
+			if (values.ContainsKey (LearningElementState.Duration.ToString())) {
+				le.Duration = Convert.ToSingle (values [LearningElementState.Duration.ToString()]);
 			}
 			return le;
 		}
