@@ -79,19 +79,19 @@ public class BadgeManager
         List<Badge> badges = new List<Badge>();
         GameState.BadgesHandler badgeHandler = GameInitManager.instance.stateManager.badgesHandler;
         
-        string wordCount = badgeHandler.GetBadgeValue(bookcode, BadgeType.WordStreak);
+        string wordStreak = badgeHandler.GetBadgeValue(bookcode, BadgeType.WordStreak);
         string wordsSpoken = badgeHandler.GetBadgeValue(bookcode, BadgeType.WordsSpoken);
         string sentencesSpoken = badgeHandler.GetBadgeValue(bookcode, BadgeType.SentencesSpoken);
         string starCount = badgeHandler.GetBadgeValue(bookcode, BadgeType.StarsCollected);
         string highScore = badgeHandler.GetBadgeValue(bookcode, BadgeType.HighScore);
 
-        if (wordCount == null || wordCount.Equals("0"))
+        if (wordStreak == null || wordStreak.Equals("0"))
         {
             badges.Add(new Badge(BadgeType.WordStreak, 0, false));
         }
-        else if (wordCount != null)
+        else if (wordStreak != null)
         {
-            badges.Add(new Badge(BadgeType.WordStreak, wordCount));
+            badges.Add(new Badge(BadgeType.WordStreak, wordStreak));
         }
 
         if (wordsSpoken == null || wordsSpoken.Equals("0"))
