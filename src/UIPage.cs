@@ -125,7 +125,7 @@ public class UIPage : MonoBehaviour
     {
         GameObject titlePage = Instantiate(Resources.Load(PrefabPath_UIPageTitle)) as GameObject;
         titlePage.transform.SetParent(parentTrans);
-        Reposition_StrechFit(titlePage.GetComponent<RectTransform>());
+        Reposition_StretchFit(titlePage.GetComponent<RectTransform>());
 
         UIPage_Title uiPage_Title = titlePage.GetComponent<UIPage_Title>();
         uiPage_Title.text_Title_en.text = mBook.GetTitle();
@@ -151,7 +151,7 @@ public class UIPage : MonoBehaviour
     {
         GameObject imagePage = Instantiate(Resources.Load(PrefabPath_UIPageImage)) as GameObject;
         imagePage.transform.SetParent(parentTrans);
-        Reposition_StrechFit(imagePage.GetComponent<RectTransform>());
+        Reposition_StretchFit(imagePage.GetComponent<RectTransform>());
 
         UIPage_Image modelPage_Image = imagePage.GetComponent<UIPage_Image>();
         if (mPage.pageType == default(PageType))
@@ -180,7 +180,7 @@ public class UIPage : MonoBehaviour
     {
         GameObject textPrompt = Instantiate(Resources.Load(PrefabPath_UIPageSentence)) as GameObject;
         textPrompt.transform.SetParent(parentTrans);
-        Reposition_StrechFit(textPrompt.GetComponent<RectTransform>());
+        Reposition_StretchFit(textPrompt.GetComponent<RectTransform>());
 
         UIPage_Sentence modelPage_Sentence = textPrompt.GetComponent<UIPage_Sentence>();
         modelPage_Sentence.SetSentence(mPage, resourcePath);
@@ -195,7 +195,7 @@ public class UIPage : MonoBehaviour
     {
         GameObject endPage = Instantiate(Resources.Load(PrefabPath_UIPageEnd)) as GameObject;
         endPage.transform.SetParent(parentTrans);
-        Reposition_StrechFit(endPage.GetComponent<RectTransform>());
+        Reposition_StretchFit(endPage.GetComponent<RectTransform>());
 
         UIPage_End uiPage_End = endPage.GetComponent<UIPage_End>();
         uiPage_End.Initialise(mBook, () =>
@@ -212,7 +212,7 @@ public class UIPage : MonoBehaviour
         return endPage;
     }
 
-    void Reposition_StrechFit(RectTransform rectTrans)
+    void Reposition_StretchFit(RectTransform rectTrans)
     {
         rectTrans.anchorMin = new Vector2(0, 0);
         rectTrans.anchorMax = new Vector2(1, 1);
