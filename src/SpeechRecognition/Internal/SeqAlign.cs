@@ -92,8 +92,7 @@ namespace SpeechRecognition.Internal
 				}
 			}
 
-			List<object> objList = (new object[] { maxLoc, maxScore }).ToList();
-			return objList;
+			return (new object[] { maxLoc, maxScore }).ToList();
 
 		}
 
