@@ -30,22 +30,22 @@ public class UIBadgePopup : MonoBehaviour
     {
         yield return new WaitForSeconds(0.3f); //Wait for badge animation
         Vector2 pos = new Vector2(badgeTrans.position.x, badgeTrans.position.y + 55f);
-        StartCoroutine(GameSupportManagers.instance.scoreManager.PlayAnimation_ScorePopup(pos, 100, false));
+        StartCoroutine(GameSupportManagers.instance.scoreManager.PlayAnimation_ScorePopup(pos, ScoreManager.BadgeScore, false));
     }
 
     private void SetUI(Badge badge)
     {
         mBadge = badge;
 
-        string w_Resource = BadgeManager.GetResourcePath(badge.badgeType);
-        Texture2D w_Texture = Resources.Load(w_Resource) as Texture2D;
-        if (w_Texture != null)
+        string resourcePath = BadgeManager.GetResourcePath(badge.badgeType);
+        Texture2D texture = Resources.Load(resourcePath) as Texture2D;
+        if (texture != null)
         {
-            badgeImage.texture = w_Texture;
+            badgeImage.texture = texture;
         }
         else
         {
-            DebugExtension.LogError("Cannot Load Resource Texture form: " + w_Resource);
+            DebugExtension.LogError("Cannot Load Resource Texture form: " + resourcePath);
         }
 
         Tuple<string, string> displayText = BadgeManager.GetDisplayText(badge);

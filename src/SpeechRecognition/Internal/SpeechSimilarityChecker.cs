@@ -194,7 +194,7 @@ namespace SpeechRecognition.Internal
 			return word;
 		}
 
-		List<List<string>> GeneratePhomemeForUnknownWord(string word) {
+		List<List<string>> GeneratePhonemeForUnknownWord(string word) {
 			var char_to_phoneme_l = new List<string>();
 			foreach ( var alpha in word.ToCharArray())
 			{
@@ -220,7 +220,7 @@ namespace SpeechRecognition.Internal
 			{
 				return phd[word];
 			}
-			return GeneratePhomemeForUnknownWord(word);
+			return GeneratePhonemeForUnknownWord(word);
 		}
 
 		List<List<List<object>>> GetPhoneticSequence(string word)
@@ -327,7 +327,7 @@ namespace SpeechRecognition.Internal
 					var optimal_alignment_map = (List<List<int>>) ret[1];
 
 			 		Dictionary<int, WordMatchSet> wms = SeqMatch.FindMatchPhoneme(p1, p2, optimal_alignment_map, new Comparator(CompareSounds));
-					sim_score = sim_score / (double) total_num_phonemes;
+					sim_score = sim_score / total_num_phonemes;
 					if (sim_score > max_similarity_score)
 					{
 						max_similarity_score = sim_score;
