@@ -52,8 +52,8 @@ public class AgeSelectionManager : MonoBehaviour
 		ScreenManager.instance.ShowLoadingPopup();
 		GameSceneManager.instance.LoadScene(GameScenes.Scene.BookSelection.ToString());
 
-		int userAge = System.DateTime.Now.Year - ageButton.age;
-		Analytics.SetUserBirthYear(userAge);
+		int birthYear = System.DateTime.Now.Year - ageButton.age;
+		Analytics.SetUserBirthYear(birthYear);
     }
 #endregion Event Methods
 }
