@@ -20,8 +20,7 @@ public class AppUtils
         }
 
         TextAsset txtAsset = ILoadAssets.LoadBundle<TextAsset>(pathStr + "/meta");
-        MBookMetaData mBookMetaData = JsonConvert.DeserializeObject<MBookMetaData>(txtAsset.text);
-        return mBookMetaData;
+        return JsonConvert.DeserializeObject<MBookMetaData>(txtAsset.text);
     }
 
     public static MBook GetMBook(string bookcode, int count = 0)
@@ -32,8 +31,7 @@ public class AppUtils
         count++;
         try{
             string jsonString = File.ReadAllText(path);
-            var jsonData = JsonConvert.DeserializeObject<MBook>(jsonString);
-            return jsonData;
+            return JsonConvert.DeserializeObject<MBook>(jsonString);
         }
         catch(Exception)
         {
@@ -49,8 +47,7 @@ public class AppUtils
     {
        string path = Application.persistentDataPath + "/miscellaneous.json";
        string jsonString = FileUtils.ReadContent(path, true);
-       var jsonData = JsonConvert.DeserializeObject<Miscellaneous>(jsonString);
-       return jsonData;
+       return JsonConvert.DeserializeObject<Miscellaneous>(jsonString);
     }
 
     public static void SaveMiscellaneous(Miscellaneous miscellaneous)
@@ -127,8 +124,7 @@ public class AppUtils
         try
         {
             string jsonString = File.ReadAllText(path);
-            var jsonData = JsonConvert.DeserializeObject<List<HideAndSeekWord>>(jsonString);
-            return jsonData;
+            return JsonConvert.DeserializeObject<List<HideAndSeekWord>>(jsonString);
         }
         catch (Exception)
         {
@@ -163,9 +159,7 @@ public class AppUtils
         if(fromList == null)
             return newList;
         
-        Dictionary<HideAndSeekWord, int> dicSorted = GetSortedElements(fromList, count, book);
-
-        return dicSorted.Keys.ToList();
+        return GetSortedElements(fromList, count, book).Keys.ToList();
     }
 
     public static Dictionary<HideAndSeekWord, int> GetSortedElements(List<HideAndSeekWord> fromList, int count, MBook book)
@@ -192,8 +186,6 @@ public class AppUtils
         }
 
         // Sort the dictionary by value in descending order and take the top 'count' key-value pairs
-        var top5 = counts.OrderByDescending(pair => pair.Value).Take(count).ToDictionary(pair => pair.Key, pair => pair.Value);
-
-        return top5;
+        return counts.OrderByDescending(pair => pair.Value).Take(count).ToDictionary(pair => pair.Key, pair => pair.Value);
     }
 }
