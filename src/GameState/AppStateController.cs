@@ -244,8 +244,7 @@ public class AppStateController  {
 	}
 
 	public Dictionary<string,object> GetCurrentState () {
-		Dictionary<string,object> current = gameStateHandle.GetCurrentState ();
-		return current;
+		return gameStateHandle.GetCurrentState ();
 	}
 
 	public string GetUserGroup () {
@@ -258,8 +257,7 @@ public class AppStateController  {
 		if (AppAssetBundles.ContainsKey (featureName)) {
 			Dictionary<string, object> featureDict = ((Dictionary<string, object>)AppAssetBundles [featureName]);
 			if (featureDict.ContainsKey ("KeyName")) {
-				string KeyName = ((string)featureDict ["KeyName"]);
-				return KeyName;
+				return (string)featureDict ["KeyName"];
 			}
 		}
 		return null;
@@ -271,8 +269,7 @@ public class AppStateController  {
 		if (AppAssetBundles.ContainsKey (featureName)) {
 			Dictionary<string, object> featureDict = ((Dictionary<string, object>)AppAssetBundles [featureName]);
 			if (featureDict.ContainsKey ("BundleName")) {
-				string bundleName = ((string)featureDict ["BundleName"]);
-				return bundleName;
+				return (string)featureDict ["BundleName"];
 			}
 		}
 		return null;
@@ -607,14 +604,12 @@ public class AppStateController  {
 
     public int GetNumberOfCompletedBooks()
     {
-        int numOfCompleteBooks = (int)gameStateHandle.GetState(GameStateName.numStories);
-        return numOfCompleteBooks;
+        return (int)gameStateHandle.GetState(GameStateName.numStories);
     }
 
     public Dictionary<string, object> GetLearningModel()
     {
-        Dictionary<string, object> state = (Dictionary<string, object>)gameStateHandle.GetState(GameStateName.LearningModel);
-        return state;
+        return (Dictionary<string, object>)gameStateHandle.GetState(GameStateName.LearningModel);
     }
 
     public Dictionary<string, object> GetLearningElementDict(string key)
@@ -630,8 +625,7 @@ public class AppStateController  {
 
 	public Dictionary<string, object> GetHSLearningModel()
     {
-        Dictionary<string, object> state = (Dictionary<string, object>)gameStateHandle.GetState(GameStateName.HideAndSeekLearningModel);
-        return state;
+        return (Dictionary<string, object>)gameStateHandle.GetState(GameStateName.HideAndSeekLearningModel);
     }
 
 	public bool HasValidSubscription(string bookCode)
