@@ -47,7 +47,7 @@ public class AppAssetsHandler : MonoBehaviour {
 	{
 		QueryAppAssets( (appassets, error) => {
 			supportedAppAssets = appassets;
-			StartCoroutine(DownloadAppAssetsResoucres(supportedAppAssets));
+			StartCoroutine(DownloadAppAssetsResources(supportedAppAssets));
 		});
 
 	}
@@ -178,14 +178,14 @@ public class AppAssetsHandler : MonoBehaviour {
 	}
 
 	
-	public IEnumerator DownloadAppAssetsResoucres(List<AppAssets> rList)
+	public IEnumerator DownloadAppAssetsResources(List<AppAssets> appAssets)
 	{
 		if(!Directory.Exists(tempRootDir)){
 			Directory.CreateDirectory(tempRootDir);
 		}
-		for (int i = 0; i < rList.Count; i++) {
+		for (int i = 0; i < appAssets.Count; i++) {
 			
-			AppAssets appAsset = rList[i];
+			AppAssets appAsset = appAssets[i];
 			SetDownloadState(appAsset.FeatureName,AADownloadState.DOWNLOAD_STARTED);
 			SetDownloadProgressValues(appAsset);
 			
@@ -194,7 +194,7 @@ public class AppAssetsHandler : MonoBehaviour {
 		yield return null; 
 	}
 
-	public void OnContentDownloading(string keyName, float progress)
+	public void OnContentDownloading(string featureName, float progress)
 	{
 	}
 
@@ -337,9 +337,7 @@ public class AppAssetsHandler : MonoBehaviour {
 		{
 			// Read Json file:
 			string	text = File.ReadAllText(filePath);
-			AADownloadProgress  progress	= JsonConvert.DeserializeObject<AADownloadProgress>(text);
-			
-			return progress;
+			return JsonConvert.DeserializeObject<AADownloadProgress>(text);
 		}
 		catch(Exception) 
 		{
