@@ -92,8 +92,8 @@ public class UIButton_Special : MonoBehaviour,IPointerClickHandler,IPointerDownH
 		StopTimer ();
 	}
 
-	public void SetSuccessAction( Action k ){
-		onSuccessAction = k;
+	public void SetSuccessAction( Action action ){
+		onSuccessAction = action;
 	}
 
 	//Timer functions

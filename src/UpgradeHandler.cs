@@ -44,10 +44,10 @@ public class UpgradeHandler : MonoBehaviour
 	/// <summary>
 	/// Upgrades the app, if needed.
 	/// </summary>
-	/// <param name="k">Action callback.</param>
-	public void UpgradeAppIfNeed(Action k)
+	/// <param name="onComplete">Action callback.</param>
+	public void UpgradeAppIfNeed(Action onComplete)
 	{
-		onUpgrade = k;
+		onUpgrade = onComplete;
 		//Check whether need to upgrade
 		if (NeedAppUpgrade ()) 
 		{
