@@ -274,7 +274,7 @@ public class Settings : MonoBehaviour
     {
         foreach (Language language in System.Enum.GetValues(typeof(Language)))
         {
-            if (language.ToString().Equals(str.ToString()))
+            if (language.ToString().Equals(str))
             {
                 return language;
             }
@@ -286,7 +286,7 @@ public class Settings : MonoBehaviour
     {
         foreach (SRClient client in System.Enum.GetValues(typeof(SRClient)))
         {
-            if (client.ToString().Equals(str.ToString()))
+            if (client.ToString().Equals(str))
             {
                 return client;
             }
@@ -321,66 +321,66 @@ public class Settings : MonoBehaviour
 
     public static string GetWordList()
     {
-        string worldlist = "wordlist.json";
+        string wordList = "wordlist.json";
         switch (instance.targetLanguage)
         {
             case Language.English:
-                worldlist = "wordlist.json";
+                wordList = "wordlist.json";
                 break;
 
             case Language.Chinese:
-                worldlist = "wordlist.json";
+                wordList = "wordlist.json";
                 break;
 
             case Language.Spanish:
-                worldlist = "wordlist_es.json";
+                wordList = "wordlist_es.json";
                 break;
             
             case Language.Pinyin:
-                worldlist = "wordlist.json";
+                wordList = "wordlist.json";
                 break;
 
             default:
-                worldlist = "wordlist.json";
+                wordList = "wordlist.json";
                 break;
         }
-        if (worldlist == null)
+        if (wordList == null)
         {
             return "wordlist.json";
         }
-        return worldlist;
+        return wordList;
     }
 
     public static string GetHSWordList()
     {
-        string worldlist = "hs_challenges.json";
+        string wordList = "hs_challenges.json";
         switch (instance.targetLanguage)
         {
             case Language.English:
-                worldlist = "hs_challenges.json";
+                wordList = "hs_challenges.json";
                 break;
 
             case Language.Chinese:
-                worldlist = "hs_challenges.json";
+                wordList = "hs_challenges.json";
                 break;
 
             case Language.Spanish:
-                worldlist = "hs_challenges_es.json";
+                wordList = "hs_challenges_es.json";
                 break;
             
             case Language.Pinyin:
-                worldlist = "hs_challenges.json";
+                wordList = "hs_challenges.json";
                 break;
 
             default:
-                worldlist = "hs_challenges.json";
+                wordList = "hs_challenges.json";
                 break;
         }
-        if (worldlist == null)
+        if (wordList == null)
         {
             return "hs_challenges.json";
         }
-        return worldlist;
+        return wordList;
     }
 
 
