@@ -411,8 +411,7 @@ public class HiddenSettingsHandler : MonoBehaviour
 
     private void UpdateUI_Slider(Slider slider, float _value)
     {
-        float roundValue = (float)System.Math.Round((double)_value, 2);
-        slider.value = roundValue;
+        slider.value = (float)System.Math.Round(_value, 2);
     }
 
     public void SetCurrentDownloadingStoryState(string data)

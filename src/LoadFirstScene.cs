@@ -21,6 +21,6 @@ public class LoadFirstScene : MonoBehaviour
 		yield return new WaitForEndOfFrame ();
 		yield return new WaitForEndOfFrame ();
 		yield return new WaitForEndOfFrame ();
-		GameSceneManager.instance.LoadScene (GameScenes.FirstScene.ToString());
+		GameSceneManager.instance.LoadScene (GameScenes.FirstScene);
 	}	
 }

@@ -31,7 +31,6 @@ public class MathUtils
 	/// <param name="count">Count.</param>
 	public static int ConvertTo_1D_Index (Int2D array2D, int count)
 	{
-		int index = count * array2D.y + array2D.x;
-		return index;
+		return count * array2D.y + array2D.x;
 	}
 }

@@ -40,7 +40,7 @@ public class ScreenManager : MonoBehaviour
     #region Fade Screen
     public IEnumerator FadeOutFromBlack_Async()
     {
-        yield return StartCoroutine(FadeOutFromBlack_Async(time_Fade)); ;
+        yield return StartCoroutine(FadeOutFromBlack_Async(time_Fade));
     }
 
     public IEnumerator FadeOutFromBlack_Async(float time)
@@ -50,7 +50,7 @@ public class ScreenManager : MonoBehaviour
 
     public IEnumerator FadeInToBlack_Async()
     {
-        yield return StartCoroutine(FadeInToBlack_Async(time_Fade)); ;
+        yield return StartCoroutine(FadeInToBlack_Async(time_Fade));
     }
 
     public IEnumerator FadeInToBlack_Async(float time)
