@@ -151,9 +151,8 @@ namespace UnityEngine
 		internal static void Destroy(Object obj, float delay)
 		{
 			if (Object.IsNull(obj)) return;
-			destroys.Add((obj, UnscaledTimeOrScaled() + delay));
+			destroys.Add((obj, ScaledTime + delay));
 		}
-		static float UnscaledTimeOrScaled() { return ScaledTime; }
 
 		internal static void DestroyNow(Object obj)
 		{

@@ -44,7 +44,6 @@ namespace UnityEngine.Events
 namespace UnityEngine.EventSystems
 {
 	public class BaseEventData { }
-	public enum InputButton { Left, Right, Middle }
 	public class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left, Right, Middle }
