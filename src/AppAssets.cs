@@ -85,7 +85,7 @@ public class AppAssets: ParseObject
 		return SupportedVersions.OfType<string>().ToList();
 	}
 	
-	public IEnumerator DownloadBookContent(Action<AppAssets,WWW,string> action,Action<string, float>onProgress = null)
+	public IEnumerator DownloadContent(Action<AppAssets,WWW,string> action,Action<string, float>onProgress = null)
 	{
 		yield return DownloadResource(AppAsset.Url.AbsoluteUri,action,onProgress);
 	}

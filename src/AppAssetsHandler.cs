@@ -189,7 +189,7 @@ public class AppAssetsHandler : MonoBehaviour {
 			SetDownloadState(appAsset.FeatureName,AADownloadState.DOWNLOAD_STARTED);
 			SetDownloadProgressValues(appAsset);
 			
-			yield return StartCoroutine(appAsset.DownloadBookContent(OnContentDownload,OnContentDownloading));
+			yield return StartCoroutine(appAsset.DownloadContent(OnContentDownload,OnContentDownloading));
 		}
 		yield return null; 
 	}
