@@ -212,7 +212,7 @@ public class PauseMenu : MonoBehaviour
 		Settings.instance.SaveSettings ();
 		var eventParams = new Dictionary<string,object> ();
 		eventParams ["Status"] = Settings.instance.playMusic.ToString();
-		eventParams ["type"] = "background" as object;
+		eventParams ["type"] = "background";
 		FSEventManager.Instance.SendEvent ("Sound Setting Changed", eventParams);
 	}
 
@@ -232,7 +232,7 @@ public class PauseMenu : MonoBehaviour
 		Settings.instance.SaveSettings ();
 		var eventParams = new Dictionary<string,object> ();
 		eventParams ["Status"] = Settings.instance.playSFX.ToString();
-		eventParams ["type"] = "sound effect" as object;
+		eventParams ["type"] = "sound effect";
 		FSEventManager.Instance.SendEvent ("Sound Setting Changed", eventParams);
 	}
 
