@@ -143,7 +143,7 @@ public class MiniGameManager : GamesManager
 
 	Coroutine coroutine_SilentTimerTrigger;
 
-	string _temp;
+	string wordNameTextBeforePhonemes;
 
 	Coroutine coroutine_PlayAudioForPhonemes;
 
@@ -280,7 +280,7 @@ public class MiniGameManager : GamesManager
 		var currentWord = currentUiword.mWord.wordName;
 		int wordLength = currentWord.Length;
 		
-		int multiplier = (int)(wordLength/8)+1;
+		int multiplier = wordLength/8+1;
 		
 		 if (currentState.chaseTime > 0 )
 		{
@@ -736,7 +736,7 @@ public class MiniGameManager : GamesManager
             {
                 t += Time.deltaTime / seconds; //Progress the timer, modified by requested speed.
 
-                trans.localPosition = (Vector3)Vector2.Lerp(startpos, endpos, Mathf.SmoothStep(0f, 1f, t)); //SmoothStep gives nice curving so movement doesn't look so robotic.
+                trans.localPosition = Vector2.Lerp(startpos, endpos, Mathf.SmoothStep(0f, 1f, t)); //SmoothStep gives nice curving so movement doesn't look so robotic.
                 yield return new WaitForEndOfFrame();
             }
         }		
@@ -1237,7 +1237,7 @@ public class MiniGameManager : GamesManager
 
 		Vector3 startPoint = wordNameTrans.position;
 		Vector3 endPoint = GetEndPointForWordNameAnimation(currentUiword.mWord.wordName);
-		Vector3 midPoint = GameSupportManagers.instance.bezierUtils.GetMidPointFromDistance(startPoint, endPoint, (float)150);
+		Vector3 midPoint = GameSupportManagers.instance.bezierUtils.GetMidPointFromDistance(startPoint, endPoint, 150f);
 
 		float moveTime = 1.0f;
 
@@ -1520,7 +1520,7 @@ public class MiniGameManager : GamesManager
 					if (!cms.spokenPhonemes.Equals(string.Empty) && cms.accuracy >= SpeechRecognition.SpeechChecker.SmallWinThreshold)
 					{
 						PhonemeMatchData[cms.characters+NumberOfPhonemes.ToString()]=true;
-						HiglightCharacter(cms.characters, old_index);
+						HighlightCharacter(cms.characters, old_index);
 					}
 
 					old_index = old_index + cms.characters.Length - 1;
@@ -1529,7 +1529,7 @@ public class MiniGameManager : GamesManager
 		}
 	}
 
-	void HiglightCharacter(string c, int index)
+	void HighlightCharacter(string c, int index)
 	{
 		int char_count = 0;
 		c = c.ToLower();
@@ -1603,7 +1603,7 @@ public class MiniGameManager : GamesManager
 
 		currentUiword.button_PlayPhoneme.GetComponent<Image>().sprite = buttonImages_RunningWordPhoneme.sprite_On;
 		isPhoneticPlaying = false;
-		currentUiword.wordNameText.text = _temp;
+		currentUiword.wordNameText.text = wordNameTextBeforePhonemes;
 
 		if (coroutine_PlayAudioForPhonemes != null)
 		{
@@ -1629,7 +1629,7 @@ public class MiniGameManager : GamesManager
 
 	public IEnumerator PlayAudioForPhonemes_Async()
 	{
-		_temp = currentUiword.wordNameText.text;
+		wordNameTextBeforePhonemes = currentUiword.wordNameText.text;
 
 		phonemesWords = speechChecker.GetPhonemesForSentence(currentUiword.mWord.wordName); //get words => phonemes
 		int charCnt=0;
@@ -1645,21 +1645,21 @@ public class MiniGameManager : GamesManager
 					//Higlight phonetic characters with green using Str.characters variable
 					if (cms.phonemes!=null && cms.phonemes != string.Empty)
 					{
-						HighlightCharacterAccordingtoAudio(_temp, cms.characters,charCnt);
+						HighlightCharacterAccordingtoAudio(wordNameTextBeforePhonemes, cms.characters,charCnt);
 						foreach (string str in cms.phonemes.Split(' '))
 						{
 							bool isMaleVoice = true;
 
-							string phonemAudipFileName = string.Empty;
-							string _str1 = RemoveNumbers(str);
+							string phonemeAudioFileName = string.Empty;
+							string phoneme = RemoveNumbers(str);
 
 							if (isMaleVoice)
 							{
-								phonemAudipFileName = _str1 + "_Male";
+								phonemeAudioFileName = phoneme + "_Male";
 							}
 							else
 							{
-								phonemAudipFileName = _str1 + "_Female";
+								phonemeAudioFileName = phoneme + "_Female";
 							}
 							
 							string resourcePath = Application.persistentDataPath + "/appassets/";
@@ -1667,7 +1667,7 @@ public class MiniGameManager : GamesManager
 
 							if (bundleName != null)
 							{
-								string audiopath = resourcePath + "/" + bundleName + "/" + phonemAudipFileName;
+								string audiopath = resourcePath + "/" + bundleName + "/" + phonemeAudioFileName;
 
 								Debug.Log("audioPath: " + audiopath);
 								AudioClip clip = (AudioClip)ILoadAssets.LoadBundle<AudioClip>(audiopath);
