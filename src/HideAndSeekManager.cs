@@ -76,7 +76,7 @@ public class HideAndSeekManager : GamesManager
 	[SerializeField]
 	private Transform parent_DraggingWord;
 
-	[Header("Positoin To Clone Word Name Text")]
+	[Header("Position To Clone Word Name Text")]
 	[SerializeField]
 	private Transform posToClone_WordNameText;
 
@@ -713,7 +713,7 @@ public class HideAndSeekManager : GamesManager
 
 		yield return StartCoroutine(PlayAnimation_WordFillsInTheBlank(true, _uiWord));
 
-		yield return StartCoroutine(MoveBurrowedWormBackToWaitingPositoin_Async());
+		yield return StartCoroutine(MoveBurrowedWormBackToWaitingPosition_Async());
 
 		Destroy(_uiWord.gameObject);
 		AudioManager.instance.PlaySFX_CorrectAnswer();
@@ -1132,8 +1132,7 @@ public class HideAndSeekManager : GamesManager
 			if (iWordNameLower.Equals(hsWordNameLower))
 			{
 				// We have found the HS words that matches our uiWord.wordNameText !!!!
-				var wordSet = hsWord.wordset;
-				return wordSet;
+				return hsWord.wordset;
 			}
 		}
 
@@ -1460,15 +1459,15 @@ public class HideAndSeekManager : GamesManager
 		(sentenceBox as SentenceBox_HideAndSeek).ResetCanvasGroupAlphaOfTextViews();
 
 		// Worm hides in burrow.
-		yield return StartCoroutine(MoveBurrowedWormBackToWaitingPositoin_Async());
+		yield return StartCoroutine(MoveBurrowedWormBackToWaitingPosition_Async());
 
 		GameSupportManagers.instance.SetActiveState_ClickBlocker(false);
 	}
 
 	public bool HasCorrectForm(UI_HidingWord uiWord, UI_TextView_BlankWord uiTextView)
     {
-		var bankWord = uiTextView.textView.text.Trim().ToLower();
-		bankWord = StringUtil.RemoveSpecialCharactersInString(bankWord);
+		var blankWord = uiTextView.textView.text.Trim().ToLower();
+		blankWord = StringUtil.RemoveSpecialCharactersInString(blankWord);
 
 		var wordSet = uiWord.hsWord.wordset;
 
@@ -1477,7 +1476,7 @@ public class HideAndSeekManager : GamesManager
 			var wordDict = wordSet1.forms;
 			foreach (KeyValuePair<string, string> dictItem in wordDict)
 			{
-				if (bankWord.Equals(dictItem.Value.ToLower()))
+				if (blankWord.Equals(dictItem.Value.ToLower()))
 					return true;
 			}
 		}
@@ -1509,7 +1508,7 @@ public class HideAndSeekManager : GamesManager
 	});
 	}
 
-	private IEnumerator MoveBurrowedWormBackToWaitingPositoin_Async()
+	private IEnumerator MoveBurrowedWormBackToWaitingPosition_Async()
 	{
 		while (!hasCompletedAnimation_HideInBurrow)
 		{
