@@ -129,7 +129,7 @@ public class IntroManager : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		yield return StartCoroutine(PlayAnimationAsync_MoveWormOutOfScreen(time_WormExitScreen));
 
-		DestroyRunnigWords();
+		DestroyRunningWords();
 
 		if (miniGameType == MiniGameType.QuickChase) {
 			yield return StartCoroutine (PlayAnimationAsync_FadeOutAndShowChaseScreen (myBookCover.mBookMetaData.bookcode));
@@ -397,7 +397,7 @@ public class IntroManager : MonoBehaviour
 		return AnimatorUtils.GetAnimationClipLength (anim_TileJumpOutOfBook, "JumpOutOfBook");
 	}
 
-	private void DestroyRunnigWords()
+	private void DestroyRunningWords()
 	{
 		while (words_RunningOutFromBook_HnS.Count > 0)
 		{
@@ -775,23 +775,23 @@ public class IntroManager : MonoBehaviour
 
 	private UI_BookCover GetNextUnoccupiedBookPlaceHolder(List<UI_BookCover> books, string bookCode)
 	{
-		UI_BookCover emptyBooCoverFound = null;
+		UI_BookCover emptyBookCoverFound = null;
 
 		for(int i = 0; i < books.Count; i++)
 		{
 			UI_BookCover item = books [i];
-			if (emptyBooCoverFound == null && item.mBookMetaData == null)
+			if (emptyBookCoverFound == null && item.mBookMetaData == null)
 			{
-				emptyBooCoverFound = item;
+				emptyBookCoverFound = item;
 			}
 			else if (item.mBookMetaData != null && item.mBookMetaData.bookcode.Equals(bookCode))
 			{
-				emptyBooCoverFound = item;
+				emptyBookCoverFound = item;
 				break;
 			}
 		}
 
-		return emptyBooCoverFound;
+		return emptyBookCoverFound;
 	}
 
 	public void OnShareCompleted(string data)
@@ -824,8 +824,8 @@ public class IntroManager : MonoBehaviour
 
 	private static void InviteUsers (string branchurl,string shareMessage)
 	{
-		Texture2D texofbook = Resources.Load("AppIcon") as Texture2D;
-		byte[] bytes = ShareBook.ConvertTextureToBytes(texofbook);
+		Texture2D appIcon = Resources.Load("AppIcon") as Texture2D;
+		byte[] bytes = ShareBook.ConvertTextureToBytes(appIcon);
 
 		System.IO.File.WriteAllBytes(Application.persistentDataPath + "/temp/AppIcon.png", bytes);
 		DebugExtension.Log("OnShareStoryButtonClick UNITY_ANDROID:");
