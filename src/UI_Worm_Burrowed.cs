@@ -39,7 +39,7 @@ public class UI_Worm_Burrowed : UI_Worm
 
     public const string CAN_EAT_WORD = "CanEatWord";
     public const string IS_CORRECT_WORD = "IsCorrectWord";
-    public const string IS_SOWING_INTRO = "IsShowingIntro";
+    public const string IS_SHOWING_INTRO = "IsShowingIntro";
 
     public IEnumerator Speak_LookingAtCamera_WhereAreTheWords()
     {
@@ -73,7 +73,7 @@ public class UI_Worm_Burrowed : UI_Worm
 
     public void SetTrigger_ComeOutOfBeforeCamera(bool isShowingIntro)
     {
-        animator.SetBool(IS_SOWING_INTRO, isShowingIntro);
+        animator.SetBool(IS_SHOWING_INTRO, isShowingIntro);
         animator.SetTrigger(COME_OUT_BEFORE_CAMERA);
     }
 
