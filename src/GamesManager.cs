@@ -68,9 +68,9 @@ public abstract class GamesManager : MonoBehaviour
 		yield return null;
 	}
 
-	public IEnumerator PlayAnimation_BookBecomesAliveFromProgerssBar()
+	public IEnumerator PlayAnimation_BookBecomesAliveFromProgressBar()
 	{
-		DebugExtension.Log ("PlayAnimation_BookBecomesAliveFromProgerssBar");
+		DebugExtension.Log ("PlayAnimation_BookBecomesAliveFromProgressBar");
 
 		AudioManager.instance.PlaySFX_ProgressBarToBook();
 

@@ -664,7 +664,7 @@ public class HideAndSeekManager : GamesManager
 
 		yield return StartCoroutine(progressBar.PlayAnimation_Shut());
 
-		yield return StartCoroutine(PlayAnimation_BookBecomesAliveFromProgerssBar());
+		yield return StartCoroutine(PlayAnimation_BookBecomesAliveFromProgressBar());
 
 		yield return StartCoroutine(worm.Speak_ThankYou());
 

@@ -1070,7 +1070,7 @@ public class MiniGameManager : GamesManager
 		AudioManager.instance.PlaySFX_EndOfBook();
 		yield return StartCoroutine(GameSupportManagers.instance.badgeManager.CheckForNewBadgesUnlockedAsync_Book());
 		yield return StartCoroutine(progressBar.PlayAnimation_Shut());
-		yield return StartCoroutine(PlayAnimation_BookBecomesAliveFromProgerssBar());
+		yield return StartCoroutine(PlayAnimation_BookBecomesAliveFromProgressBar());
 		yield return StartCoroutine(worm.Speak_ThankYou());
 
 		particles_BookEnd.Stop();
