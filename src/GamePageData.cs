@@ -106,11 +106,11 @@ public class GamePageData
 		//if there is no word which meet the criteria then get random words from learntLearningElements
 		if (hsWordsToTest.Count == 0)
 		{
-			hsWordsToTest = AppUtils.GetRandomElements<HideAndSeekWord> (hsWordsLearnt, 4);
+			hsWordsToTest = AppUtils.GetRandomElements<HideAndSeekWord> (hsWordsLearnt, Settings.HS_MAX_WORDS_COUNT);
 		}
 		else
 		{
-			hsWordsToTest = AppUtils.GetTopElements (hsWordsToTest, 4, mBook); 
+			hsWordsToTest = AppUtils.GetTopElements (hsWordsToTest, Settings.HS_MAX_WORDS_COUNT, mBook); 
 		}
 
 		this.hsWordsToTest = hsWordsToTest;
