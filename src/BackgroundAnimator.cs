@@ -113,8 +113,7 @@ public class BackgroundAnimator : MonoBehaviour
         do
         {
             _t                 += Time.deltaTime / _seconds;
-            float _tempSpeed   = Mathf.Lerp(_fromSpeed, _toSpeed, _t);
-            _speed             = _tempSpeed;
+            _speed             = Mathf.Lerp(_fromSpeed, _toSpeed, _t);
             
             yield return new WaitForEndOfFrame();
         } while (_t <= 1.0f);
