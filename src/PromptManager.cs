@@ -45,27 +45,27 @@ public class PromptManager : MonoBehaviour {
 		if (GameSupportManagers.instance.currentGameType == MiniGameType.Chase) {
 			if (!PlayerPrefs.HasKey(DONE_ONBOARDING_GAME_CHASE))
 			{
-				SetPrompMode (PromptMode.onboarding);
+				SetPromptMode (PromptMode.onboarding);
 				onboard.Initialize ();
 			}else
 			{
-				SetPrompMode (PromptMode.hinting);
+				SetPromptMode (PromptMode.hinting);
 				hint.Initialize ();
 			}
 		} else if (GameSupportManagers.instance.currentGameType == MiniGameType.HideAndSeek) {
 			if (!PlayerPrefs.HasKey(DONE_ONBOARDING_GAME_HIDEnSEEK))
 			{
-				SetPrompMode (PromptMode.onboarding);
+				SetPromptMode (PromptMode.onboarding);
 				onboard.Initialize ();
 			}else
 			{
-				SetPrompMode (PromptMode.hinting);
+				SetPromptMode (PromptMode.hinting);
 				hint.Initialize ();
 			}
 		}
 	}
 
-	public void SetPrompMode(PromptMode mode)
+	public void SetPromptMode(PromptMode mode)
 	{
 		promptMode = mode;
 	}
@@ -77,14 +77,14 @@ public class PromptManager : MonoBehaviour {
 			if (!PlayerPrefs.HasKey(DONE_ONBOARDING_GAME_CHASE)) {
 				PlayerPrefs.SetString (DONE_ONBOARDING_GAME_CHASE, "true");
 				onboard.StopTimer ();
-				SetPrompMode (PromptMode.hinting);
+				SetPromptMode (PromptMode.hinting);
 				hint.Initialize ();
 			}
 		} else if (GameSupportManagers.instance.currentGameType == MiniGameType.HideAndSeek) {
 			if (!PlayerPrefs.HasKey (DONE_ONBOARDING_GAME_HIDEnSEEK)) {
 				PlayerPrefs.SetString (DONE_ONBOARDING_GAME_HIDEnSEEK, "true");
 				onboard.StopTimer ();
-				SetPrompMode (PromptMode.hinting);
+				SetPromptMode (PromptMode.hinting);
 				hint.Initialize ();
 			}
 		} 
