@@ -115,7 +115,7 @@ public class AndroidODRHandler : ODRHandler
 	/// Unload the specified odr 
 	/// </summary>
 	/// <param name="gameType">Game type.</param>
-	public override void UnloadODRDundle (MiniGameType gameType)
+	public override void UnloadODRBundle (MiniGameType gameType)
 	{
 		if (dictAssetBundleRefs.ContainsKey (gameType)) {
 			AndroidODRHandler.ODRAssetBundle odrBundle = dictAssetBundleRefs [gameType];
@@ -126,7 +126,7 @@ public class AndroidODRHandler : ODRHandler
 		}
 	}
 		
-	public override IEnumerator LoadODRDundle (MiniGameType gameType)
+	public override IEnumerator LoadODRBundle (MiniGameType gameType)
 	{
 		yield return mono.StartCoroutine (DownloadODRBundle (gameType, delegate (MiniGameType gtype, bool status) {
 			this.SetBundleStatus (gtype, status);

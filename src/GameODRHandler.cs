@@ -46,22 +46,22 @@ public class GameODRHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unloads the O dr dundle.
+	/// Unloads the ODR bundle.
 	/// </summary>
 	/// <param name="gameType">Game type.</param>
-	public void UnloadODRDundle(MiniGameType gameType){
-		odrRHandler.UnloadODRDundle (gameType);
+	public void UnloadODRBundle(MiniGameType gameType){
+		odrRHandler.UnloadODRBundle (gameType);
 	}
 
 	/// <summary>
-	/// Loads the O dr dundle.
+	/// Loads the ODR bundle.
 	/// </summary>
-	/// <returns>The O dr dundle.</returns>
+	/// <returns>The ODR bundle loading routine.</returns>
 	/// <param name="gameType">Game type.</param>
-	public IEnumerator LoadODRDundle(MiniGameType gameType){
+	public IEnumerator LoadODRBundle(MiniGameType gameType){
 		
 		ScreenManager.instance.ShowLoadingPopup ();
-		yield return StartCoroutine (odrRHandler.LoadODRDundle(gameType));
+		yield return StartCoroutine (odrRHandler.LoadODRBundle(gameType));
 
 		yield return null;
 		ScreenManager.instance.HideLoadingPopup ();

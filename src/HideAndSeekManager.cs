@@ -1292,7 +1292,7 @@ public class HideAndSeekManager : GamesManager
 		}
 
 		ResourceLoader.instance.DestroyPopup(this.gameObject);
-		GameODRHandler.instance.UnloadODRDundle(MiniGameType.HideAndSeek);
+		GameODRHandler.instance.UnloadODRBundle(MiniGameType.HideAndSeek);
 	}
 
 

@@ -79,7 +79,7 @@ public class IntroManager : MonoBehaviour
 	{
 		if (miniGameType == MiniGameType.HideAndSeek)
 		{
-			yield return StartCoroutine (GameODRHandler.instance.LoadODRDundle (MiniGameType.HideAndSeek));
+			yield return StartCoroutine (GameODRHandler.instance.LoadODRBundle (MiniGameType.HideAndSeek));
 		}
 		yield return StartCoroutine(PlayAnimation_BookFall_Async(myBookCover));
 
@@ -702,7 +702,7 @@ public class IntroManager : MonoBehaviour
 
 	IEnumerator ResumeHideAndSeekGame(string bookCode, int pageIndex)
 	{
-		yield return StartCoroutine (GameODRHandler.instance.LoadODRDundle (MiniGameType.HideAndSeek));
+		yield return StartCoroutine (GameODRHandler.instance.LoadODRBundle (MiniGameType.HideAndSeek));
 		yield return StartCoroutine (PlayAnimationAsync_FadeOutAndShowHideAndSeekScreen (bookCode, pageIndex));
 	}
 

@@ -54,9 +54,9 @@ public abstract class ODRHandler
 		
 	public abstract UnityEngine.AssetBundle GetAssetBundle(MiniGameType gameType);
 		
-	public abstract void UnloadODRDundle(MiniGameType gameType);
+	public abstract void UnloadODRBundle(MiniGameType gameType);
 		
-	public abstract IEnumerator LoadODRDundle(MiniGameType gameType);
+	public abstract IEnumerator LoadODRBundle(MiniGameType gameType);
 		
 	public  bool HasHSAssetBundles(){
 		return this.hsBundleExist;
