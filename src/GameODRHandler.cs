@@ -9,7 +9,7 @@ using UnityEngine;
 public class GameODRHandler : MonoBehaviour
 {
 	public static GameODRHandler instance;
-	private ODRHandler odrRHandler;
+	private ODRHandler odrHandler;
 
 	private void MakeSingleton(){
 		if (instance == null) {
@@ -29,7 +29,7 @@ public class GameODRHandler : MonoBehaviour
 	/// Initialize the ODR handler according to the platform.
 	/// </summary>
 	public void Initialize(){
-		odrRHandler = new AndroidODRHandler (this);
+		odrHandler = new AndroidODRHandler (this);
 	}
 		
 	/// <summary>
@@ -41,7 +41,7 @@ public class GameODRHandler : MonoBehaviour
 	public GameObject LoadPrefabAsset(MiniGameType gameType, string resourceName){
 		GameObject prefab = null;
 
-		prefab = odrRHandler.LoadPrefabAsset (gameType, resourceName);
+		prefab = odrHandler.LoadPrefabAsset (gameType, resourceName);
 		return prefab;
 	}
 
@@ -50,7 +50,7 @@ public class GameODRHandler : MonoBehaviour
 	/// </summary>
 	/// <param name="gameType">Game type.</param>
 	public void UnloadODRBundle(MiniGameType gameType){
-		odrRHandler.UnloadODRBundle (gameType);
+		odrHandler.UnloadODRBundle (gameType);
 	}
 
 	/// <summary>
@@ -61,7 +61,7 @@ public class GameODRHandler : MonoBehaviour
 	public IEnumerator LoadODRBundle(MiniGameType gameType){
 		
 		ScreenManager.instance.ShowLoadingPopup ();
-		yield return StartCoroutine (odrRHandler.LoadODRBundle(gameType));
+		yield return StartCoroutine (odrHandler.LoadODRBundle(gameType));
 
 		yield return null;
 		ScreenManager.instance.HideLoadingPopup ();
@@ -73,7 +73,7 @@ public class GameODRHandler : MonoBehaviour
 	/// </summary>
 	/// <returns>The hs signed bundles.</returns>
 	public bool HasHSAssetBundles(){
-		return odrRHandler.HasHSAssetBundles ();
+		return odrHandler.HasHSAssetBundles ();
 	}
 
 }
