@@ -211,8 +211,8 @@ public class StoryResourceHandler : MonoBehaviour
                                                     orderby x.PageIndex
                                                     orderby x.BookIndex
                                                     select x).ToList<StoryResources>();
-					AddToAllResouces(rList);
-                      StartCoroutine(DownloadMetaResoucres(rList));
+					AddToAllResources(rList);
+                      StartCoroutine(DownloadMetaResources(rList));
 
                   }
                   else
@@ -224,7 +224,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     }
 
-	public void AddToAllResouces(List<StoryResources> rList)
+	public void AddToAllResources(List<StoryResources> rList)
 	{
 		for (int i = 0; i < rList.Count; i++) {
 			StoryResources tempSr = rList[i];
@@ -243,13 +243,13 @@ public class StoryResourceHandler : MonoBehaviour
 	}
 
 
-    public IEnumerator DownloadMetaResoucres(List<StoryResources> rList)
+    public IEnumerator DownloadMetaResources(List<StoryResources> rList)
     {
 		for (int i = 0; i < rList.Count; i++)
         {
             StoryResources temp = rList[i];
 			StoryResources sr;
-			if (allStoryResources.ContainsKey (temp.BookCode) && allStoryResources [temp.BookCode].IsDownloaingContent ()) {
+			if (allStoryResources.ContainsKey (temp.BookCode) && allStoryResources [temp.BookCode].IsDownloadingContent ()) {
 				sr = allStoryResources [temp.BookCode];
 			} else {
 				allStoryResources [temp.BookCode] = temp;
@@ -289,7 +289,7 @@ public class StoryResourceHandler : MonoBehaviour
                         yield return StartCoroutine(sr.DownloadMetaContent(OnBookMetaFileDownload));
                     }
 
-                    if (IsTempMetaExist(sr.BookCode) && !sr.IsDownloaingContent())
+                    if (IsTempMetaExist(sr.BookCode) && !sr.IsDownloadingContent())
                     {
                         yield return StartCoroutine(sr.DownloadBookContent(OnBookContentsDownload, OnBookDownloading));
 
@@ -329,23 +329,23 @@ public class StoryResourceHandler : MonoBehaviour
             SetDownloadState(sr.BookCode, DownloadState.META_VALIDATED);
             string unzipDirPath = tempRootDir + "" + bookCode;
             ZipUtil.Unzip(tempZipPath, unzipDirPath);
-            string meataBundleSrcPath = unzipDirPath + "/" + bookCode + "_meta";
-            string meataBundleDestPath = booksRootDir + "" + bookCode + "/" + bookCode + "_meta";
+            string metaBundleSrcPath = unzipDirPath + "/" + bookCode + "_meta";
+            string metaBundleDestPath = booksRootDir + "" + bookCode + "/" + bookCode + "_meta";
 
-            if (File.Exists(meataBundleSrcPath))
+            if (File.Exists(metaBundleSrcPath))
             {
                 // here we need to unload assetbundle and notify to all under it.. if any. 
 
-                ILoadAssets.Unload(meataBundleDestPath, true);
+                ILoadAssets.Unload(metaBundleDestPath, true);
 
-                SendMetaMedifiedNotification(bookCode, true);
+                SendMetaModifiedNotification(bookCode, true);
 
-                var metaBundle = ILoadAssets.LoadBundle<TextAsset>(meataBundleSrcPath + "/meta");
+                var metaBundle = ILoadAssets.LoadBundle<TextAsset>(metaBundleSrcPath + "/meta");
                 MBookMetaData metaData = JsonConvert.DeserializeObject<MBookMetaData>(metaBundle.text);
 
-                ILoadAssets.Unload(meataBundleSrcPath, true);
+                ILoadAssets.Unload(metaBundleSrcPath, true);
 
-                SendMetaMedifiedNotification(bookCode, false);                             
+                SendMetaModifiedNotification(bookCode, false);                             
 
                 // Here we can check whether meta version is compatible or not.
                 if (StringUtil.CompareVersion(UnityEngine.Application.version, metaData.min_app_version) >= 0 &&
@@ -495,20 +495,20 @@ public class StoryResourceHandler : MonoBehaviour
 
     public bool HasUpgrade(string bookCode, int rMetaVersion)
     {
-        bool isValidVersion = IsValidMetaVerion(bookCode, rMetaVersion);
+        bool isValidVersion = IsValidMetaVersion(bookCode, rMetaVersion);
         bool isContentExist = HasBookContent(bookCode);
 
 		bool doesUpgrade = isValidVersion || !isContentExist;
 		return doesUpgrade;
     }
 
-    public bool IsValidMetaVerion(string bookCode, int rMetaVersion)
+    public bool IsValidMetaVersion(string bookCode, int rMetaVersion)
     {
         bool isValidVersion = false;
         if (metaVersionDict.ContainsKey(bookCode))
         {
-            MetaVersionsLocal metaVersontemp = metaVersionDict[bookCode];
-            int lMetaVersion = metaVersontemp.MetaVersion;
+            MetaVersionsLocal metaVersionTemp = metaVersionDict[bookCode];
+            int lMetaVersion = metaVersionTemp.MetaVersion;
             isValidVersion = rMetaVersion > lMetaVersion;
         }
         else
@@ -524,8 +524,8 @@ public class StoryResourceHandler : MonoBehaviour
         bool hasExisted = false;
         if (metaVersionDict.ContainsKey(bookCode))
         {
-            MetaVersionsLocal metaVersontemp = metaVersionDict[bookCode];
-            int lMetaVersion = metaVersontemp.MetaVersion;
+            MetaVersionsLocal metaVersionTemp = metaVersionDict[bookCode];
+            int lMetaVersion = metaVersionTemp.MetaVersion;
             hasExisted = rMetaVersion == lMetaVersion;
         }
 
@@ -638,10 +638,10 @@ public class StoryResourceHandler : MonoBehaviour
             string content = File.ReadAllText(jsonFilePath);
             DownloadProgress dp = JsonConvert.DeserializeObject<DownloadProgress>(content);
             dp.State = state.ToString();
-            string progressConetnt = JsonConvert.SerializeObject(dp, Formatting.Indented);
-            File.WriteAllText(jsonFilePath, progressConetnt);
+            string progressContent = JsonConvert.SerializeObject(dp, Formatting.Indented);
+            File.WriteAllText(jsonFilePath, progressContent);
 
-            HiddenSettingsHandler.instance.SetCurrentDownloadingStoryState ("BookCode:" + bookcode +"\n" +progressConetnt);
+            HiddenSettingsHandler.instance.SetCurrentDownloadingStoryState ("BookCode:" + bookcode +"\n" +progressContent);
             if (onDownloadStateChanged != null)
             {
                 onDownloadStateChanged(bookcode, state, null);
@@ -725,7 +725,7 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
 
-    public void SendMetaMedifiedNotification(string bookcode, bool isUnloadAssedBundle)
+    public void SendMetaModifiedNotification(string bookcode, bool isUnloadAssetBundle)
     {
         try
         {
@@ -735,7 +735,7 @@ public class StoryResourceHandler : MonoBehaviour
             {
                 Dictionary<string, object> t = new Dictionary<string, object>();
                 t["bookcode"] = bookcode;
-                t["isunload"] = isUnloadAssedBundle;
+                t["isunload"] = isUnloadAssetBundle;
                 go.BroadcastMessage("OnMetaBundleChanged", t);
             }
 

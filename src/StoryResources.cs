@@ -167,7 +167,7 @@ public class StoryResources : ParseObject {
         yield return null;
     }
 
-    public bool IsDownloaingContent()
+    public bool IsDownloadingContent()
     {
         return downloadingContent;
     }
