@@ -319,7 +319,7 @@ public class StoryResourceHandler : MonoBehaviour
             return;
         }
 
-        string tempZipPath = tempRootDir + "" + bookCode + "_meta.zip";
+        string tempZipPath = tempRootDir + bookCode + "_meta.zip";
 
         SaveZipToPath(www, tempZipPath);
         SetDownloadState(sr.BookCode, DownloadState.META_DOWNLOADED);
@@ -327,10 +327,10 @@ public class StoryResourceHandler : MonoBehaviour
         if (FileUtils.checkMD5(tempZipPath).Equals(sr.MetaChecksum))
         {
             SetDownloadState(sr.BookCode, DownloadState.META_VALIDATED);
-            string unzipDirPath = tempRootDir + "" + bookCode;
+            string unzipDirPath = tempRootDir + bookCode;
             ZipUtil.Unzip(tempZipPath, unzipDirPath);
             string metaBundleSrcPath = unzipDirPath + "/" + bookCode + "_meta";
-            string metaBundleDestPath = booksRootDir + "" + bookCode + "/" + bookCode + "_meta";
+            string metaBundleDestPath = booksRootDir + bookCode + "/" + bookCode + "_meta";
 
             if (File.Exists(metaBundleSrcPath))
             {
@@ -616,14 +616,14 @@ public class StoryResourceHandler : MonoBehaviour
 
     public void CleanupDownloadedBookData(string bookcode)
     {
-        FileUtils.DeleteDirectory(booksRootDir + "" + bookcode + "_" + "old", true);
+        FileUtils.DeleteDirectory(booksRootDir + bookcode + "_old", true);
         DeleteBookFromTempDir(bookcode);
     }
 
     public void DeleteBookFromTempDir(string bookcode)
     {
-        FileUtils.DeleteDirectory(tempRootDir + "" + bookcode, true);
-        string downloadProgressFile = tempRootDir + "" + bookcode + downloadJson;
+        FileUtils.DeleteDirectory(tempRootDir + bookcode, true);
+        string downloadProgressFile = tempRootDir + bookcode + downloadJson;
         if (File.Exists(downloadProgressFile))
         {
             File.Delete(downloadProgressFile);
@@ -655,7 +655,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     public DownloadProgress GetDownloadProgress(string bookcode)
     {
-        string jsonFilePath = tempRootDir + "" + bookcode + downloadJson;
+        string jsonFilePath = tempRootDir + bookcode + downloadJson;
 
         try
         {
@@ -696,7 +696,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     public string CreateDownloadProgressFile(string bookcode)
     {
-        string jsonFilePath = tempRootDir + "" + bookcode + downloadJson;
+        string jsonFilePath = tempRootDir + bookcode + downloadJson;
 
         if (!File.Exists(jsonFilePath))
         {
