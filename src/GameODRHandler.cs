@@ -39,10 +39,7 @@ public class GameODRHandler : MonoBehaviour
 	/// <param name="gameType">Game type.</param>
 	/// <param name="resourceName">Resource name.</param>
 	public GameObject LoadPrefabAsset(MiniGameType gameType, string resourceName){
-		GameObject prefab = null;
-
-		prefab = odrHandler.LoadPrefabAsset (gameType, resourceName);
-		return prefab;
+		return odrHandler.LoadPrefabAsset (gameType, resourceName);
 	}
 
 	/// <summary>

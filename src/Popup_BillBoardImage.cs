@@ -174,8 +174,7 @@ public abstract class Popup_BillBoardImage : MonoBehaviour
         resourcePath = Application.persistentDataPath + "/Books/" + bookcode;
         string file_path = resourcePath + "/" + bookcode + ".json";
         string content = File.ReadAllText(file_path);
-        MBook _mBook = JsonConvert.DeserializeObject<MBook>(content);
-        return _mBook;
+        return JsonConvert.DeserializeObject<MBook>(content);
     }
 
     private void OnDestroy()

@@ -17,7 +17,7 @@ public class Popup_BillBoardImage_Chase : Popup_BillBoardImage
             yield return StartCoroutine(AudioManager.instance.SpeakSentence_Async(resourcePath + "/" + mPage.chinese_audio, mPage.zh_text, Language.Chinese));
         }
         yield return new WaitForSeconds(1);
-        StartCoroutine(GameSupportManagers.instance.bezierUtils.SmoothScale(parentTrans, new Vector3(1, 1, 1), new Vector3((float)0.18, (float)0.18, 1), 1));
+        StartCoroutine(GameSupportManagers.instance.bezierUtils.SmoothScale(parentTrans, new Vector3(1, 1, 1), new Vector3(0.18f, 0.18f, 1), 1));
         if (middleAction != null)
         {
             middleAction();

@@ -276,7 +276,7 @@ public class Popup_BookDetails : MonoBehaviour
 					});
 				}
 
-				((Graphic)button_Play_hideNseek.myCanvasGroup.gameObject.GetComponent<Image> ()).color = btnColor;
+				button_Play_hideNseek.myCanvasGroup.gameObject.GetComponent<Image> ().color = btnColor;
 
 			} else
 			{	// HS is not supported, hide the button

@@ -498,8 +498,7 @@ public class StoryResourceHandler : MonoBehaviour
         bool isValidVersion = IsValidMetaVersion(bookCode, rMetaVersion);
         bool isContentExist = HasBookContent(bookCode);
 
-		bool doesUpgrade = isValidVersion || !isContentExist;
-		return doesUpgrade;
+		return isValidVersion || !isContentExist;
     }
 
     public bool IsValidMetaVersion(string bookCode, int rMetaVersion)

@@ -61,8 +61,7 @@ public class UI_BookCover : MonoBehaviour
         {
             this.gameObject.SetActive(true);
             SetMBookMetaData(data);
-            bool hasbookresources = false;
-            hasbookresources = StoryResourceHandler.instance.HasBookContent(mBookMetaData.bookcode);
+            bool hasbookresources = StoryResourceHandler.instance.HasBookContent(mBookMetaData.bookcode);
             image_Free.gameObject.SetActive(IsFreeBook());
             icon_Download.gameObject.SetActive(!hasbookresources);
             CreateCoverImage();
@@ -75,8 +74,7 @@ public class UI_BookCover : MonoBehaviour
 
     public bool IsFreeBook()
     {
-        bool onTrial = GameInitManager.instance.stateManager.appStateController.IsFreeBook(mBookMetaData.bookcode, GameState.Internal.SubscriptionState.Trial);
-        return onTrial;
+        return GameInitManager.instance.stateManager.appStateController.IsFreeBook(mBookMetaData.bookcode, GameState.Internal.SubscriptionState.Trial);
     }
 
 
