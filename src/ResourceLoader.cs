@@ -129,44 +129,37 @@ public class ResourceLoader : MonoBehaviour
     
     public GameObject CreateGameObject_HidingWord_Pronoun()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Pronoun");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Pronoun");
     }
 
     public GameObject CreateGameObject_HidingWord_Noun()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Noun");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Noun");
     }
 
     public GameObject CreateGameObject_HidingWord_Verb()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Verb");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Verb");
     }
 
     public GameObject CreateGameObject_HidingWord_Describe()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Describe");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Describe");
     }
 
     public GameObject CreateGameObject_HidingWord_Other()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Other");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_HidingWord_Other");
     }
 
     public GameObject CreateGameObject_UITextView_HideAndSeek()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_TextView_HideAndSeek");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "UI_TextView_HideAndSeek");
     }
 
     public GameObject CreateGameObject_HideAndSeekManager()
     {
-        GameObject prefab = GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "HideAndSeekManager");
-        return prefab;
+        return GameODRHandler.instance.LoadPrefabAsset(MiniGameType.HideAndSeek, "HideAndSeekManager");
     }
 
     public GameObject CreateGameObject_Animator_LoveConfetti()
@@ -179,8 +172,7 @@ public class ResourceLoader : MonoBehaviour
 
     public Sprite LoadSprite_WordForm(string partOfSpeech, string wordForm)
 	{
-		Sprite im = Resources.Load<Sprite> ("Images/WordForm/" + partOfSpeech + "/" + wordForm);
-		return im;
+		return Resources.Load<Sprite> ("Images/WordForm/" + partOfSpeech + "/" + wordForm);
 	}
 	
 	void Awake()
@@ -219,8 +211,7 @@ public class ResourceLoader : MonoBehaviour
 
     public GameObject CreateModalPopup()
     {
-        GameObject obj = Instantiate(Resources.Load("Prefabs/Popup_Modal")) as GameObject;
-        return obj;
+        return Instantiate(Resources.Load("Prefabs/Popup_Modal")) as GameObject;
     }
 
     public void ShowInformationPopup(string message, System.Action buttonAction = null)
@@ -287,13 +278,11 @@ public class ResourceLoader : MonoBehaviour
     * Create Popup for books
     */
     public GameObject CreatePopup_BookDetails() { 
-        GameObject go = CreatePopup ("Prefabs/Popup_BookDetails");
-        return go;
+        return CreatePopup ("Prefabs/Popup_BookDetails");
     }
 
 	public GameObject CreatePopup_BookDetails_Subscribe () {
-        GameObject go = CreatePopup ("Prefabs/Popup_BookDetails_Subscribe");
-        return go;
+        return CreatePopup ("Prefabs/Popup_BookDetails_Subscribe");
     } 
     
 
@@ -321,8 +310,7 @@ public class ResourceLoader : MonoBehaviour
     //Movie Badge popup
     public GameObject CreatePopup_Badge()
     {
-        GameObject uiBadgeGO = Instantiate(Resources.Load("Prefabs/Popup_Badge") as GameObject);
-        return uiBadgeGO;
+        return Instantiate(Resources.Load("Prefabs/Popup_Badge") as GameObject);
     }
 
     /**
@@ -491,9 +479,7 @@ public class ResourceLoader : MonoBehaviour
     }
     public GameObject CreateGameObjAR_Dice()
     {
-        GameObject go = Instantiate(Resources.Load("Prefabs/ARWordDice")) as GameObject;
-
-        return go;
+        return Instantiate(Resources.Load("Prefabs/ARWordDice")) as GameObject;
     }
 
     IEnumerator CreateAndShowPopup_MoreInfo_Async()
@@ -605,14 +591,12 @@ public class ResourceLoader : MonoBehaviour
 
     public GameObject CreatePopup_ScoreBoard_RHS_PerStory()
     {
-        GameObject go = Instantiate(Resources.Load("Prefabs/Popup_ScoreBoard_RHS_PerStory")) as GameObject;
-        return go;
+        return Instantiate(Resources.Load("Prefabs/Popup_ScoreBoard_RHS_PerStory")) as GameObject;
     }
 
     public GameObject CreatePopup_ScoreBoard_RHS_PerWord()
     {
-        GameObject go = Instantiate(Resources.Load("Prefabs/Popup_ScoreBoard_RHS_PerWord")) as GameObject;
-        return go;
+        return Instantiate(Resources.Load("Prefabs/Popup_ScoreBoard_RHS_PerWord")) as GameObject;
     }
 
     /**
@@ -685,25 +669,17 @@ public class ResourceLoader : MonoBehaviour
 
     public GameObject CreateGameObject_ProgressBarTile()
     {
-        string PREFABPATH = "Prefabs/Tile_ProgressBar";
-        string fileUrl  =  PREFABPATH ;
-        GameObject shape =  Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return  shape ;
+        return Instantiate(Resources.Load("Prefabs/Tile_ProgressBar")) as GameObject;
     }
 
 	public GameObject CreateGameObject_UITextView_RunningWord()
 	{
-		string PREFABPATH = "Prefabs/UI_BlankWordTextView";
-		string fileUrl  =  PREFABPATH ;
-		GameObject shape =  Instantiate(Resources.Load(fileUrl)) as GameObject;
-		return  shape ;
+		return Instantiate(Resources.Load("Prefabs/UI_BlankWordTextView")) as GameObject;
 	}
 
 	public GameObject CreateGameObject_WordName(string text, Color textColor, bool showBG)
     {
-        string PREFABPATH = "Prefabs/WordName";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
+        GameObject shape = Instantiate(Resources.Load("Prefabs/WordName")) as GameObject;
         shape.GetComponentInChildren<Text>().text = text;
         shape.GetComponent<Image>().enabled = showBG;
 
@@ -712,66 +688,44 @@ public class ResourceLoader : MonoBehaviour
 
     public GameObject CreateGameObject_UIPage() {
 
-		string PREFABPATH = "Prefabs/UIPage";
-		string fileUrl  =  PREFABPATH ;
-		GameObject shape =    Instantiate(Resources.Load(fileUrl)) as GameObject;
-		return  shape ;
+		return Instantiate(Resources.Load("Prefabs/UIPage")) as GameObject;
 	}
 
     public GameObject CreateGameObject_ScoreCard_WordInSentence()
     {
-        string PREFABPATH = "Prefabs/ScoreCard_WordInSentence";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return shape;
+        return Instantiate(Resources.Load("Prefabs/ScoreCard_WordInSentence")) as GameObject;
     }
 
     public GameObject CreateGameObject_Icon_Tick()
     {
-        string PREFABPATH = "Prefabs/Icon_Tick";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return shape;
+        return Instantiate(Resources.Load("Prefabs/Icon_Tick")) as GameObject;
     }
 
     public GameObject CreateGameObject_Badge()
     {
-        string PREFABPATH = "Prefabs/UIBadge";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return shape;
+        return Instantiate(Resources.Load("Prefabs/UIBadge")) as GameObject;
     }
 
 
     public GameObject CreateParticles_PageEnd()
 	{
-		string PREFABPATH = "Prefabs/ParticleAnimator_PageEnd";
-		string fileUrl  =  PREFABPATH ;
-		GameObject shape =    Instantiate(Resources.Load(fileUrl)) as GameObject;
-		return  shape ;
+		return Instantiate(Resources.Load("Prefabs/ParticleAnimator_PageEnd")) as GameObject;
 	}
 
     public GameObject CreateParticles_BookEnd()
     {
-        string PREFABPATH = "Prefabs/Particles_BookEnd";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return shape;
+        return Instantiate(Resources.Load("Prefabs/Particles_BookEnd")) as GameObject;
     }
 
     public GameObject CreateParticles_Explode()
     {
-        string PREFABPATH = "Prefabs/Particles_PageEnd_Explode";
-        string fileUrl = PREFABPATH;
-        GameObject shape = Instantiate(Resources.Load(fileUrl)) as GameObject;
-        return shape;
+        return Instantiate(Resources.Load("Prefabs/Particles_PageEnd_Explode")) as GameObject;
     }
 
     public GameObject CreatePhonemeButtonObj() {
 		string path = "Prefabs/Button_Phoneme";
 
-		GameObject ones = Instantiate (Resources.Load (path)) as GameObject;
-		return ones;
+		return Instantiate (Resources.Load (path)) as GameObject;
 	}
 
     public bool IsShowingAnyPopup()
