@@ -614,25 +614,25 @@ public class ResourceLoader : MonoBehaviour
 	{
 		string path = "Prefabs/Popup_Prompt_ShakeDevice";
 
-		object ms = Resources.Load(path);
+		object obj = Resources.Load(path);
 
-		GameObject ones = null;
-		if(ms != null) {
-			ones = Instantiate(ms as GameObject);
+		GameObject go = null;
+		if(obj != null) {
+			go = Instantiate(obj as GameObject);
 
-			AddPopupToList(ones);
+			AddPopupToList(go);
 		}
-		return ones;
+		return go;
 	}
 
 	public GameObject CreatePopup_RedPacket()
     {
         string path = "Prefabs/Popup_RedPacket";
-        object ms = Resources.Load(path);
+        object obj = Resources.Load(path);
         GameObject go = null;
-        if (ms != null)
+        if (obj != null)
         {
-            go = Instantiate(ms as GameObject);
+            go = Instantiate(obj as GameObject);
             go.transform.SetParent(ScreenManager.instance.transform, false);
             AddPopupToList(go);
         }
@@ -642,11 +642,11 @@ public class ResourceLoader : MonoBehaviour
     public GameObject CreatePopup_Share_OnWeChat()
     {
         string path = "Prefabs/Popup_Share_WeChat";
-        object ms = Resources.Load(path);
+        object obj = Resources.Load(path);
         GameObject go = null;
-        if (ms != null)
+        if (obj != null)
         {
-            go = Instantiate(ms as GameObject);
+            go = Instantiate(obj as GameObject);
             go.transform.SetParent(ScreenManager.instance.transform, false);
             AddPopupToList(go);
         }
@@ -656,11 +656,11 @@ public class ResourceLoader : MonoBehaviour
     public GameObject CreatePopup_RestorePurchase()
     {
         string path = "Prefabs/Popup_RestorePurchase";
-        object ms = Resources.Load(path);
+        object obj = Resources.Load(path);
         GameObject go = null;
-        if (ms != null)
+        if (obj != null)
         {
-            go = Instantiate(ms as GameObject);
+            go = Instantiate(obj as GameObject);
             go.transform.SetParent(ScreenManager.instance.transform, false);
             AddPopupToList(go);
         }
