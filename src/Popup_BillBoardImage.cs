@@ -87,8 +87,8 @@ public abstract class Popup_BillBoardImage : MonoBehaviour
                 zh_text.text = string.Empty;
             }
 
-            parentTrans.transform.localPosition = new Vector3(0, 0, 0);
-            parentTrans.transform.localScale = new Vector3(0, 0, 1);
+            parentTrans.localPosition = new Vector3(0, 0, 0);
+            parentTrans.localScale = new Vector3(0, 0, 1);
         }
     }
 

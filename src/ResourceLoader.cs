@@ -548,14 +548,14 @@ public class ResourceLoader : MonoBehaviour
     public GameObject CreatePopup_ListenAndReadBook() {
         GameObject go = Instantiate(Resources.Load("Prefabs/Popup_ListenAndReadBook")) as GameObject;
         AddPopupToList(go);
-        go.transform.SetParent(ScreenManager.instance.transform.transform, false);
+        go.transform.SetParent(ScreenManager.instance.transform, false);
         return go;
     }
 
     public GameObject CreatePopup_ScoreBoard() {
         GameObject go = Instantiate(Resources.Load("Prefabs/Popup_ScoreBoard")) as GameObject;
         AddPopupToList(go);
-        go.transform.SetParent(ScreenManager.instance.transform.transform, false);
+        go.transform.SetParent(ScreenManager.instance.transform, false);
         return go;
     }
 
@@ -563,7 +563,7 @@ public class ResourceLoader : MonoBehaviour
     {
         GameObject go = Instantiate(Resources.Load("Prefabs/Popup_WebView")) as GameObject;
         AddPopupToList(go);
-        go.transform.SetParent(ScreenManager.instance.transform.transform, false);
+        go.transform.SetParent(ScreenManager.instance.transform, false);
         go.GetComponent<Popup_WebView>().SetUI(url);
         return go;
     }
@@ -572,7 +572,7 @@ public class ResourceLoader : MonoBehaviour
     {
         GameObject go = Instantiate(Resources.Load("Prefabs/Popup_WebView")) as GameObject;
         AddPopupToList(go);
-        go.transform.SetParent(ScreenManager.instance.transform.transform, false);
+        go.transform.SetParent(ScreenManager.instance.transform, false);
         go.GetComponent<Popup_WebView>().SetUI(url, padding);
         return go;
     }
