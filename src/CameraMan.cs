@@ -113,7 +113,7 @@ public class CameraMan : MonoBehaviour
 	float orthoSize_ToZoomTo;
 	Vector3 initialCameraPos;
 	Vector3 origin;
-	Vector3 diference;
+	Vector3 difference;
 	bool drag;
 	bool autoNavigate;
 	float t_Move;
@@ -163,7 +163,7 @@ public class CameraMan : MonoBehaviour
 	{
 		autoNavigate = false;
 		t_Move = 0.0f;
-		Vector3 toPosition = origin - diference;
+		Vector3 toPosition = origin - difference;
 		MoveCamera (toPosition);
 	}
 
@@ -208,7 +208,7 @@ public class CameraMan : MonoBehaviour
 	void MouseButtonHold ()
 	{
 		SetRestrictDrag ();
-		diference = myCamera.ScreenToWorldPoint (Input.mousePosition) - myCamera.transform.position;
+		difference = myCamera.ScreenToWorldPoint (Input.mousePosition) - myCamera.transform.position;
 		if (!drag && Vector3.Distance (mousePositionBeforeDrag, Input.mousePosition) > 0.0f) {
 			drag = true;
 		}

@@ -94,7 +94,7 @@ public class MinMapButtonSizeManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		SaveCurrentScreenWidhtHeight ();
+		SaveCurrentScreenWidthHeight ();
 	}
 
 	// Update is called once per frame
@@ -103,7 +103,7 @@ public class MinMapButtonSizeManager : MonoBehaviour
 
 	}
 
-	void SaveCurrentScreenWidhtHeight ()
+	void SaveCurrentScreenWidthHeight ()
 	{
 		screenWidth = Screen.width;
 		screenHeight = Screen.height;

@@ -69,8 +69,8 @@ public class Popup_BillBoardImage_HnS : Popup_BillBoardImage
         parentTrans.gameObject.SetActive(false);
         animator_MovePage.SetTrigger("Fly");
 
-        float clipLenght = AnimatorUtils.GetAnimationClipLength(animator_MovePage, "Fly");
-        yield return StartCoroutine(SmoothMove(animator_MovePage.transform, animator_MovePage.transform.position, toPos, clipLenght));
+        float clipLength = AnimatorUtils.GetAnimationClipLength(animator_MovePage, "Fly");
+        yield return StartCoroutine(SmoothMove(animator_MovePage.transform, animator_MovePage.transform.position, toPos, clipLength));
         animator_MovePage.SetTrigger("Idle");
 
         HandleEvent();

@@ -124,7 +124,7 @@ public class Popup_BookDetails : MonoBehaviour
 			SetUI_NormalMode ();
 		} else
 		{
-			SetUI_SubcriptionMode ();
+			SetUI_SubscriptionMode ();
 		}
 	}
 
@@ -204,7 +204,7 @@ public class Popup_BookDetails : MonoBehaviour
 		}
 	}
 
-	private void SetUI_SubcriptionMode()
+	private void SetUI_SubscriptionMode()
 	{		
 		button_Subscribe.gameObject.SetActive (true);
 
