@@ -284,11 +284,11 @@ public class BookShelfScreenManager : MonoBehaviour
     /// Matches by the 1-based sectionNumber given in StoreAllScreenSectionsToList and returns null
     /// for numbers outside the grid.
     /// </summary>
-    public BookShelfSection GetBookShelfSection(int PageNumber)
+    public BookShelfSection GetBookShelfSection(int sectionNumber)
     {
         foreach (var section in ScreenSections)
         {
-            if(section.sectionNumber == PageNumber)
+            if(section.sectionNumber == sectionNumber)
                 return section;
         }
         return null;
@@ -433,8 +433,8 @@ public class BookShelfScreenManager : MonoBehaviour
         GameSupportManagers.instance.introManager.Hide();
 
         GameObject listenToBookPopupGO = ResourceLoader.instance.CreatePopup_ListenAndReadBook();
-        Popup_ListenAndReadBook popup_LineByLine = listenToBookPopupGO.GetComponent<Popup_ListenAndReadBook>();
-        popup_LineByLine.Show(myBookCover.mBookMetaData.bookcode);
+        Popup_ListenAndReadBook popup_ListenAndReadBook = listenToBookPopupGO.GetComponent<Popup_ListenAndReadBook>();
+        popup_ListenAndReadBook.Show(myBookCover.mBookMetaData.bookcode);
     }    
 
     private void OnButtonClick_PlayGame_Chase(UI_BookCover myBookCover, string bookStatus)
@@ -813,11 +813,11 @@ public class BookShelfScreenManager : MonoBehaviour
                 if(i < bookCodeForSection.Count)
                 {
                     string bookcode = bookCodeForSection[i];
-                    bool isTutorialValid = StoryResourceHandler.instance.HasBookMeta(bookcode);
+                    bool hasBookMeta = StoryResourceHandler.instance.HasBookMeta(bookcode);
 
                     // bookCover is declared inside the loop body, so each click lambda captures
                     // its own cover instead of the last one.
-                    if(isTutorialValid)
+                    if(hasBookMeta)
                     {
                         section.SetUI_BookPlaceHolder(bookCover, bookcode,  ()=>OnButtonClick_Book(bookCover));
                         OnBookDownload(bookcode, section.sectionNumber);

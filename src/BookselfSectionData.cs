@@ -22,21 +22,21 @@ public class BookselfSectionData{
 
 	public void AddBookcode(int pageindex, string bookcode){
 		string pageName = "page"+pageindex;
-		HashSet<string> setDate = new HashSet<string>();
+		HashSet<string> pageBookcodes = new HashSet<string>();
 		if (pagedata.ContainsKey (pageName)) {
-			setDate = pagedata [pageName];
+			pageBookcodes = pagedata [pageName];
 		}
-		setDate.Add (bookcode);
-		pagedata [pageName] = setDate;
+		pageBookcodes.Add (bookcode);
+		pagedata [pageName] = pageBookcodes;
 	}
 
 	public void RemoveBookcode(int pageindex, string bookcode){
 		string pageName = "page"+pageindex;
-		HashSet<string> setDate = new HashSet<string>();
+		HashSet<string> pageBookcodes = new HashSet<string>();
 		if (pagedata.ContainsKey (pageName)) {
-			setDate = pagedata [pageName];
+			pageBookcodes = pagedata [pageName];
 		}
-		setDate.Remove (bookcode);
-		pagedata [pageName] = setDate;
+		pageBookcodes.Remove (bookcode);
+		pagedata [pageName] = pageBookcodes;
 	}
 }

@@ -31,15 +31,15 @@ public class Popup_ListenAndReadBook : MonoBehaviour
     {
         try
         {
-            string BooksDirectory = Application.persistentDataPath + "/Books/" + bookcode;
-            string bookPath = BooksDirectory + "/" + bookcode + ".json";
-            string bookAssetsPath = BooksDirectory + "/" + bookcode + "_meta";
+            string bookDirectory = Application.persistentDataPath + "/Books/" + bookcode;
+            string bookPath = bookDirectory + "/" + bookcode + ".json";
+            string bookAssetsPath = bookDirectory + "/" + bookcode + "_meta";
 
             string bookJson = System.IO.File.ReadAllText(bookPath);
 
             MBook book = JsonConvert.DeserializeObject<MBook>(bookJson);
 
-            titleImage.SetCoverImage(bookcode, book.titleImage, BooksDirectory);
+            titleImage.SetCoverImage(bookcode, book.titleImage, bookDirectory);
 
             foreach (MPage page in book.pages)
             {
