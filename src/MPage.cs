@@ -75,20 +75,20 @@ public class MPage
 		return null;
 	}
 	
-	private string GetUniquedIfFromUNL(string n){
+	private string GetUniqueIdFromUNL(string rawUnl){
 		
 		string wordUNL = string.Empty;
 		string wordUniqueID = string.Empty;
 
-		string[] words = n.Split(new[] {':'});
+		string[] words = rawUnl.Split(new[] {':'});
 		string partOfSpeech = string.Empty;
 		if (words.Length > 1) {
 			partOfSpeech = words [1].Substring(0, 1);
 		} 
 
-		if (n.StartsWith ("00")) {
+		if (rawUnl.StartsWith ("00")) {
 			wordUniqueID = words[0];
-			wordUNL = n;
+			wordUNL = rawUnl;
 		} else {
 			wordUniqueID = words[0].Split (new[] {'.'}) [0];
 			wordUNL = wordUniqueID;
