@@ -364,17 +364,17 @@ public class ResourceLoader : MonoBehaviour
 
 		string InappAssetsName = GameInitManager.instance.stateManager.appStateController.GetAppAssetsBundleName(GameState.Internal.AppAssetFeature.Subscription.ToString());
 		string PathOfInappPopupDownloaded = Application.persistentDataPath + "/appassets/" + InappAssetsName + "/" + PathOfInappPopUp;    // at persistence's path
-		GameObject uiPopUpSubscrioptionGO = Instantiate(ILoadAssets.LoadBundle<GameObject>(PathOfInappPopupDownloaded));
+		GameObject uiPopUpSubscriptionGO = Instantiate(ILoadAssets.LoadBundle<GameObject>(PathOfInappPopupDownloaded));
 
-        AddPopupToList(uiPopUpSubscrioptionGO);
+        AddPopupToList(uiPopUpSubscriptionGO);
 
         // parent it to the canvas
-        uiPopUpSubscrioptionGO.transform.SetParent(ScreenManager.instance.transform, false);
-        uiPopUpSubscrioptionGO.transform.localPosition = new Vector3(0, 0, 0);
+        uiPopUpSubscriptionGO.transform.SetParent(ScreenManager.instance.transform, false);
+        uiPopUpSubscriptionGO.transform.localPosition = new Vector3(0, 0, 0);
 
-        uiPopUpSubscrioptionGO.GetComponent<UI_Popup_Inapp>().ShowScreen(source);
+        uiPopUpSubscriptionGO.GetComponent<UI_Popup_Inapp>().ShowScreen(source);
 
-        Debug.Log(">>>>uiPopUpSubscrioptionGO.transform.localPosition =" + uiPopUpSubscrioptionGO.transform.localPosition);
+        Debug.Log(">>>>uiPopUpSubscrioptionGO.transform.localPosition =" + uiPopUpSubscriptionGO.transform.localPosition);
     }
 
     /**

@@ -562,7 +562,7 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
     /// <summary>
-    ///  This Function Indicatyes existence of book meta.
+    ///  This Function Indicates existence of book meta.
     /// This should not called while it is downloading on same time.
     /// </summary>
     /// <returns><c>true</c>, if book meta was existed, <c>false</c> otherwise.</returns>
@@ -573,10 +573,10 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// This Function Indicatyes existence of book content.
+    /// This Function Indicates existence of book content.
     /// This should not called while it is downloading on same time.
     /// </summary>
-    /// <returns><c>true</c>, if b1ook content was existed, <c>false</c> otherwise.</returns>
+    /// <returns><c>true</c>, if book content was existed, <c>false</c> otherwise.</returns>
     /// <param name="bookcode">Bookcode.</param>
     public bool HasBookContent(string bookcode)
     {
@@ -732,10 +732,10 @@ public class StoryResourceHandler : MonoBehaviour
 
             foreach (GameObject go in gameObjects)
             {
-                Dictionary<string, object> t = new Dictionary<string, object>();
-                t["bookcode"] = bookcode;
-                t["isunload"] = isUnloadAssetBundle;
-                go.BroadcastMessage("OnMetaBundleChanged", t);
+                Dictionary<string, object> props = new Dictionary<string, object>();
+                props["bookcode"] = bookcode;
+                props["isunload"] = isUnloadAssetBundle;
+                go.BroadcastMessage("OnMetaBundleChanged", props);
             }
 
         }

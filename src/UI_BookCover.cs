@@ -61,9 +61,9 @@ public class UI_BookCover : MonoBehaviour
         {
             this.gameObject.SetActive(true);
             SetMBookMetaData(data);
-            bool hasbookresources = StoryResourceHandler.instance.HasBookContent(mBookMetaData.bookcode);
+            bool hasBookContent = StoryResourceHandler.instance.HasBookContent(mBookMetaData.bookcode);
             image_Free.gameObject.SetActive(IsFreeBook());
-            icon_Download.gameObject.SetActive(!hasbookresources);
+            icon_Download.gameObject.SetActive(!hasBookContent);
             CreateCoverImage();
         }
         else
