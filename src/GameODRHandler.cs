@@ -9,7 +9,7 @@ using UnityEngine;
 public class GameODRHandler : MonoBehaviour
 {
 	public static GameODRHandler instance;
-	private ODRHandler odrRHandler;
+	private ODRHandler odrHandler;
 
 	private void MakeSingleton(){
 		if (instance == null) {
@@ -29,7 +29,7 @@ public class GameODRHandler : MonoBehaviour
 	/// Initialize the ODR handler according to the platform.
 	/// </summary>
 	public void Initialize(){
-		odrRHandler = new AndroidODRHandler (this);
+		odrHandler = new AndroidODRHandler (this);
 	}
 		
 	/// <summary>
@@ -39,29 +39,26 @@ public class GameODRHandler : MonoBehaviour
 	/// <param name="gameType">Game type.</param>
 	/// <param name="resourceName">Resource name.</param>
 	public GameObject LoadPrefabAsset(MiniGameType gameType, string resourceName){
-		GameObject prefab = null;
-
-		prefab = odrRHandler.LoadPrefabAsset (gameType, resourceName);
-		return prefab;
+		return odrHandler.LoadPrefabAsset (gameType, resourceName);
 	}
 
 	/// <summary>
-	/// Unloads the O dr dundle.
+	/// Unloads the ODR bundle.
 	/// </summary>
 	/// <param name="gameType">Game type.</param>
-	public void UnloadODRDundle(MiniGameType gameType){
-		odrRHandler.UnloadODRDundle (gameType);
+	public void UnloadODRBundle(MiniGameType gameType){
+		odrHandler.UnloadODRBundle (gameType);
 	}
 
 	/// <summary>
-	/// Loads the O dr dundle.
+	/// Loads the ODR bundle.
 	/// </summary>
-	/// <returns>The O dr dundle.</returns>
+	/// <returns>The ODR bundle loading routine.</returns>
 	/// <param name="gameType">Game type.</param>
-	public IEnumerator LoadODRDundle(MiniGameType gameType){
+	public IEnumerator LoadODRBundle(MiniGameType gameType){
 		
 		ScreenManager.instance.ShowLoadingPopup ();
-		yield return StartCoroutine (odrRHandler.LoadODRDundle(gameType));
+		yield return StartCoroutine (odrHandler.LoadODRBundle(gameType));
 
 		yield return null;
 		ScreenManager.instance.HideLoadingPopup ();
@@ -73,7 +70,7 @@ public class GameODRHandler : MonoBehaviour
 	/// </summary>
 	/// <returns>The hs signed bundles.</returns>
 	public bool HasHSAssetBundles(){
-		return odrRHandler.HasHSAssetBundles ();
+		return odrHandler.HasHSAssetBundles ();
 	}
 
 }

@@ -1291,7 +1291,7 @@ public class HideAndSeekManager : GamesManager
 		}
 
 		ResourceLoader.instance.DestroyPopup(this.gameObject);
-		GameODRHandler.instance.UnloadODRDundle(MiniGameType.HideAndSeek);
+		GameODRHandler.instance.UnloadODRBundle(MiniGameType.HideAndSeek);
 	}
 
 

@@ -87,8 +87,8 @@ public abstract class Popup_BillBoardImage : MonoBehaviour
                 zh_text.text = string.Empty;
             }
 
-            parentTrans.transform.localPosition = new Vector3(0, 0, 0);
-            parentTrans.transform.localScale = new Vector3(0, 0, 1);
+            parentTrans.localPosition = new Vector3(0, 0, 0);
+            parentTrans.localScale = new Vector3(0, 0, 1);
         }
     }
 
@@ -174,8 +174,7 @@ public abstract class Popup_BillBoardImage : MonoBehaviour
         resourcePath = Application.persistentDataPath + "/Books/" + bookcode;
         string file_path = resourcePath + "/" + bookcode + ".json";
         string content = File.ReadAllText(file_path);
-        MBook _mBook = JsonConvert.DeserializeObject<MBook>(content);
-        return _mBook;
+        return JsonConvert.DeserializeObject<MBook>(content);
     }
 
     private void OnDestroy()

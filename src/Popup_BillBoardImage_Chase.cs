@@ -17,7 +17,7 @@ public class Popup_BillBoardImage_Chase : Popup_BillBoardImage
             yield return StartCoroutine(AudioManager.instance.SpeakSentence_Async(resourcePath + "/" + mPage.chinese_audio, mPage.zh_text, Language.Chinese));
         }
         yield return new WaitForSeconds(1);
-        StartCoroutine(GameSupportManagers.instance.bezierUtils.SmoothScale(parentTrans, new Vector3(1, 1, 1), new Vector3((float)0.18, (float)0.18, 1), 1));
+        StartCoroutine(GameSupportManagers.instance.bezierUtils.SmoothScale(parentTrans, new Vector3(1, 1, 1), new Vector3(0.18f, 0.18f, 1), 1));
         if (middleAction != null)
         {
             middleAction();
@@ -69,8 +69,8 @@ public class Popup_BillBoardImage_HnS : Popup_BillBoardImage
         parentTrans.gameObject.SetActive(false);
         animator_MovePage.SetTrigger("Fly");
 
-        float clipLenght = AnimatorUtils.GetAnimationClipLength(animator_MovePage, "Fly");
-        yield return StartCoroutine(SmoothMove(animator_MovePage.transform, animator_MovePage.transform.position, toPos, clipLenght));
+        float clipLength = AnimatorUtils.GetAnimationClipLength(animator_MovePage, "Fly");
+        yield return StartCoroutine(SmoothMove(animator_MovePage.transform, animator_MovePage.transform.position, toPos, clipLength));
         animator_MovePage.SetTrigger("Idle");
 
         HandleEvent();

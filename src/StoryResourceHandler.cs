@@ -211,8 +211,8 @@ public class StoryResourceHandler : MonoBehaviour
                                                     orderby x.PageIndex
                                                     orderby x.BookIndex
                                                     select x).ToList<StoryResources>();
-					AddToAllResouces(rList);
-                      StartCoroutine(DownloadMetaResoucres(rList));
+					AddToAllResources(rList);
+                      StartCoroutine(DownloadMetaResources(rList));
 
                   }
                   else
@@ -224,7 +224,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     }
 
-	public void AddToAllResouces(List<StoryResources> rList)
+	public void AddToAllResources(List<StoryResources> rList)
 	{
 		for (int i = 0; i < rList.Count; i++) {
 			StoryResources tempSr = rList[i];
@@ -243,13 +243,13 @@ public class StoryResourceHandler : MonoBehaviour
 	}
 
 
-    public IEnumerator DownloadMetaResoucres(List<StoryResources> rList)
+    public IEnumerator DownloadMetaResources(List<StoryResources> rList)
     {
 		for (int i = 0; i < rList.Count; i++)
         {
             StoryResources temp = rList[i];
 			StoryResources sr;
-			if (allStoryResources.ContainsKey (temp.BookCode) && allStoryResources [temp.BookCode].IsDownloaingContent ()) {
+			if (allStoryResources.ContainsKey (temp.BookCode) && allStoryResources [temp.BookCode].IsDownloadingContent ()) {
 				sr = allStoryResources [temp.BookCode];
 			} else {
 				allStoryResources [temp.BookCode] = temp;
@@ -289,7 +289,7 @@ public class StoryResourceHandler : MonoBehaviour
                         yield return StartCoroutine(sr.DownloadMetaContent(OnBookMetaFileDownload));
                     }
 
-                    if (IsTempMetaExist(sr.BookCode) && !sr.IsDownloaingContent())
+                    if (IsTempMetaExist(sr.BookCode) && !sr.IsDownloadingContent())
                     {
                         yield return StartCoroutine(sr.DownloadBookContent(OnBookContentsDownload, OnBookDownloading));
 
@@ -319,7 +319,7 @@ public class StoryResourceHandler : MonoBehaviour
             return;
         }
 
-        string tempZipPath = tempRootDir + "" + bookCode + "_meta.zip";
+        string tempZipPath = tempRootDir + bookCode + "_meta.zip";
 
         SaveZipToPath(www, tempZipPath);
         SetDownloadState(sr.BookCode, DownloadState.META_DOWNLOADED);
@@ -327,25 +327,25 @@ public class StoryResourceHandler : MonoBehaviour
         if (FileUtils.checkMD5(tempZipPath).Equals(sr.MetaChecksum))
         {
             SetDownloadState(sr.BookCode, DownloadState.META_VALIDATED);
-            string unzipDirPath = tempRootDir + "" + bookCode;
+            string unzipDirPath = tempRootDir + bookCode;
             ZipUtil.Unzip(tempZipPath, unzipDirPath);
-            string meataBundleSrcPath = unzipDirPath + "/" + bookCode + "_meta";
-            string meataBundleDestPath = booksRootDir + "" + bookCode + "/" + bookCode + "_meta";
+            string metaBundleSrcPath = unzipDirPath + "/" + bookCode + "_meta";
+            string metaBundleDestPath = booksRootDir + bookCode + "/" + bookCode + "_meta";
 
-            if (File.Exists(meataBundleSrcPath))
+            if (File.Exists(metaBundleSrcPath))
             {
                 // here we need to unload assetbundle and notify to all under it.. if any. 
 
-                ILoadAssets.Unload(meataBundleDestPath, true);
+                ILoadAssets.Unload(metaBundleDestPath, true);
 
-                SendMetaMedifiedNotification(bookCode, true);
+                SendMetaModifiedNotification(bookCode, true);
 
-                var metaBundle = ILoadAssets.LoadBundle<TextAsset>(meataBundleSrcPath + "/meta");
+                var metaBundle = ILoadAssets.LoadBundle<TextAsset>(metaBundleSrcPath + "/meta");
                 MBookMetaData metaData = JsonConvert.DeserializeObject<MBookMetaData>(metaBundle.text);
 
-                ILoadAssets.Unload(meataBundleSrcPath, true);
+                ILoadAssets.Unload(metaBundleSrcPath, true);
 
-                SendMetaMedifiedNotification(bookCode, false);                             
+                SendMetaModifiedNotification(bookCode, false);                             
 
                 // Here we can check whether meta version is compatible or not.
                 if (StringUtil.CompareVersion(UnityEngine.Application.version, metaData.min_app_version) >= 0 &&
@@ -495,20 +495,19 @@ public class StoryResourceHandler : MonoBehaviour
 
     public bool HasUpgrade(string bookCode, int rMetaVersion)
     {
-        bool isValidVersion = IsValidMetaVerion(bookCode, rMetaVersion);
+        bool isValidVersion = IsValidMetaVersion(bookCode, rMetaVersion);
         bool isContentExist = HasBookContent(bookCode);
 
-		bool doesUpgrade = isValidVersion || !isContentExist;
-		return doesUpgrade;
+		return isValidVersion || !isContentExist;
     }
 
-    public bool IsValidMetaVerion(string bookCode, int rMetaVersion)
+    public bool IsValidMetaVersion(string bookCode, int rMetaVersion)
     {
         bool isValidVersion = false;
         if (metaVersionDict.ContainsKey(bookCode))
         {
-            MetaVersionsLocal metaVersontemp = metaVersionDict[bookCode];
-            int lMetaVersion = metaVersontemp.MetaVersion;
+            MetaVersionsLocal metaVersionTemp = metaVersionDict[bookCode];
+            int lMetaVersion = metaVersionTemp.MetaVersion;
             isValidVersion = rMetaVersion > lMetaVersion;
         }
         else
@@ -524,8 +523,8 @@ public class StoryResourceHandler : MonoBehaviour
         bool hasExisted = false;
         if (metaVersionDict.ContainsKey(bookCode))
         {
-            MetaVersionsLocal metaVersontemp = metaVersionDict[bookCode];
-            int lMetaVersion = metaVersontemp.MetaVersion;
+            MetaVersionsLocal metaVersionTemp = metaVersionDict[bookCode];
+            int lMetaVersion = metaVersionTemp.MetaVersion;
             hasExisted = rMetaVersion == lMetaVersion;
         }
 
@@ -563,7 +562,7 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
     /// <summary>
-    ///  This Function Indicatyes existence of book meta.
+    ///  This Function Indicates existence of book meta.
     /// This should not called while it is downloading on same time.
     /// </summary>
     /// <returns><c>true</c>, if book meta was existed, <c>false</c> otherwise.</returns>
@@ -574,10 +573,10 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// This Function Indicatyes existence of book content.
+    /// This Function Indicates existence of book content.
     /// This should not called while it is downloading on same time.
     /// </summary>
-    /// <returns><c>true</c>, if b1ook content was existed, <c>false</c> otherwise.</returns>
+    /// <returns><c>true</c>, if book content was existed, <c>false</c> otherwise.</returns>
     /// <param name="bookcode">Bookcode.</param>
     public bool HasBookContent(string bookcode)
     {
@@ -616,14 +615,14 @@ public class StoryResourceHandler : MonoBehaviour
 
     public void CleanupDownloadedBookData(string bookcode)
     {
-        FileUtils.DeleteDirectory(booksRootDir + "" + bookcode + "_" + "old", true);
+        FileUtils.DeleteDirectory(booksRootDir + bookcode + "_old", true);
         DeleteBookFromTempDir(bookcode);
     }
 
     public void DeleteBookFromTempDir(string bookcode)
     {
-        FileUtils.DeleteDirectory(tempRootDir + "" + bookcode, true);
-        string downloadProgressFile = tempRootDir + "" + bookcode + downloadJson;
+        FileUtils.DeleteDirectory(tempRootDir + bookcode, true);
+        string downloadProgressFile = tempRootDir + bookcode + downloadJson;
         if (File.Exists(downloadProgressFile))
         {
             File.Delete(downloadProgressFile);
@@ -638,10 +637,10 @@ public class StoryResourceHandler : MonoBehaviour
             string content = File.ReadAllText(jsonFilePath);
             DownloadProgress dp = JsonConvert.DeserializeObject<DownloadProgress>(content);
             dp.State = state.ToString();
-            string progressConetnt = JsonConvert.SerializeObject(dp, Formatting.Indented);
-            File.WriteAllText(jsonFilePath, progressConetnt);
+            string progressContent = JsonConvert.SerializeObject(dp, Formatting.Indented);
+            File.WriteAllText(jsonFilePath, progressContent);
 
-            HiddenSettingsHandler.instance.SetCurrentDownloadingStoryState ("BookCode:" + bookcode +"\n" +progressConetnt);
+            HiddenSettingsHandler.instance.SetCurrentDownloadingStoryState ("BookCode:" + bookcode +"\n" +progressContent);
             if (onDownloadStateChanged != null)
             {
                 onDownloadStateChanged(bookcode, state, null);
@@ -655,7 +654,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     public DownloadProgress GetDownloadProgress(string bookcode)
     {
-        string jsonFilePath = tempRootDir + "" + bookcode + downloadJson;
+        string jsonFilePath = tempRootDir + bookcode + downloadJson;
 
         try
         {
@@ -696,7 +695,7 @@ public class StoryResourceHandler : MonoBehaviour
 
     public string CreateDownloadProgressFile(string bookcode)
     {
-        string jsonFilePath = tempRootDir + "" + bookcode + downloadJson;
+        string jsonFilePath = tempRootDir + bookcode + downloadJson;
 
         if (!File.Exists(jsonFilePath))
         {
@@ -725,7 +724,7 @@ public class StoryResourceHandler : MonoBehaviour
     }
 
 
-    public void SendMetaMedifiedNotification(string bookcode, bool isUnloadAssedBundle)
+    public void SendMetaModifiedNotification(string bookcode, bool isUnloadAssetBundle)
     {
         try
         {
@@ -733,10 +732,10 @@ public class StoryResourceHandler : MonoBehaviour
 
             foreach (GameObject go in gameObjects)
             {
-                Dictionary<string, object> t = new Dictionary<string, object>();
-                t["bookcode"] = bookcode;
-                t["isunload"] = isUnloadAssedBundle;
-                go.BroadcastMessage("OnMetaBundleChanged", t);
+                Dictionary<string, object> props = new Dictionary<string, object>();
+                props["bookcode"] = bookcode;
+                props["isunload"] = isUnloadAssetBundle;
+                go.BroadcastMessage("OnMetaBundleChanged", props);
             }
 
         }
