@@ -1925,7 +1925,7 @@ public class MiniGameManager : GamesManager
         StartChasingCurrentWord();
     }
 
-	IEnumerator ShowMessagePopup(string msg, Action k = null)
+	IEnumerator ShowMessagePopup(string msg, Action onFinished = null)
 	{
         GameSupportManagers.instance.message.Show(msg);
 		
@@ -1933,8 +1933,8 @@ public class MiniGameManager : GamesManager
 
             HideMessagePopup();
 
-            if (k != null)
-                k();
+            if (onFinished != null)
+                onFinished();
         }));
 	}
 
