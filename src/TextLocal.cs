@@ -16,12 +16,12 @@ public class TextLocal : MonoBehaviour
     {
         Debug.Log("TextLocal SendSMS");
         string url = "http://api.textlocal.in/send/";
-        WWWForm FormId = new WWWForm();
-        FormId.AddField("numbers", mobileNo);
-        FormId.AddField("message", smsText);
-        FormId.AddField("apiKey", TEXTLOCAL_API_KEY);
-        FormId.AddField("sender", "CHONGG");
-        WWW www = new WWW(url, FormId);
+        WWWForm form = new WWWForm();
+        form.AddField("numbers", mobileNo);
+        form.AddField("message", smsText);
+        form.AddField("apiKey", TEXTLOCAL_API_KEY);
+        form.AddField("sender", "CHONGG");
+        WWW www = new WWW(url, form);
         StartCoroutine(WaitForRequest(www));
     }
 

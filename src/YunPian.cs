@@ -15,11 +15,11 @@ public class YunPian : MonoBehaviour {
     {
         Debug.Log("YunPian SendSMS");
         string url = "https://sms.yunpian.com/v2/sms/single_send.json";
-        WWWForm FormId = new WWWForm();
-        FormId.AddField("mobile", mobileNo);
-        FormId.AddField("text", smsText);
-        FormId.AddField("apikey", YUNPIAN_API_KEY);
-        WWW www = new WWW(url, FormId);
+        WWWForm form = new WWWForm();
+        form.AddField("mobile", mobileNo);
+        form.AddField("text", smsText);
+        form.AddField("apikey", YUNPIAN_API_KEY);
+        WWW www = new WWW(url, form);
         StartCoroutine(WaitForRequest(www));
     }
 
