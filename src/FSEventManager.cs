@@ -112,8 +112,8 @@ public class FSEventManager
 			}
 		}
 
-		System.TimeSpan timer = mxpEvent.timer.Elapsed;
-		mxpEvent.AddProperty ("Total time taken", "" + (int)timer.TotalSeconds);
+		System.TimeSpan elapsed = mxpEvent.timer.Elapsed;
+		mxpEvent.AddProperty ("Total time taken", "" + (int)elapsed.TotalSeconds);
         UpdateProfileWithStates();
         Analytics.instance.SendEvent (name, _properties);
         return mxpEvent;
@@ -150,8 +150,8 @@ public class FSEventManager
 				mxpEvent.AddProperty (Key,_properties[Key]);
 			}
 		}
-		System.TimeSpan timer = mxpEvent.timer.Elapsed;
-		mxpEvent.AddProperty ("Total time taken", "" + (int)timer.TotalSeconds);
+		System.TimeSpan elapsed = mxpEvent.timer.Elapsed;
+		mxpEvent.AddProperty ("Total time taken", "" + (int)elapsed.TotalSeconds);
 
 		UpdateProfileWithStates ();
 		Analytics.instance.SendEvent (name, _properties);
