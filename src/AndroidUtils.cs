@@ -18,8 +18,7 @@ public class AndroidUtils
 		{
 			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.androidutils.AndroidUtils", new object[0]);
-			string returnVal = au.Call<string> ("readFromAssetsFile", resName, ojc);
-			return returnVal;
+			return au.Call<string> ("readFromAssetsFile", resName, ojc);
 		}
 	}
 
@@ -64,8 +63,7 @@ public class AndroidUtils
 		{
 			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.androidutils.AndroidUtils", new object[0]);
-			string returnVal =au.Call<string>("getAppVersion" , ojc);
-			return returnVal;
+			return au.Call<string>("getAppVersion" , ojc);
 		}
 	}
 
@@ -74,8 +72,7 @@ public class AndroidUtils
 		{
 			AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.androidutils.AndroidUtils", new object[0]);
-			string returnVal =au.Call<string>("getBuildNumber" , ojc);
-			return returnVal;
+			return au.Call<string>("getBuildNumber" , ojc);
 		}
 	}
 

@@ -27,8 +27,7 @@ public class AppUser
         if (emailAddress.Trim().Length <= 0)
             return false;
 
-        bool ismatch = ValidEmailRegex.IsMatch(emailAddress);
-        return ismatch;
+        return ValidEmailRegex.IsMatch(emailAddress);
     }
     #endregion
 

@@ -77,7 +77,7 @@ public class Popup_RestorePurchase : MonoBehaviour
 			{
 				string heading = StringExtensions.Localize("TEXT_HEADER_INCORRECT_OTP");
 				string errorMessage = StringExtensions.Localize("TEXT_POPUP_MSG_INVALID_OTP");
-				var notification = new MobileNativeMessage(heading, errorMessage, StringExtensions.Localize("OK"));
+				new MobileNativeMessage(heading, errorMessage, StringExtensions.Localize("OK"));
 
 				return;
 			}
@@ -186,8 +186,7 @@ public class Popup_RestorePurchase : MonoBehaviour
 			{
 				if (t.IsCompleted && t.Exception == null)
 				{
-					int c = t.Result;
-					OnComplete(null, c > 0);
+					OnComplete(null, t.Result > 0);
 				}
 				else
 				{

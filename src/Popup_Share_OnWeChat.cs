@@ -110,13 +110,11 @@ public class Popup_Share_OnWeChat : MonoBehaviour {
 			w = h * ratio;
 		}
 		UnityEngine.Debug.Log ("Resizing Image > w:" + w + ", h:" + h);
-		Texture2D tex = ImageManipulator.Resize (imageTexture, (int)w, (int)h);
-		return tex;
+		return ImageManipulator.Resize (imageTexture, (int)w, (int)h);
 	}
 
 	private string GetShareMessage(MBook mBook){
-		string desc = string.Format (sharemessageformat.Localize(), mBook.GetTitle());
-		return desc;
+		return string.Format (sharemessageformat.Localize(), mBook.GetTitle());
 	}
 
 	//********************************************************************************//

@@ -223,9 +223,8 @@ public class UI_Popup_Inapp : MonoBehaviour
             }
 
             HideScreen();
-            string subscriptionDisplayTextTwo = GetSubscriptionDisplayText();
 
-            new MobileNativeMessage(string.Empty, subscriptionDisplayTextTwo, "OK".Localize());
+            new MobileNativeMessage(string.Empty, GetSubscriptionDisplayText(), "OK".Localize());
         }
         );
     }
@@ -491,8 +490,7 @@ public class UI_Popup_Inapp : MonoBehaviour
 
     public void SetUIButtons_WithDetails(UIButton uiBtn, string productID, int Duration)
     {
-        IAPDetails productDetails = null;
-        productDetails = GameIAPHandler.instance.GetIAPDetails(productID);
+        IAPDetails productDetails = GameIAPHandler.instance.GetIAPDetails(productID);
         if (productDetails != null)
         {
             IAPDetails monthlyProductDetails = GameIAPHandler.instance.GetIAPDetails("autorenewable_onemonth");
