@@ -77,10 +77,8 @@ public class ShareBook : MonoBehaviour
     private static Vector2 GetSizeWithAspect(int preferedWidth, int preferedHeight)
     {
         float aspect = StringUtil.FindAspectRatio("768*1136");
-    #pragma warning disable 219
-        float newWidth = (float)(preferedWidth);
-    #pragma warning restore 219
-        float newHeight = (float)(preferedHeight);
+        float newWidth = preferedWidth;
+        float newHeight = preferedHeight;
         newWidth = newHeight * aspect;
         DebugExtension.Log("GetSizeWithAspect >> New Width :" + newWidth + ", New height :" + newHeight);
         return new Vector2(newWidth, newHeight);
