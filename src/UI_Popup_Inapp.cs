@@ -201,9 +201,9 @@ public class UI_Popup_Inapp : MonoBehaviour
     public void OnButtonClick_Restore_Android()
     {
         GameObject popup_restorePurchase = ResourceLoader.instance.CreatePopup_RestorePurchase();
-        Popup_RestorePurchase restoreMangager = popup_restorePurchase.GetComponent<Popup_RestorePurchase>();
+        Popup_RestorePurchase restorePopup = popup_restorePurchase.GetComponent<Popup_RestorePurchase>();
 
-        restoreMangager.ShowScreen((ParseUser user) =>
+        restorePopup.ShowScreen((ParseUser user) =>
         {
             if (user != null)
             {
