@@ -44,7 +44,7 @@ public class Popup_Share_OnWeChat : MonoBehaviour {
 	}
 		
 	//============================================================
-	// Share на WeChat
+	// Share on WeChat
 	//============================================================
 	void OnButtonClick_ShareOnWeChat(MBook mBook, Texture2D imageTexture, bool isMoments) {
 		//Share Link
