@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-#if UNITY_IOS
-
-#endif
-
 public class GameIAPHandler : MonoBehaviour {
 
     public static GameIAPHandler instance;
