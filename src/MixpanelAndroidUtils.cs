@@ -6,8 +6,8 @@ public class MixpanelAndroidUtils
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-				au.Call("mixpanelSetToken" , ojc , mixToken);
+			using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				mu.Call("mixpanelSetToken" , ojc , mixToken);
 		}
 	}
 
@@ -15,8 +15,8 @@ public class MixpanelAndroidUtils
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-				au.Call("mixpanelTrack" , ojc , eventName);
+			using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				mu.Call("mixpanelTrack" , ojc , eventName);
 		}
 	}
 
@@ -24,8 +24,8 @@ public class MixpanelAndroidUtils
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-				au.Call("mixpanelTrackWithProps" , ojc , eventName, propsKeys, propsValues);
+			using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				mu.Call("mixpanelTrackWithProps" , ojc , eventName, propsKeys, propsValues);
 		}
 	}
 
@@ -33,8 +33,8 @@ public class MixpanelAndroidUtils
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-				au.Call("mixpanelSetSuperProperties" , ojc , propsKeys, propsValues);
+			using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				mu.Call("mixpanelSetSuperProperties" , ojc , propsKeys, propsValues);
 		}
 	}
 
@@ -42,8 +42,8 @@ public class MixpanelAndroidUtils
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-			using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-				au.Call("mixpanelUpdateProfile" , ojc , distinct_id, propsKeys, propsValues);
+			using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+				mu.Call("mixpanelUpdateProfile" , ojc , distinct_id, propsKeys, propsValues);
 		}
 	}
 
@@ -52,8 +52,8 @@ public class MixpanelAndroidUtils
         using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
             using (AndroidJavaObject ojc = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-            using (AndroidJavaObject au = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
-                au.Call("mixpanelSetPushToken", ojc, pushToken);
+            using (AndroidJavaObject mu = new AndroidJavaObject("com.elvavio.fs.mixpanelutils.MixpanelUtils", new object[0]))
+                mu.Call("mixpanelSetPushToken", ojc, pushToken);
             Debug.Log("mixpanelSetPushToken unity1");
         }
     }
