@@ -201,9 +201,9 @@ public class UI_Popup_Inapp : MonoBehaviour
     public void OnButtonClick_Restore_Android()
     {
         GameObject popup_restorePurchase = ResourceLoader.instance.CreatePopup_RestorePurchase();
-        Popup_RestorePurchase restoreMangager = popup_restorePurchase.GetComponent<Popup_RestorePurchase>();
+        Popup_RestorePurchase restorePopup = popup_restorePurchase.GetComponent<Popup_RestorePurchase>();
 
-        restoreMangager.ShowScreen((ParseUser user) =>
+        restorePopup.ShowScreen((ParseUser user) =>
         {
             if (user != null)
             {
@@ -223,9 +223,8 @@ public class UI_Popup_Inapp : MonoBehaviour
             }
 
             HideScreen();
-            string subscriptionDisplayTextTwo = GetSubscriptionDisplayText();
 
-            new MobileNativeMessage(string.Empty, subscriptionDisplayTextTwo, "OK".Localize());
+            new MobileNativeMessage(string.Empty, GetSubscriptionDisplayText(), "OK".Localize());
         }
         );
     }
@@ -491,8 +490,7 @@ public class UI_Popup_Inapp : MonoBehaviour
 
     public void SetUIButtons_WithDetails(UIButton uiBtn, string productID, int Duration)
     {
-        IAPDetails productDetails = null;
-        productDetails = GameIAPHandler.instance.GetIAPDetails(productID);
+        IAPDetails productDetails = GameIAPHandler.instance.GetIAPDetails(productID);
         if (productDetails != null)
         {
             IAPDetails monthlyProductDetails = GameIAPHandler.instance.GetIAPDetails("autorenewable_onemonth");
