@@ -39,6 +39,7 @@ public class Popup_PromoCode_Duration : MonoBehaviour
    
 	public void SetTextSubscriptionTitle()
 	{
+		var subcribedState = GameInitManager.instance.stateManager.appStateController.GetSubscriptionState();
 		var subscriptionEndDate  =GameInitManager.instance.stateManager.appStateController.GetSubscriptionEndDate();
 		string endDate = subscriptionEndDate.ToString("dd MMMM yyyy");
 		text_SubcriptionManagerTitle.text =string.Format(StringExtensions.Localize("TEXT_SUBSCRIPTION_STATE_EXPIRED"),endDate);
