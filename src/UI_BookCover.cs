@@ -74,7 +74,8 @@ public class UI_BookCover : MonoBehaviour
 
     public bool IsFreeBook()
     {
-        return GameInitManager.instance.stateManager.appStateController.IsFreeBook(mBookMetaData.bookcode, GameState.Internal.SubscriptionState.Trial);
+        bool onTrial = GameInitManager.instance.stateManager.appStateController.IsFreeBook(mBookMetaData.bookcode, GameState.Internal.SubscriptionState.Trial);
+        return onTrial;
     }
 
 
