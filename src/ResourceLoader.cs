@@ -374,7 +374,7 @@ public class ResourceLoader : MonoBehaviour
 
         uiPopUpSubscriptionGO.GetComponent<UI_Popup_Inapp>().ShowScreen(source);
 
-        Debug.Log(">>>>uiPopUpSubscrioptionGO.transform.localPosition =" + uiPopUpSubscriptionGO.transform.localPosition);
+        Debug.Log(">>>>uiPopUpSubscriptionGO.transform.localPosition =" + uiPopUpSubscriptionGO.transform.localPosition);
     }
 
     /**
