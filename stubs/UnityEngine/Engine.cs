@@ -544,6 +544,8 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Main.Clear();
+			// The previous run quits: its objects get OnDisable and OnDestroy (a timer of theirs stops).
+			Live.Where(g => g.transform.parent == null).ToList().ForEach(DestroyNow);
 			foreach (GameObject g in Live.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
 			Live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
 			FrameCount = 0; UnscaledTime = ScaledTime = 0; Time.timeScale = 1;
